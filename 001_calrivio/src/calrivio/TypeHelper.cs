@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+
+namespace calrivio
+{
+	public class TypeHelper : Singleton<TypeHelper>
+	{
+        Dictionary<Type, string> type2Name = new Dictionary<Type, string>();
+
+        public string GetTypeName(Type type)
+        {
+            string str = null;
+            return str;
+        }
+
+    }
+}

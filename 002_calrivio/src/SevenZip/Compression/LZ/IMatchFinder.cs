@@ -1,0 +1,16 @@
+using System;
+
+namespace SevenZip.Compression.LZ
+{
+	internal interface IMatchFinder : IInWindowStream
+	{
+        void Create(UInt32 historySize, UInt32 keepAddBufferBefore,
+                UInt32 matchMaxLen, UInt32 keepAddBufferAfter);
+
+        /// <summary>
+        /// Fills distances with length and distance pairs and returns how many values it wrote.
+        /// </summary>
+        UInt32 GetMatches(UInt32[] distances);
+        void Skip(UInt32 num);
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+
+namespace calrivio.Common
+{
+    /// <summary>  
+    /// 取得更新引擎
+    /// 返回更新引擎的引用  
+    /// </summary>  
+    public class Help_Update
+    {
+        public static calrivio.UpdateEngine.CUpdateEngine GetUpdateEngine()
+        {
+            // This cast fails if the engine stored in Api is not a CUpdateEngine.
+            calrivio.UpdateEngine.CUpdateEngine ptrUpdateEngine = (UpdateEngine.CUpdateEngine)calrivio.Api.GetUpdateEngine();
+            return ptrUpdateEngine;
+        }
+
+        public static IDownloadEngine GetDownloadEngine()
+        {
+            IDownloadEngine dl = GetUpdateEngine().GetDownloadEngine();
+            return dl;
+        }
+
+        public static calrivio.IEventEngine GetEventEngine()
+        {
+            calrivio.IEventEngine pEventEngine = GetUpdateEngine().GetEventEngine();
+            return pEventEngine;
+        }
+
+        public static calrivio.CoroutinePoolExecutor GetCoroutinePool()
+        {
+            calrivio.CoroutinePoolExecutor pCoroutinePool = GetUpdateEngine().GetCoroutinePool();
+            return pCoroutinePool;
+        }
+
+        public static calrivio.CTimerManager GetTimerAxis()
+        {
+            calrivio.CTimerManager pTimerAxis = GetUpdateEngine().GetTimerAxis();
+            return pTimerAxis;
+        }
+
+        public static void TraceLn(string szFormat)
+        {
+            calrivio.TRACE.TraceLn(szFormat);
+        }
+
+        public static void WarningLn(string szFormat)
+        {
+            calrivio.TRACE.WarningLn(szFormat);
+        }
+
+        public static void ErrorLn(string szFormat)
+        {
+            calrivio.TRACE.ErrorLn(szFormat);
+        }
+
+
+        /// <summary>
+        /// Returns the CRC32 of ApplicationBase/szPath+szFilename. It returns an empty string when
+        /// the name is empty or the file is absent, so empty means "not there". szPath must end
+        /// with its own separator.
+        /// </summary>
+        public static string CheckFileExit(string szPath, string szFilename)
+        {
+
+            string szCrccode = string.Empty;
+
+            if (String.IsNullOrEmpty(szFilename))
+            {
+                return szCrccode;
+            }
+
+            string szFile = string.Empty;
+            // szPath and szFilename are joined with no separator between them.
+            szFile = string.Format("{0}/{1}{2}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, szPath, szFilename);
+
+            if (CFile.Exists(szFile))
+            {
+                szCrccode = HashHelper.ComputeCRC32(szFile);
+            }
+            return szCrccode;
+        }
+
+
+    }
+}

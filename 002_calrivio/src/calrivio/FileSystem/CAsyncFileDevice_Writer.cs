@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using calrivio.Common;
+
+
+namespace calrivio.FileSystem
+{
+    #region CAsyncFileDevice_Writer
+    /// <summary>
+    /// Issues asynchronous writes on the device's FileStream at its current position and reports
+    /// completion to the handler bound into the result.
+    /// </summary>
+    public class CAsyncFileDevice_Writer : IAsyncIoOperation_Writer
+    {
+        private IAsyncIoDevice m_pDevice;
+
+        #region CAsyncFileDevice_Writer
+        public CAsyncFileDevice_Writer(IAsyncIoDevice device)
+        {
+            m_pDevice = device;
+        }
+        #endregion
+
+        #region Write
+        /// <summary>
+        /// Copies the first nLen bytes of data into a fresh result buffer, so the caller may reuse
+        /// data as soon as this returns. Returns true once the write is issued.
+        /// </summary>
+        public bool Write( byte[] data, int nLen, IAsyncIoHandler handler )
+        {
+            CAsyncFileResult result = (CAsyncFileResult)m_pDevice.CreateAsyncIoResult(EMAsyncIoType.ASYN_IO_WRITE, handler);
+            result.PrepareBuffer(nLen);
+            CAsyncIoBuffer buff = result.GetBufferList()[0];
+            System.Buffer.BlockCopy( data, 0, buff.buf, 0, nLen );
+            // Records where the write starts, taken from the device's current position, so the
+            // completion can report it.
+            result.SetOffsetBytes(((CAsyncFileDevice)m_pDevice).GetCurPos());
+            IAsyncResult asynCall =
+                ((FileStream)m_pDevice.GetHandle()).BeginWrite(
+                                             buff.buf,
+                                             0,
+                                             result.GetBufferList()[0].len,
+                                             new AsyncCallback(AsyncWriteCallback),
+                                             result );
+            return true;
+        }
+
+        /// <summary>
+        /// Runs when BeginWrite completes. EndWrite must be called to finish the operation before
+        /// the handler is told.
+        /// </summary>
+        public void AsyncWriteCallback(IAsyncResult ar)
+        {
+            CAsyncFileResult ctx = (CAsyncFileResult)(ar.AsyncState);
+            if( ar.IsCompleted == false )
+            {
+                // When the operation is not complete, the stream is closed after EndWrite, so
+                // later writes through this device cannot use it.
+                Help_Update.WarningLn("write data failed! error ");
+                ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+                ((FileStream)m_pDevice.GetHandle()).Close();
+                ctx.GetHandler().HandleIoComplete( ctx );
+                return;
+            }
+
+            ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+            ctx.GetHandler().HandleIoComplete( ctx );
+        }
+        #endregion
+    }
+    #endregion
+}

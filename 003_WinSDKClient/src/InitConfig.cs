@@ -1,0 +1,20 @@
+using System;
+namespace WinSDK.Client
+{
+    /// <summary>
+    /// Fields start as empty strings until init copies in the meta values.
+    /// </summary>
+    public class InitConfig
+    {
+        public String serverUrl = "";
+        public String appId = "";
+        public String thinking_appid = "";
+
+        public void init()
+        {
+            serverUrl = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.thinkingServerUrl();
+            thinking_appid = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.thinkingAppId();
+            appId = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.appId();
+        }
+    }
+}

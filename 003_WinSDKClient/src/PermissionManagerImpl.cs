@@ -1,0 +1,20 @@
+using WinSDK.Common.Def;
+
+
+namespace WinSDK.Client
+{
+    /// <summary>
+    /// Holds only a tag; no permission handling on this platform.
+    /// </summary>
+    public class PermissionManagerImpl
+    {
+
+        public const string TAG = "PermissionManager";
+
+        public PermissionManagerImpl()
+        {
+
+        }
+
+    }
+}

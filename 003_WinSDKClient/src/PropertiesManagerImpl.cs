@@ -1,0 +1,18 @@
+using WinSDK.Common.Def.Manager;
+
+namespace WinSDK.Client
+{
+    /// <summary>
+    /// Holds only a tag; no properties feature on this platform.
+    /// </summary>
+    public class PropertiesManagerImpl
+    {
+        public const string TAG = "PropertiesManager";
+
+        public PropertiesManagerImpl()
+        {
+
+        }
+
+    }
+}
