@@ -119,6 +119,7 @@ public class ReferenceCounter<T>
         if (!referenceRecord.TryGetValue(key, out ReferenceData<T> rd))
         {
             rd = m_ReferenceDataPool.Get();
+            referenceRecord.Add(key, rd);
         }
         rd.removeMode = mode;
     }

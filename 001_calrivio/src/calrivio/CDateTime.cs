@@ -70,7 +70,7 @@ namespace calrivio
                 return false;
 
             DateTime Date = new DateTime(Year, 1, 1);
-            Date = Date.AddDays(Week * 7);
+            Date = Date.AddDays((Week - 1) * 7);
             // Sunday counts as day 7, so a Sunday steps back six days to Monday and a Monday stays
             // put.
             BgnDate = Date.AddDays(1 - (int)(Date.DayOfWeek == DayOfWeek.Sunday ? (DayOfWeek)7 : Date.DayOfWeek));

@@ -1,7 +1,15 @@
 using System;
+using System.Collections.Generic;
 
 namespace calrivio
 {
+    /// <summary>
+    /// A dictionary keyed by an enum.
+    /// </summary>
+    public class EnumKeyDictionary<TEnum, TValue> : Dictionary<TEnum, TValue> where TEnum : struct
+    {
+    }
+
     /// <summary>
     /// 枚举帮助类，用于缓存枚举的string
     /// </summary>

@@ -1,6 +1,14 @@
 namespace calrivio
 {
 	/// <summary>
+	/// 定时器回调的接收者
+	/// </summary>
+	public interface ITimerHandler
+	{
+		void OnTimer(TimerInfo info);
+	}
+
+	/// <summary>
 	/// 定时器管理者的接口声明
 	/// </summary>
 	public interface ITimerManager

@@ -7,6 +7,10 @@ namespace calrivio
     public class AssetBundleListInfo : BinDatabase
     {
         /// <summary>
+        /// 文件名称的id
+        /// </summary>
+        public int szName;
+        /// <summary>
         /// 文件的哈希值
         /// </summary>
         public string szHash;

@@ -2,6 +2,10 @@ using System.Diagnostics;
 
 namespace calrivio
 {
+    public interface IProfiler
+    {
+    }
+
     public class ProfilerManager : Singleton<ProfilerManager>
     {
         #region 内存检测

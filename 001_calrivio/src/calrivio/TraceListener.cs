@@ -4,6 +4,18 @@ using System.Net.Sockets;
 namespace calrivio
 {
     /// <summary>
+    /// Log levels, lowest first; the values index the HTML colours.
+    /// </summary>
+    public enum EMTraceLevel
+    {
+        Trace = 0,
+        Info = 1,
+        Emphasis = 2,
+        Warning = 3,
+        Error = 4,
+    }
+
+    /// <summary>
     /// Base class: each instance takes the next number of a shared counter as its id, used for
     /// removal.
     /// </summary>
