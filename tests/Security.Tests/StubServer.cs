@@ -6,7 +6,8 @@ using System.Net;
 namespace Security.Tests
 {
     /// <summary>
-    /// Starts stubs/server/server.py on a free port for one test and stops it afterwards.
+    /// Starts stubs/server/server.py (or another script there, such as echo_peer.py) on a free
+    /// port for one test and stops it afterwards.
     /// </summary>
     public sealed class StubServer : IDisposable
     {
@@ -26,9 +27,9 @@ namespace Security.Tests
             }
         }
 
-        public StubServer(string root = null)
+        public StubServer(string root = null, string name = "server.py")
         {
-            string script = Path.Combine(RepoRoot, "stubs", "server", "server.py");
+            string script = Path.Combine(RepoRoot, "stubs", "server", name);
             var info = new ProcessStartInfo("python3", "\"" + script + "\" --port 0" + (root == null ? "" : " --root \"" + root + "\""))
             {
                 UseShellExecute = false,
