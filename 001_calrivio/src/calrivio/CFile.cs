@@ -4,11 +4,20 @@ using System.Text;
 namespace calrivio
 {
     /// <summary>
-    /// File helpers: static existence, delete and move, and an instance that appends UTF-8 text
-    /// to one file.
+    /// File helpers: static existence, delete and move, the open flags, and an instance that
+    /// appends UTF-8 text to one file.
     /// </summary>
     public class CFile
     {
+        /// <summary>
+        /// Open flags as CFileEX.Open reads them: access in the low bits, existence in 0x100/0x200.
+        /// </summary>
+        public const uint READ = 0x1;
+        public const uint WRITE = 0x2;
+        public const uint READ_WRITE = READ | WRITE;
+        public const uint TYPE_OPEN_EXISTING = 0x100;
+        public const uint TYPE_CREATE_ALWAYS = 0x200;
+
         private StreamWriter m_writer = null;
 
         public static bool Exists(string path)

@@ -1,5 +1,15 @@
 namespace calrivio.FileSystem
 {
+    /// <summary>
+    /// A completion notice queued on CallbackDispatcher: Run hands it to its receiver on the
+    /// dispatching thread, Release drops what it holds.
+    /// </summary>
+    public interface CallbackObject
+    {
+        void Run();
+        void Release();
+    }
+
     //
     // 异步读取成功事件的回调
     //
