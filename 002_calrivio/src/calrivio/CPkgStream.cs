@@ -13,7 +13,7 @@ namespace FileSystem {
     /// must come first.
     /// </summary>
     public class CPkgStream : CStream {
-        private const uint E_PBF_ExistFile = 0x1;
+        public const uint E_PBF_ExistFile = 0x1;
         private const uint PKG_FILE_COMPRESSALGUM = 0x0F00;
         private const uint PKG_FILE_ENCRYPTALGUM = 0xF000;
         private const uint F_RDWR = 0x111;
@@ -54,10 +54,10 @@ namespace FileSystem {
             if (!bl) {
                 return false;
             }
-            // Rebinding an open stream closes it first, which also disposes m_memStream; Open
-            // afterwards relies on that buffer still existing.
+            // Rebinding an open stream closes it first and starts a new buffer for the next Open.
             if (IsOpen()) {
                 Close();
+                m_memStream = new MemoryStream();
             }
             m_stream = stream;
             m_block = block;
@@ -145,13 +145,14 @@ namespace FileSystem {
                     // 如果压缩先解密放到 cacheStream中
                     byte[] decryptBuff = cacheStream.GetBuffer();
                     Encrypt.decrypt(ref decryptBuff, (uint)cacheStream.Length, m_block.seek, (m_block.flags & PKG_FILE_ENCRYPTALGUM) >> 12);
-                    cacheStream.Write(decryptBuff, 0, decryptBuff.Length);
+                    cacheStream.Write(decryptBuff, 0, (int)cacheStream.Length);
                     cacheStream.Flush();
+                    cacheStream.Seek(0, SeekOrigin.Begin);
                 } else {
                     // 否则直接在m_memStream中解密
                     byte[] decryptBuff = m_memStream.GetBuffer();
                     Encrypt.decrypt(ref decryptBuff, (uint)m_memStream.Length, m_block.seek, (m_block.flags & PKG_FILE_ENCRYPTALGUM) >> 12);
-                    m_memStream.Write(decryptBuff, 0, decryptBuff.Length);
+                    m_memStream.Write(decryptBuff, 0, (int)m_memStream.Length);
                     m_memStream.Flush();
                 }
             }
@@ -244,13 +245,14 @@ namespace FileSystem {
                     // 如果压缩先解密放到 cacheStream中
                     byte[] decryptBuff = cacheStream.GetBuffer();
                     Encrypt.decrypt(ref decryptBuff, (uint)cacheStream.Length, m_block.seek, (m_block.flags & PKG_FILE_ENCRYPTALGUM) >> 12);
-                    cacheStream.Write(decryptBuff, 0, decryptBuff.Length);
+                    cacheStream.Write(decryptBuff, 0, (int)cacheStream.Length);
                     cacheStream.Flush();
+                    cacheStream.Seek(0, SeekOrigin.Begin);
                 } else {
                     // 否则直接在m_memStream中解密
                     byte[] decryptBuff = m_memStream.GetBuffer();
                     Encrypt.decrypt(ref decryptBuff, (uint)m_memStream.Length, m_block.seek, (m_block.flags & PKG_FILE_ENCRYPTALGUM) >> 12);
-                    m_memStream.Write(decryptBuff, 0, decryptBuff.Length);
+                    m_memStream.Write(decryptBuff, 0, (int)m_memStream.Length);
                     m_memStream.Flush();
                 }
             }
@@ -260,7 +262,7 @@ namespace FileSystem {
                 // The time slice per step is the frame budget left over at the target rate, and
                 // never below m_MinTick ms. For example, with a target of 22 and 30 fps: (1/22 −
                 // 1/30)·1000 ≈ 12 ms, so 20 ms is used.
-                float fps = ((UpdateEngine.CUpdateEngine)(Api.GetUpdateEngine())).GetFps();
+                float fps = CoroutineManager.Instance.GetFps();
                 int newTick = (int)Math.Max(m_MinTick, (1d / m_TargetFrame - 1d / fps) * 1000);
                 yield return new WaitForIEnumerator(compress.AsynDecompress(m_memStream, cacheStream, (m_block.flags & PKG_FILE_COMPRESSALGUM) >> 8, newTick));
 
@@ -273,10 +275,8 @@ namespace FileSystem {
             m_bRet = true;
         }
         public override bool Close() {
-            if (m_stream != null) {
-                m_stream.Close();
-                m_stream = null;
-            }
+            // The package stream belongs to the package that handed it over, which closes it.
+            m_stream = null;
             if (m_memStream != null) {
                 m_memStream.Close();
                 m_memStream.Dispose();
@@ -412,6 +412,19 @@ namespace FileSystem {
         }
 
         /// <summary>
+        /// AsynSave with encodeFlags, run to its end at once.
+        /// </summary>
+        public override bool Save(string Path, string newName, uint encodeFlags) {
+            if ((encodeFlags & (PKG_FILE_COMPRESSALGUM | PKG_FILE_ENCRYPTALGUM)) == 0) {
+                return Save(Path, newName);
+            }
+            IEnumerator it = AsynSave(Path, newName, encodeFlags);
+            while (it.MoveNext()) {
+            }
+            return m_bRet;
+        }
+
+        /// <summary>
         /// Same as Save, but it finishes in one step and reports through m_bRet, logging open and
         /// write failures separately.
         /// </summary>
@@ -450,20 +463,22 @@ namespace FileSystem {
             yield break;
         }
         /// <summary>
-        /// Writes a compressed, optionally AES-encrypted copy. The compression header comes first:
-        /// 8 signature bytes, then 4 flag bytes, then 8 size bytes, all little-endian, then the
-        /// compressed data. When encryption is on, everything is padded and encrypted behind its
-        /// own 16-byte header.
+        /// Saves with encodeFlags in the package's own terms: bits 8 to 11 name the compression
+        /// and bits 12 to 15 the cipher, as in a block's flags. Without them it is AsynSave; with
+        /// them the file is an EncodeFileStreamHeader (id 'H', ver 1, the flags, the decoded size)
+        /// followed by the data compressed and then encrypted, which CAsyncEncodeFileStream reads.
         /// </summary>
         public override IEnumerator AsynSave(string Path, string newName, uint encodeFlags) {
+            if ((encodeFlags & (PKG_FILE_COMPRESSALGUM | PKG_FILE_ENCRYPTALGUM)) == 0) {
+                yield return new WaitForIEnumerator(AsynSave(Path, newName));
+                yield break;
+            }
             string szFileName = string.Format("{0}{1}", Path, newName).Replace("\\", "/");
             if (CFile.Exists(szFileName)) {
                 CFile.Delete(szFileName);
             }
-            byte[] key = EncodeUtil.AES_KEY;                                //AES 密钥
-            byte[] iv = EncodeUtil.AES_IV;                                  //AES IV
-            uint encryptFlags = encodeFlags;                                //加解密配置
-            uint compressFlags = PKG_FILE_COMPRESSALGUM;                    //压缩配置
+            uint encryptFlags = (encodeFlags & PKG_FILE_ENCRYPTALGUM) >> 12;    //加解密配置
+            uint compressFlags = (encodeFlags & PKG_FILE_COMPRESSALGUM) >> 8;   //压缩配置
             MemoryStream cacheStream = new MemoryStream();
             CPath p = new CPath(szFileName, true, 0, 0);
             string parentDir = p.getParentDir();
@@ -472,75 +487,30 @@ namespace FileSystem {
                     Help_Update.WarningLn("CPkgStream AsynSave:CreateDirectoryRecursive:" + parentDir);
                 }
             }
-            EncodeFileStreamHeader fileStreamHeader = new EncodeFileStreamHeader();
-            if ((encryptFlags & PKG_FILE_ENCRYPTALGUM) > 0) {
-                fileStreamHeader.encodeFlags = encryptFlags;
-                fileStreamHeader.keyCode = 0;
-                for (int i = 0; i < key.Length; i++) { //i 是字节序
-                    for (int j = 0; j < 8; j++) {
-                        // keyCode sets bit i·8+j when bit j of key byte i is 0 and a higher bit of
-                        // that byte is set. Only the low 32 bits fit in a uint.
-                        if ((byte)((key[i] >> j) & 1) == 0 && (byte)((key[i] >> j) & 0xFE) > 0)
-                            fileStreamHeader.keyCode += (uint)Math.Pow(2, i * 8 + j);
-                    }
-                }
-                encryptFlags = (uint)EncryptAlgo.AES;
-            }
+            byte[] data = new byte[m_memStream.Length];
+            System.Buffer.BlockCopy(m_memStream.GetBuffer(), 0, data, 0, data.Length);
             if (compressFlags > 0) {
                 Compress compress = new Compress();
-                byte[] memStreamCopy = new byte[m_memStream.Length];
-                System.Buffer.BlockCopy(m_memStream.GetBuffer(), 0, memStreamCopy, 0, memStreamCopy.Length);
-                EncodeFileHeader encodeFileHeader = new EncodeFileHeader();
-                encodeFileHeader.encodeFlags = compressFlags;
-                encodeFileHeader.realFilesize = m_memStream.Length;
-                // The output buffer is 3/4 of the input plus fixed margins, so the compressor has
-                // room for its worst-case growth.
-                encodeFileHeader.zipFileSize = (uint)(m_memStream.Length / 4 * 3 + Compress.FINAL_OPLEN_MAX + Compress.MARGIN);
-                encodeFileHeader.zipBuffer = new byte[encodeFileHeader.zipFileSize];
-
-                float fps = ((UpdateEngine.CUpdateEngine)(Api.GetUpdateEngine())).GetFps();
-                int newTick = (int)Math.Max(m_MinTick, (1d / m_TargetFrame - 1d / fps) * 1000);
-                yield return new WaitForIEnumerator(compress.AsynCompress(memStreamCopy, m_memStream.Length, encodeFileHeader.zipBuffer, out encodeFileHeader.zipFileSize, (compressFlags & 0xFF00) >> 8, newTick));
-
-                cacheStream.Write(encodeFileHeader.sigBuf, 0, 8);
-                cacheStream.WriteByte((byte)encodeFileHeader.encodeFlags);
-                cacheStream.WriteByte((byte)(encodeFileHeader.encodeFlags >> 8));
-                cacheStream.WriteByte((byte)(encodeFileHeader.encodeFlags >> 16));
-                cacheStream.WriteByte((byte)(encodeFileHeader.encodeFlags >> 24));
-                cacheStream.WriteByte((byte)encodeFileHeader.realFilesize);
-                cacheStream.WriteByte((byte)((uint)encodeFileHeader.realFilesize >> 8));
-                cacheStream.WriteByte((byte)((uint)encodeFileHeader.realFilesize >> 16));
-                cacheStream.WriteByte((byte)((uint)encodeFileHeader.realFilesize >> 24));
-                cacheStream.WriteByte((byte)((uint)(encodeFileHeader.realFilesize >> 32)));
-                cacheStream.WriteByte((byte)((uint)(encodeFileHeader.realFilesize >> 40)));
-                cacheStream.WriteByte((byte)((uint)(encodeFileHeader.realFilesize >> 48)));
-                cacheStream.WriteByte((byte)((uint)(encodeFileHeader.realFilesize >> 56)));
-                cacheStream.Write(encodeFileHeader.zipBuffer, 0, (int)encodeFileHeader.zipFileSize);
-                cacheStream.Flush();
+                MemoryStream zipStream = new MemoryStream();
+                if (!compress.Docompress(zipStream, new MemoryStream(data, 0, data.Length, false, true), compressFlags)) {
+                    Help_Update.ErrorLn("CPkgStream AsynSave: Compress Fail,szFileName=" + szFileName);
+                    m_bRet = false;
+                    yield break;
+                }
+                data = zipStream.ToArray();
+                yield return new WaitForOneFrame();
             }
-
-            if ((encryptFlags & PKG_FILE_ENCRYPTALGUM) > 0) {
-                int encryptSize = (int)(cacheStream.Length);
-                // Rounds up to the next multiple of 16 for AES. An exact multiple still gets one
-                // extra block; for example, 32 becomes 48.
-                encryptSize = encryptSize + 16 - encryptSize % 16;
-                cacheStream.SetLength(encryptSize);
-                byte[] encodeData = new byte[encryptSize];
-                byte[] encryptDataBuff = cacheStream.GetBuffer();
-                Encrypt.AES_Encode(encryptDataBuff, (uint)cacheStream.Length, key, iv, encodeData);
-
-                // These writes append after the padded plaintext at the stream's current position.
-                cacheStream.Write(fileStreamHeader.sigBuf, 0, 8);
-                cacheStream.WriteByte((byte)fileStreamHeader.encodeFlags);
-                cacheStream.WriteByte((byte)(fileStreamHeader.encodeFlags >> 8));
-                cacheStream.WriteByte((byte)(fileStreamHeader.encodeFlags >> 16));
-                cacheStream.WriteByte((byte)(fileStreamHeader.encodeFlags >> 24));
-                cacheStream.WriteByte((byte)fileStreamHeader.keyCode);
-                cacheStream.WriteByte((byte)(fileStreamHeader.keyCode >> 8));
-                cacheStream.WriteByte((byte)(fileStreamHeader.keyCode >> 16));
-                cacheStream.WriteByte((byte)(fileStreamHeader.keyCode >> 24));
-                cacheStream.Write(encodeData, 0, encodeData.Length);
+            if (encryptFlags > 0 && data.Length > 0) {
+                Encrypt.encrypt(ref data, (uint)data.Length, StringHash.hashString(EMPkgStruct_Def.KEY_BLOCK_BUFFER, 3), encryptFlags);
             }
+            EncodeFileStreamHeader fileStreamHeader = new EncodeFileStreamHeader();
+            fileStreamHeader.id = (uint)EMCodeFile.EncodeFileID;
+            fileStreamHeader.ver = (uint)EMCodeFile.EncodeFileVer;
+            fileStreamHeader.flags = encodeFlags;
+            fileStreamHeader.fsize = (uint)m_memStream.Length;
+            byte[] header = Api.StructToBytes(fileStreamHeader);
+            cacheStream.Write(header, 0, header.Length);
+            cacheStream.Write(data, 0, data.Length);
 
             CFileStream fs = new CFileStream(szFileName);
             bool ret = false;

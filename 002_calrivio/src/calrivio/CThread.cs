@@ -101,7 +101,7 @@ namespace FileSystem {
     }
 
     /// <summary>
-    /// 互斥锁（空实现）
+    /// 互斥锁: Lock and Unlock must come in pairs on one thread; the same thread may lock again.
     /// </summary>
     public class CMutex {
         public CMutex() {
@@ -113,11 +113,11 @@ namespace FileSystem {
         }
 
         public void Lock() {
-
+            Monitor.Enter(this);
         }
 
         public void Unlock() {
-
+            Monitor.Exit(this);
         }
     }
 

@@ -330,7 +330,7 @@ namespace FileSystem
 	        uint length = (uint)m_aBlock.Count;
 	        for (int i =1; i<length; i++)
 	        {
-		        if ((m_aBlock[i].flags & (uint)EMPkgBlockFlags.BFG_USED) != 0)
+		        if ((m_aBlock[i].flags & CPkgStream.E_PBF_ExistFile) != 0)
 		        {
 			        CPkgStream fsStream = new CPkgStream();
 
@@ -433,7 +433,7 @@ namespace FileSystem
 
 				PkgBlock block = m_aBlock[i];
 
-                if ((block.flags & (uint)EMPkgBlockFlags.BFG_USED)!= 0)
+                if ((block.flags & CPkgStream.E_PBF_ExistFile)!= 0)
                 {
                     CPkgStream fsStream = new CPkgStream();
                     //set info
@@ -734,11 +734,11 @@ namespace FileSystem
 
                 if (fileName[str_size - 1] == '\r' || fileName[str_size - 1] == '\n')
                 {
-                    fileName.Remove(str_size - 1, 1);
+                    fileName = fileName.Remove(str_size - 1, 1);
                 }
-                if (fileName[str_size - 2] == '\r' || fileName[str_size - 2] == '\n')
+                if (str_size > 1 && (fileName[str_size - 2] == '\r' || fileName[str_size - 2] == '\n'))
                 {
-                    fileName.Remove(str_size - 2, 1);
+                    fileName = fileName.Remove(str_size - 2, 1);
                 }
 
                 m_aFileList.Add(fileName);
@@ -850,7 +850,7 @@ namespace FileSystem
                     }
 
                     // 添加数据         
-                    MemoryStream buffer = new MemoryStream(newData);
+                    MemoryStream buffer = new MemoryStream(newData, 0, (int)newSize, true, true);
                     if (!(tempOK = InnerAddStream(name, buffer, true, false)))
                     {
                         Help_Update.WarningLn("innerAddMpk, innerAddStream2 failed, stream:" + name + ", size:" + newSize);
@@ -1216,6 +1216,8 @@ namespace FileSystem
                     }
                     else
                     {
+                        newBuffer = oBuffer.GetBuffer();
+                        newLength = (uint)oBuffer.Position;
 	    			    // optimalize the compress operation, cancel it if compressed lenth is too long.
 		    		    if (m_optimization && (newLength >= (uint)(originalLength * m_RatioWaterLine)))
                         {
@@ -1551,7 +1553,7 @@ namespace FileSystem
 	        }
 
 	        // ready parameters
-	        if ((m_aBlock[(int)index].flags & (uint)EMPkgBlockFlags.BFG_USED) != 0)
+	        if ((m_aBlock[(int)index].flags & CPkgStream.E_PBF_ExistFile) != 0)
 	        {
 				PkgBlock block = m_aBlock[(int)index];
 		        stream.SetStreamInfo(m_fsPkg, ref block);
@@ -1609,7 +1611,7 @@ namespace FileSystem
                 }
 
 		        // 已经被删除...该流被无视了
-		        if((m_aBlock[i].flags & (uint)EMPkgBlockFlags.BFG_USED) != 0)
+		        if((m_aBlock[i].flags & CPkgStream.E_PBF_ExistFile) != 0)
 		        {
 			        // 检查LIST正确性
 			        if(!(m_aFileList.Count > 0))
@@ -1675,7 +1677,7 @@ namespace FileSystem
                 }
 
 				PkgBlock block = m_aBlock[i];
-		        block.flags &= ~(uint)EMPkgBlockFlags.BFG_USED;
+		        block.flags &= ~CPkgStream.E_PBF_ExistFile;
                 m_aBlock[i] = block;
 
 		        // 刷新
@@ -1749,11 +1751,11 @@ namespace FileSystem
 
                 if (fileName[str_size - 1] == '\r' || fileName[str_size - 1] == '\n')
                 {
-                    fileName.Remove(str_size - 1, 1);
+                    fileName = fileName.Remove(str_size - 1, 1);
                 }
-                if (fileName[str_size - 2] == '\r' || fileName[str_size - 2] == '\n')
+                if (str_size > 1 && (fileName[str_size - 2] == '\r' || fileName[str_size - 2] == '\n'))
                 {
-                    fileName.Remove(str_size - 2, 1);
+                    fileName = fileName.Remove(str_size - 2, 1);
                 }
 
                 m_aFileList.Add(fileName);
@@ -1815,7 +1817,7 @@ namespace FileSystem
                     ref szBlock,
                     header.btSize,
                     StringHash.hashString(EMPkgStruct_Def.KEY_BLOCK_TABLE, 3),
-                (uint)EMCryptType.CRYPT_TYPE_QUICK)
+                (uint)EMCryptType.CRYPT_TYPE_1)
                 )
             {
                 return false;
@@ -1880,7 +1882,7 @@ namespace FileSystem
 	        // 写入文件末尾
             if (!Encrypt.encrypt(ref szBuffer, szBlock,
                 StringHash.hashString(EMPkgStruct_Def.KEY_BLOCK_TABLE, 3),
-                (uint)EMCryptType.CRYPT_TYPE_QUICK))
+                (uint)EMCryptType.CRYPT_TYPE_1))
             {
         		return false;
 	        }
@@ -1982,7 +1984,7 @@ namespace FileSystem
                     ref szHash,
                     header.htSize,
                     StringHash.hashString(EMPkgStruct_Def.KEY_HASH_TABLE, 3),
-                    (uint)EMCryptType.CRYPT_TYPE_QUICK
+                    (uint)EMCryptType.CRYPT_TYPE_1
                 ))
             {
                 return false;
@@ -2049,7 +2051,7 @@ namespace FileSystem
                 ref szBuffer,
                 szHash,
                 StringHash.hashString(EMPkgStruct_Def.KEY_HASH_TABLE, 3),
-                (uint)EMCryptType.CRYPT_TYPE_QUICK
+                (uint)EMCryptType.CRYPT_TYPE_1
                 ))
             {
                 return false;
@@ -2258,7 +2260,7 @@ namespace FileSystem
                 // create save buffer （we can get size of this stream from srcPkg
                 uint size = pStrm.Length;
                 szBuffer = ReserveBuffer(szBuffer, ref buffer_size, (int)size);
-                if (pStrm.Read(szBuffer, 0, (int)size) <= 0)
+                if (size > 0 && pStrm.Read(szBuffer, 0, (int)size) <= 0)
                 {
                     ret = EMPkgResult.PR_ERR_READ_STREAM;
                     break;
@@ -2274,7 +2276,7 @@ namespace FileSystem
                     {
                         CPath _path = new CPath(name, true);
                         string extName = _path.getFileExt();
-                        extName.Insert(0, ".");
+                        extName = extName.Insert(0, ".");
                         extName += '.';
                         // to lower
                         extName = extName.ToLower();
@@ -2289,7 +2291,7 @@ namespace FileSystem
                 dstPkg.SetCryptMask(dstCryptmask);
                 dstPkg.SetCompressMask(dstCompmask);
 
-                MemoryStream memoryStream = new MemoryStream(szBuffer);
+                MemoryStream memoryStream = new MemoryStream(szBuffer, 0, (int)size, true, true);
                 if (!dstPkg.AddStream(name, memoryStream, size, true, false))
                 {
                     ret = EMPkgResult.PR_ERR_WRITE_STREAM;

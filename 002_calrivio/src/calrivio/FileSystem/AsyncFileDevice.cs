@@ -4,18 +4,29 @@ namespace calrivio.FileSystem
 {
     using System;
     using System.IO;
+    using System.Threading;
 
     /// <summary>
     /// 异步文件设备
     /// </summary>
     internal class CAsyncFileDevice:IAsyncIoDevice, IEventHandler
     {
+        /// <summary>
+        /// Win32's ERROR_HANDLE_EOF, the error of a read that finds no more data.
+        /// </summary>
+        public const uint ERROR_HANDLE_EOF = 38;
+
         private FileStream m_fs;        ///< 文件系统句柄
         /// <summary>
-        /// This is only a stored value: SeekTo and GetCurPos read and write it, and it is not
-        /// passed to the FileStream.
+        /// Where the next write starts: SeekTo sets it and the writer takes it into its result,
+        /// whose offset is where the FileStream is placed.
         /// </summary>
         private UInt64 m_Position;		///< 文件指针当前位置（只为Seek及SetEnd,GetCurPos服务）
+        /// <summary>
+        /// Held from a request's seek until its completion, so that each read or write runs at
+        /// its own offset on the one FileStream.
+        /// </summary>
+        internal SemaphoreSlim m_ioLock = new SemaphoreSlim(1, 1);
         private IAsyncIoOperation_Reader m_pReader;	///< 此设备读操作类
         private IAsyncIoOperation_Writer m_pWriter; ///< 此设备写操作类
         /// <summary>
@@ -108,12 +119,12 @@ namespace calrivio.FileSystem
             FileMode _mode = 0;
             // Read and write flags combine into the access mode. With neither flag set, the file
             // is opened ReadWrite. Every case uses OpenOrCreate, so a missing file is created.
-            if ((int)EMOpenMode.OM_READ == ((int)EMOpenMode.OM_READ & (int)mode))
+            if ((int)EMOpenMode.READ == ((int)EMOpenMode.READ & (int)mode))
             {
                 _access = FileAccess.Read;
                 _mode = FileMode.OpenOrCreate;
             }
-            if ((int)EMOpenMode.OM_WRITE == ((int)EMOpenMode.OM_WRITE & (int)mode))
+            if ((int)EMOpenMode.WRITE == ((int)EMOpenMode.WRITE & (int)mode))
             {
                 _access |= FileAccess.Write;
                 _mode = FileMode.OpenOrCreate;
@@ -216,10 +227,14 @@ namespace calrivio.FileSystem
         {
             var result = (CAsyncFileResult)nResult;
             var buffList = result.GetBufferList();
+            var stream = (FileStream)m_pDevice.GetHandle();
             // Only the first buffer is used. The continue offset is the index into that buffer at
-            // which data is written, not the file position, and the read uses the stream's own
-            // current position rather than m_Position.
-            var temp_asr = ((FileStream)m_pDevice.GetHandle()).BeginRead(buffList[0].buf, (int)result.GetContinueReadOffset(), (int)buffList[0].len, AsyncReadCallback, result);
+            // which data is written; the result's offset is the file position to read from, and
+            // the rest of the buffer is asked for.
+            int offset = result.GetContinueReadOffset();
+            ((CAsyncFileDevice)m_pDevice).m_ioLock.Wait();
+            stream.Seek((long)result.GetOffsetBytes(), SeekOrigin.Begin);
+            var temp_asr = stream.BeginRead(buffList[0].buf, offset, buffList[0].len - offset, AsyncReadCallback, result);
             return(true);
         }
 
@@ -233,16 +248,19 @@ namespace calrivio.FileSystem
             var buffList = result.GetBufferList();
             var stream = (FileStream)m_pDevice.GetHandle();
             // When the callback runs the operation is already done, so this branch is not expected
-            // to be taken. Either way EndRead has to be called to finish the operation, and the
-            // number of bytes it returns is not kept.
+            // to be taken. Either way EndRead has to be called to finish the operation; the number
+            // of bytes it returns is what the handler checks, and none at all is the end of file.
+            int nRead = stream.EndRead(ar);
+            ((CAsyncFileDevice)m_pDevice).m_ioLock.Release();
+            result.SetTransferredBytes(nRead);
+            if (nRead == 0)
+                result.SetErrorCode(CAsyncFileDevice.ERROR_HANDLE_EOF);
             if (ar.IsCompleted == false)
             {
                 Help_Update.WarningLn("read data failed! error ");
-                stream.EndRead(ar);
                 result.GetHandler().HandleIoComplete(result);
                 return;
             }
-            stream.EndRead(ar);
             result.GetContinueReadOffset();
             result.GetHandler().HandleIoComplete(result);
         }

@@ -42,7 +42,9 @@ namespace calrivio.FileSystem
 
 	/// <summary>
 	/// Collects decode and decompress jobs and hands finished ones back to their sinks in
-	/// HandleFinished, which bounds the time it spends per call.
+	/// HandleFinished, which bounds the time it spends per call. Decompress jobs are decrypted and
+	/// decompressed by run on a thread of its own; OnExcute calls HandleFinished once a frame on
+	/// the host's thread, through CoroutineManager.
 	/// </summary>
 	internal class CDecodeThread : Singleton< CDecodeThread >, IRunnable, IDecodeMnanger
 	{
@@ -61,6 +63,17 @@ namespace calrivio.FileSystem
 
 		public CDecodeThread() {
 			m_bEable = true;
+			m_decodeList = new producer_consumer_queue<DECODE_REQ>();
+			m_finishList = new producer_consumer_queue<DECODE_REQ>();
+			m_decompressList = new producer_consumer_queue<DECOMPRESS_REQ>();
+			m_decompressedList = new producer_consumer_queue<DECOMPRESS_REQ>();
+			m_reportList = new Dictionary<UInt32, UInt32>();
+			m_FileWriter = new FileWriter();
+
+			System.Threading.Thread thread = new System.Threading.Thread(run);
+			thread.IsBackground = true;
+			thread.Start();
+			CoroutineManager.Instance.Start(OnExcute());
 		}
 		~CDecodeThread() {
 			m_bEable = false;
@@ -68,7 +81,30 @@ namespace calrivio.FileSystem
 			m_event = null;
 		}
 
-		public void run() {}
+		/// <summary>
+		/// The decode thread: each decompress job is decrypted with the cipher in bits 12 to 15 of
+		/// its flag and decompressed with the method in bits 8 to 11, then queued as finished.
+		/// </summary>
+		public void run() {
+			while (m_bEable) {
+				m_event.WaitOne();
+				DECOMPRESS_REQ rq = new DECOMPRESS_REQ();
+				while (m_decompressList.pop(ref rq)) {
+					byte[] data = rq.pContent;
+					if ((rq.flag & 0xF000) != 0 && data.Length > 0) {
+						Encrypt.decrypt(ref data, (UInt32)data.Length, rq.seek, (rq.flag & 0xF000) >> 12);
+					}
+					if ((rq.flag & 0x0F00) != 0) {
+						System.IO.MemoryStream output = new System.IO.MemoryStream();
+						output.SetLength(rq.fLen);
+						new Compress().Decompress(output, new System.IO.MemoryStream(data, 0, data.Length, false, true), (rq.flag & 0x0F00) >> 8);
+						data = output.ToArray();
+					}
+					rq.pContent = data;
+					m_decompressedList.push(rq);
+				}
+			}
+		}
 
 		public void release() 
 		{
@@ -180,7 +216,10 @@ namespace calrivio.FileSystem
 
 		public System.Collections.IEnumerator OnExcute()
 		{
-			yield return null;
+			while (m_bEable) {
+				HandleFinished();
+				yield return null;
+			}
 		}
 		public void OnCanceled() { }
 		public bool CanCancel() { return false; }

@@ -33,7 +33,7 @@ namespace calrivio.FileSystem
             m_asynfile = AsynIoFrame.CreateAsyncFile();
             if (m_asynfile == null)
                 return false;
-            bool ret = m_asynfile.Open(m_path.str, EMOpenMode.EMOpen_Read, this);
+            bool ret = m_asynfile.Open(m_path.str, EMOpenMode.READ, this);
             // m_asynfile is cleared on each failure so a later Request can try again.
             if (!ret)
             {
@@ -56,7 +56,7 @@ namespace calrivio.FileSystem
             // Input shorter than the header cannot carry one and goes to the raw path below.
             if (len >= Marshal.SizeOf(header))
             {
-                Api.BytesToStruct(data, header);
+                header = (EncodeFileStreamHeader)Api.BytesToStruct(data, header);
                 if (header.id == 72 && header.ver == 1)
                 {
                     uint flags = header.flags;
@@ -90,14 +90,15 @@ namespace calrivio.FileSystem
                         {
                             byte[] name = memstream.GetBuffer();
                             Encrypt.decrypt(ref name, (uint)memstream.Length, key, (flags & 0xF000) >> 12);
-                            memstream.Write(name, 0, name.Length);
+                            memstream.Write(name, 0, (int)memstream.Length);
+                            memstream.Seek(0, SeekOrigin.Begin);
                             memstream.Flush();
                         }
                         else
                         {
                             byte[] name = m_stream.GetBuffer();
                             Encrypt.decrypt(ref name, (uint)m_stream.Length, key, (flags & 0xF000) >> 12);
-                            m_stream.Write(name, 0, name.Length);
+                            m_stream.Write(name, 0, (int)m_stream.Length);
                             m_stream.Flush();
                         }
                     }
@@ -108,7 +109,7 @@ namespace calrivio.FileSystem
                         Compress com = new Compress();
                         com.Decompress(m_stream, memstream, (flags & 0x0F00) >> 8);
                     }
-                    m_stream.Seek(0, SeekOrigin.Current);
+                    m_stream.Seek(0, SeekOrigin.Begin);
 
                     memstream.Close();
                     memstream.Dispose();

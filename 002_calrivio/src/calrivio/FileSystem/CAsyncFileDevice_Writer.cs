@@ -7,7 +7,7 @@ namespace calrivio.FileSystem
 {
     #region CAsyncFileDevice_Writer
     /// <summary>
-    /// Issues asynchronous writes on the device's FileStream at its current position and reports
+    /// Issues asynchronous writes on the device's FileStream at the position SeekTo gave and reports
     /// completion to the handler bound into the result.
     /// </summary>
     public class CAsyncFileDevice_Writer : IAsyncIoOperation_Writer
@@ -35,6 +35,8 @@ namespace calrivio.FileSystem
             // Records where the write starts, taken from the device's current position, so the
             // completion can report it.
             result.SetOffsetBytes(((CAsyncFileDevice)m_pDevice).GetCurPos());
+            ((CAsyncFileDevice)m_pDevice).m_ioLock.Wait();
+            ((FileStream)m_pDevice.GetHandle()).Seek((long)result.GetOffsetBytes(), SeekOrigin.Begin);
             IAsyncResult asynCall =
                 ((FileStream)m_pDevice.GetHandle()).BeginWrite(
                                              buff.buf,
@@ -58,12 +60,15 @@ namespace calrivio.FileSystem
                 // later writes through this device cannot use it.
                 Help_Update.WarningLn("write data failed! error ");
                 ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+                ((CAsyncFileDevice)m_pDevice).m_ioLock.Release();
                 ((FileStream)m_pDevice.GetHandle()).Close();
                 ctx.GetHandler().HandleIoComplete( ctx );
                 return;
             }
 
             ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+            ((CAsyncFileDevice)m_pDevice).m_ioLock.Release();
+            ctx.SetTransferredBytes(ctx.GetBufferList()[0].len);
             ctx.GetHandler().HandleIoComplete( ctx );
         }
         #endregion

@@ -37,7 +37,7 @@ namespace calrivio.FileSystem
             if (m_asynfile == null)
                 return false;
             // On any failure m_asynfile is cleared so a later Request can retry.
-            bool ret = m_asynfile.Open(m_path.str, EMOpenMode.EMOpen_Read, this);
+            bool ret = m_asynfile.Open(m_path.str, EMOpenMode.READ, this);
             if (!ret)
             {
                 m_asynfile = null;

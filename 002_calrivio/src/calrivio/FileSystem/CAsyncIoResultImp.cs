@@ -193,6 +193,7 @@ namespace calrivio.FileSystem
     public class CAsyncFileResult : CAsyncIoResultImp
 	{
 		private int			m_dwContinueReadOffset;
+		private ulong		m_nOffsetBytes;
 		private object		m_objUserData;
 
         public CAsyncFileResult()
@@ -207,11 +208,12 @@ namespace calrivio.FileSystem
 
 		public ulong		GetOffsetBytes()
 		{
-			return 0;
+			return m_nOffsetBytes;
 		}
 
 		public void			SetOffsetBytes(ulong offset)
 		{
+			m_nOffsetBytes = offset;
 		}
 
 		public void			SetUserData(object userData)

@@ -32,8 +32,7 @@ namespace calrivio.FileSystem
         static int sMsgbox = 0;
         public void OnReadSuccess(byte[] data, int len)
         {
-            BlockInfo block = new BlockInfo();
-            Api.BytesToStruct(data, block);
+            BlockInfo block = (BlockInfo)Api.BytesToStruct(data, new BlockInfo());
             // block.size covers the BlockInfo header plus the data. The data size is therefore
             // block.size minus the header size, and it must equal m_block.cSize.
             int dsize = (int)block.size - Marshal.SizeOf(block);

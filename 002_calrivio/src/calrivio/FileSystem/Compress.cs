@@ -34,9 +34,12 @@ namespace calrivio.FileSystem
             if (outBuffer == null || inBuffer == null || mask >= 3)
                 return false;
 
+            // The coders read the whole input from its start and write at the output's position.
             COMPRESS_FUNS funs = g_compressFuncTable[mask].compress;
             if (funs != null)
             {
+                inBuffer.Seek(0, SeekOrigin.Begin);
+                return funs(outBuffer, inBuffer);
             }
             return true;
         }
@@ -112,21 +115,20 @@ namespace calrivio.FileSystem
         ////////////////////////////////////
         private bool compress_zlib(MemoryStream outBuffer, MemoryStream inBuffer)
         {
-            // Level 9 is the largest BZip2 block size; true makes the call close both streams when
-            // done.
-            BZip2.Compress(inBuffer, outBuffer, true, 9);
+            // Level 9 is the largest BZip2 block size; both streams stay open for the caller.
+            BZip2.Compress(inBuffer, outBuffer, false, 9);
             return true;
         }
         private bool decompress_zlib(MemoryStream outBuffer, MemoryStream inBuffer)
         {
-            BZip2.Decompress(inBuffer, outBuffer, true);
+            BZip2.Decompress(inBuffer, outBuffer, false);
             return true;
         }
 
         IEnumerator Asyndecompress_zlib(MemoryStream outBuffer, MemoryStream inBuffer,int nMaxTick)
         {
             // Runs to completion in a single step, whatever nMaxTick is.
-            BZip2.Decompress(inBuffer, outBuffer, true);
+            BZip2.Decompress(inBuffer, outBuffer, false);
             m_bRet = true;
             yield break;
         }
