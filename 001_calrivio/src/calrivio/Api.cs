@@ -19,7 +19,7 @@ namespace calrivio
         /// </summary>
         public static string _GT(string text)
         {
-            return text;
+            return GettextCatalog.Instance.gettext_ucs2(text);
         }
 
         /// <summary>

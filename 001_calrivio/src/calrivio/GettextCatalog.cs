@@ -136,7 +136,7 @@ namespace calrivio
 				if (!File.Exists(szMoPath))
 				{
 					TRACE.ErrorLn("Load mo file fail: File Not Exists;szMoPath=" + szMoPath);
-                    strPath = string.Empty;
+                    szMoPath = string.Empty;
 				}
 			}
 		
@@ -227,7 +227,7 @@ namespace calrivio
 			//读取BOM标记
 			//----------
 			nRead=0;
-			if (Read (f,ref  nRead) <= 0 && nRead != MO_BOM) {
+			if (Read (f,ref  nRead) <= 0 || nRead != MO_BOM) {
 			    f.Dispose();
 				return false;
 			}
@@ -249,7 +249,7 @@ namespace calrivio
 			//-----------
 			//读取BOM标记
 			//-----------
-			if (Read (f, ref  nRead) <= 0 && nRead != MO_BOM) {
+			if (Read (f, ref  nRead) <= 0 || nRead != MO_BOM) {
                 f.Dispose();
                 return false;
 			}
