@@ -145,6 +145,57 @@ namespace calrivio
         }
 
         /// <summary>
+        /// The XML file at path, parsed; null when it is missing or not well-formed.
+        /// </summary>
+        public static XMLNode GetXmlReaderByPath(string path)
+        {
+            if (!File.Exists(path))
+                return null;
+            return new XmlParser().Parse(File.ReadAllText(path, Encoding.UTF8));
+        }
+
+        /// <summary>
+        /// Same as GetXmlReaderByPath for a path that AppendFilePrefix made into a file URL.
+        /// </summary>
+        public static XMLNode GetXmlReaderByPathEx(string path)
+        {
+            if (path.StartsWith("file://"))
+                path = new Uri(path).LocalPath;
+            return GetXmlReaderByPath(path);
+        }
+
+        /// <summary>
+        /// Parses XML text, or the file a path names.
+        /// </summary>
+        public static XMLNode GetXmlReader(string pathOrText)
+        {
+            if (pathOrText.TrimStart('\uFEFF', ' ', '\t', '\r', '\n').StartsWith("<"))
+                return new XmlParser().Parse(pathOrText);
+            return GetXmlReaderByPathEx(pathOrText);
+        }
+
+        /// <summary>
+        /// The file URL of a path of the shipped, read-only files.
+        /// </summary>
+        public static string AppendFilePrefix(string path)
+        {
+            if (path.StartsWith("file://"))
+                return path;
+            return "file://" + (path.StartsWith("/") ? "" : "/") + path.Replace('\\', '/');
+        }
+
+        /// <summary>
+        /// The bytes a hex text spells, nBytes of them at most, one char per byte.
+        /// </summary>
+        public static string HexString2BinString(string hex, int nBytes)
+        {
+            StringBuilder sb = new StringBuilder(nBytes);
+            for (int i = 0; i < nBytes && i * 2 + 1 < hex.Length; i++)
+                sb.Append((char)Convert.ToByte(hex.Substring(i * 2, 2), 16));
+            return sb.ToString();
+        }
+
+        /// <summary>
         /// Appends the non-empty pieces of str between separators to list.
         /// </summary>
         public static void split(ref List<string> list, string str, string separator)

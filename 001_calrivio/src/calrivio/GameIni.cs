@@ -9,6 +9,11 @@ namespace calrivio
         private const string FILE_NAME = "game.ini";
         private const string SECTION = "Game";
 
+        /// <summary>
+        /// The game's application identifier (package name); the host sets it.
+        /// </summary>
+        public static string ApplicationIdentier = string.Empty;
+
         private INIParser m_ini = null;
 
         private INIParser Ini

@@ -66,6 +66,7 @@ namespace calrivio
         {
             void RegisterCommand(ICommand pCmdTemplate);
             ICommand CreateCommand(String cmd_line);
+            Dictionary<String, ICommand> GetCommandList();
         }
 
         //##################################################################

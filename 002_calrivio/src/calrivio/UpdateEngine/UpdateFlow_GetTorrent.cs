@@ -1,7 +1,5 @@
-using UnityEngine;
 using calrivio.Common;
 using calrivio.UpdateEngine;
-using calrivio.Version;
 
 namespace calrivio.UpdateEngine
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using UnityEngine;
 using calrivio.Common;
 using System.Collections.Generic;
 using System.Collections;

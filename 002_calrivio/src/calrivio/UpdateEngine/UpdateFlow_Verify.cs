@@ -1,6 +1,4 @@
-using UnityEngine;
 using calrivio.Common;
-using calrivio.Version;
 
 namespace calrivio.UpdateEngine
 {

@@ -326,7 +326,6 @@ public class UpdateScheme : Singleton<UpdateScheme>
         szDestDir = string.Format("{0}{1}", szTmpPath.str, szDestDir);
         string szFilePath = string.Format("{0}/{1}", szDestDir, szDestPath);
 
-        SecurityParser sp = new SecurityParser();
         SecurityElement rootNode = new SecurityElement(UpdateDef.UPDATE_ROOT_NAME);
         for (int i = 0; i < m_ProjectList.Count; i++)
         {
