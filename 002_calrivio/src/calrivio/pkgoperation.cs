@@ -145,6 +145,8 @@ namespace FileSystem
                 m_fsPkg.Write(by, 0, by.Length);
 
                 m_filePos += (uint)by.Length;
+                // streams are added from the end of the data, which is right after the header
+                m_header.lstOff = m_filePos;
                 AddNameToFileList(EMPkgStruct_Def.PKG_LIST_FILE_NAME);
                 m_aBlock.Add(new PkgBlock());
                 AddHashItem(hash_file_list);
@@ -482,7 +484,8 @@ namespace FileSystem
 		        path.str +=  name;
 	        }
 
-            yield return new WaitForIEnumerator(ExtractStream(stream, m_aHash[pos].blkIndex, path.str, name, cryptMask, compressMask));
+            // path already names the file, so nothing is appended to it.
+            yield return new WaitForIEnumerator(ExtractStream(stream, m_aHash[pos].blkIndex, path.str, "", cryptMask, compressMask));
         }
 
         public IEnumerator ExtractStreamToDir(CStream stream, string name, string dir = "", uint cryptMask = 0, uint compressMask = 0)
@@ -1637,6 +1640,7 @@ namespace FileSystem
 				        (uint)i);
 
 			        AddHashItem(hash);
+			        m_needFlush = true;
 
 			        // 刷新
 			        if(refresh)
@@ -1679,6 +1683,7 @@ namespace FileSystem
 				PkgBlock block = m_aBlock[i];
 		        block.flags &= ~CPkgStream.E_PBF_ExistFile;
                 m_aBlock[i] = block;
+		        m_needFlush = true;
 
 		        // 刷新
 		        if (refresh)
