@@ -1,4 +1,3 @@
-using WinSDK.Client.Domain.Entity;
 
 namespace WinSDK.Client
 {

@@ -1,15 +1,12 @@
 using System;
 using WinSDK.Client;
-using WinSDK.Client.Model;
 using WinSDK.Common;
 using WinSDK.Common.Def;
-using WinSDK.Client.SDKUI.CommonUI.LinkLableCustom;
+using static WinSDK.Client.SDKUI.CommonUI.LinkLableCustom;
 using WinSDK.Common.Def.Utils;
 using Newtonsoft.Json;
 using System.Windows.Forms;
-using WinSDK.Client.Services;
 using WinSDK.Client.SDKUI;
-using WinSDK.Common.Def.Mds;
 
 namespace WinSDK.Client {
     /// <summary>

@@ -5,7 +5,7 @@ namespace WinSDK.Client
     /// <summary>
     /// Only the TAG is declared here.
     /// </summary>
-    public class FloatBallMangerImpl
+    public class FloatBallMangerImpl : FloatBallManger
     {
 
         public const String TAG = "FloatBallManger";

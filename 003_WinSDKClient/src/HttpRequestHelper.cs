@@ -5,8 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using System.Windows.Forms;
-using WinSDK.Client.Model;
-using WinSDK.Client.Services;
 using WinSDK.Common;
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Utils;
@@ -498,7 +496,7 @@ namespace WinSDK.Client {
         /// loading-indicator flag.
         /// </summary>
         private static ResponseCallback<T> getDefaultResponseCallback<T>(string url, bool isShowLoading, string method, Dictionary<string, object> paras, InnerCallback<T> callback) {
-            return new WinSDK.Common.Core.Wrapper.CallbackWrapper<T>.Builder<T>().SetUrl(url).SetIsShowLoading(isShowLoading).SetMethod(method).SetCallback(callback).SetParas(paras).builder();
+            return new Builder<T>().SetUrl(url).SetIsShowLoading(isShowLoading).SetMethod(method).SetCallback(callback).SetParas(paras).builder();
         }
     }
 }

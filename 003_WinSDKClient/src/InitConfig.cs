@@ -12,9 +12,9 @@ namespace WinSDK.Client
 
         public void init()
         {
-            serverUrl = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.thinkingServerUrl();
-            thinking_appid = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.thinkingAppId();
-            appId = WinSDK.Common.Def.MetaUtils.Q1MetaUtils.appId();
+            serverUrl = Q1MetaUtils.thinkingServerUrl();
+            thinking_appid = Q1MetaUtils.thinkingAppId();
+            appId = Q1MetaUtils.appId();
         }
     }
 }

@@ -6,7 +6,7 @@ namespace WinSDK.Client
     /// <summary>
     /// Holds only a tag; no permission handling on this platform.
     /// </summary>
-    public class PermissionManagerImpl
+    public class PermissionManagerImpl : PermissionManager
     {
 
         public const string TAG = "PermissionManager";

@@ -1,4 +1,3 @@
-using WinSDK.Common.Def.Manager;
 
 namespace WinSDK.Client
 {

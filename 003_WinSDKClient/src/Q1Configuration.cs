@@ -1,4 +1,3 @@
-using WinSDK.Common.Def.MetaUtils;
 using WinSDK.Common.Def.Utils;
 
 namespace WinSDK.Client

@@ -1,4 +1,3 @@
-using ADIGameKitLib;
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Params;
 using WinSDK.BugTrace;

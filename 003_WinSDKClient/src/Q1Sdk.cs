@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using WinSDK.Client.Core;
-using WinSDK.Client.Core.NetMessages;
-using WinSDK.Client.FreeAccount;
-using WinSDK.Client.IM;
 using WinSDK.Common.Def;
-using WinSDK.Common.Def.MetaUtils;
 using WinSDK.Common.Def.Params;
 using WinSDK.Common.Def.Utils;
-using WinSDK.Cryptography;
 
 namespace WinSDK.Client
 {

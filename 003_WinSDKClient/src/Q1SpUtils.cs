@@ -1,4 +1,3 @@
-using ADIGameKitLib;
 using System.Text;
 namespace WinSDK.Client
 {

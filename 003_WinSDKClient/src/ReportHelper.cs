@@ -1,5 +1,3 @@
-using WinSDK.Client.Services;
-using WinSDK.Common.Core.Inject;
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Utils;
 

@@ -5,7 +5,6 @@ using WinSDK.Client.Interface;
 
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Params;
-using WinSDK.Common.Def.Mate;
 using WinSDK.Common.Def.Utils;
 
 namespace WinSDK.Client

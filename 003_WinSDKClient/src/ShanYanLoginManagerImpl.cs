@@ -1,4 +1,3 @@
-using WinSDK.Common.Def.Manager;
 using WinSDK.Common.Def;
 
 namespace WinSDK.Client

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using WinSDK.Common.Def.Config;
-using WinSDK.Common.Def.Manager;
 using WinSDK.Common.Def.Utils;
 
 namespace WinSDK.Client

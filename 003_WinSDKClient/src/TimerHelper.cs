@@ -1,12 +1,8 @@
 using System;
 using System.Threading;
-using WinSDK.Client.Def.Global;
 using WinSDK.Common;
 using WinSDK.Client.Interface.Service;
 using WinSDK.Client.Sdk.Callback;
-using WinSDK.Client.Domain.Network.BaseResp;
-using WinSDK.Client.Interface.IManager;
-using WinSDK.Client.LitJson;
 
 namespace WinSDK.Client
 {

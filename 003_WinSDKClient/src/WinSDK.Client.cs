@@ -13,15 +13,9 @@ using System.Management;
 using System.Runtime.InteropServices.ComTypes;
 using System.Web;
 using System.Windows.Forms;
-using WinSDK.Base;
-using WinSDK.Base.Http;
-using WinSDK.Base.Util;
 using WinSDK.Common;
-using WinSDK.Common.Cmd;
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Params;
-using WinSDK.Common.External;
-using WinSDK.Common.Util;
 using WinSDK.Client.SDKUI;
 using WinSDK.Client.SDKUI.CommonUI;
 using WinSDK.Client.ThinkingSDK.Config;
@@ -29,7 +23,6 @@ using WinSDK.Client.ThinkingSDK.Constant;
 using WinSDK.Client.ThinkingSDK.Main;
 using WinSDK.Client.ThinkingSDK.Request;
 using WinSDK.Client.ThinkingSDK.Time;
-using WinSDK.Client.SDKUI.GuestUI;
 
 namespace WinSDK.Client
 {

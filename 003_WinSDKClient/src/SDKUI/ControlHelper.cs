@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using WinSDK.Common.Extensions;
 using WinSDK.Client.Def;
 using System.Drawing;
 using System.Management;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using WinSDK.Client.SDKUI.CommonUI;
-using WinSDK.Client.TRACE;
 using WinSDK.Common.Def;
 using WinSDK.Common.Def.Utils;
 
@@ -150,7 +149,7 @@ namespace WinSDK.Client.SDKUI.BindUI
                  DefaultLoginCallback callback = new DefaultLoginCallback.Builder().
                  SetUserName(userName).SetPassWord(pass).
                  SetReportType(type).
-                 SetLoginType(CommonConstants.LOGIN_TYPE_NUMBER).
+                 SetLoginType(CommConstants.LOGIN_FOR_ACCOUNT).
                  build();
                  // isBind is declared in the designer file as true.
                  HttpRequestHelper.registerByPassword(userName, pass, isBind, callback);

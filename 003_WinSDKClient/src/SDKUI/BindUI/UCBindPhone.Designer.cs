@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using WinSDK.Common.Def;
-using WinSDK.Common.Def.Message;
 using WinSDK.Common.Def.Utils;
 using WinSDK.Client.SDKUI.CommonUI;
 

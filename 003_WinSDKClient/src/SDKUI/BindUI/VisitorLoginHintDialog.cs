@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using WinSDK.Client.SDKUI.CommonUI;
-using WinSDK.Client.TRACE;
 using WinSDK.Common.Def;
 
 namespace WinSDK.Client.SDKUI.BindUI
@@ -24,13 +23,13 @@ namespace WinSDK.Client.SDKUI.BindUI
         {
             InitializeComponent();
             Init();
-            LoginWithType(CommonConstants.LOGIN_TYPE_MOBILE);
+            LoginWithType(CommConstants.LOGIN_FOR_PHONE);
             // mType is only logged here. The phone panel is opened regardless of the value Init
             // chose.
             TRACE.DebugLog("VisitorLoginHintDialog:" + mType);
         }
 
-        private int mType = CommonConstants.LOGIN_TYPE_MOBILE;
+        private int mType = CommConstants.LOGIN_FOR_PHONE;
         private void Init()
         {
             // The two headers act as tabs. Input is disabled, and gaining focus switches the panel
@@ -53,14 +52,14 @@ namespace WinSDK.Client.SDKUI.BindUI
             {
                 // With only one type enabled, the other header is hidden, and the remaining one is
                 // centered with its underline removed.
-                mType = CommonConstants.LOGIN_TYPE_NUMBER;
+                mType = CommConstants.LOGIN_FOR_ACCOUNT;
                 ucTextWithHLine_PhoneLogin.Visible = false;
                 ucTextWithHLine_AccountLogin.IsShowHLine = false;
                 ControlHelper.SetContorlMiddleLocation(this.Width, ucTextWithHLine_AccountLogin);
             }
             else if (isPhoneLogin)
             {
-                mType = CommonConstants.LOGIN_TYPE_MOBILE;
+                mType = CommConstants.LOGIN_FOR_PHONE;
                 ucTextWithHLine_AccountLogin.Visible = false;
                 ucTextWithHLine_PhoneLogin.IsShowHLine = false;
                 ControlHelper.SetContorlMiddleLocation(this.Width, ucTextWithHLine_PhoneLogin);
@@ -68,17 +67,17 @@ namespace WinSDK.Client.SDKUI.BindUI
         }
         private void UcTextWithHLine_AccountLogin_GotFocus(object sender, EventArgs e)
         {
-            LoginWithType(CommonConstants.LOGIN_TYPE_NUMBER);
+            LoginWithType(CommConstants.LOGIN_FOR_ACCOUNT);
         }
 
         private void UcTextWithHLine_PhoneLogin_GotFocus(object sender, EventArgs e)
         {
-            LoginWithType(CommonConstants.LOGIN_TYPE_MOBILE);
+            LoginWithType(CommConstants.LOGIN_FOR_PHONE);
         }
 
         private void LoginWithType(int type)
         {
-            if (type == CommonConstants.LOGIN_TYPE_MOBILE)
+            if (type == CommConstants.LOGIN_FOR_PHONE)
             {
                 // Clear only detaches the current panel without disposing it, since the instance
                 // is kept for reuse.
@@ -114,7 +113,7 @@ namespace WinSDK.Client.SDKUI.BindUI
                 }
                 panel_loginType.Controls.Add(phoneLogin);
             }
-            else if (type == CommonConstants.LOGIN_TYPE_NUMBER)
+            else if (type == CommConstants.LOGIN_FOR_ACCOUNT)
             {
                 panel_loginType.Controls.Clear();
                 ucTextWithHLine_PhoneLogin.IsShowHLine = false;

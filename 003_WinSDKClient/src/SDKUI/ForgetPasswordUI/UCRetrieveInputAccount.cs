@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using WinSDK.Client.SDKUI.CommonUI;
 using WinSDK.Common.Def;
-using WinSDK.Common.Def.Model;
 using WinSDK.Common.Def.Utils;
 
 namespace WinSDK.Client.SDKUI.ForgetPasswordUI

@@ -53,10 +53,10 @@ namespace WinSDK.Client.SDKUI.LoginUI {
         private void Init() {
             // The four (event, source type, source id) keys must match the branches in OnExecute
             // and the four UnSubscibe calls in Release.
-            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)1, (uint)1, nameof(AccountRegisterCheckExist));
-            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)1, (uint)2, nameof(AccountRegisterCheckExist));
-            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)4, (uint)1, nameof(AccountRegister));
-            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)4, (uint)2, nameof(AccountRegister));
+            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)1, (uint)1, "AccountRegisterCheckExist");
+            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)1, (uint)2, "AccountRegisterCheckExist");
+            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)4, (uint)1, "AccountRegister");
+            IOC.GetService<IEventEngine>().Subscibe(this, (ushort)1, (byte)4, (uint)2, "AccountRegister");
             tbx_Account.LostFocus += Tbx_Account_LostFocus;
             // Only direct children are scanned; both text boxes are added straight to this
             // control.

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using WinSDK.Client.SDKUI.CommonUI;
 using WinSDK.Common.Def;
-using WinSDK.Common.WinFormControlHelper;
 using WinSDK_Client.SDKUI.CommonUI;
 
 namespace WinSDK.Client.SDKUI.PrivacyPolicyUI

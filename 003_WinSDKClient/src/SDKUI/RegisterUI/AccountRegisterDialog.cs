@@ -2,11 +2,8 @@ using System;
 using System.Drawing;
 using WinSDK.Client.SDKUI.CommonUI;
 using System.Windows.Forms;
-using WinSDK.Client.Common.Def.Utils;
 using WinSDK.Common.Def;
-using WinSDK.Common.Def.Entity;
 using WinSDK.Common.Def.Utils;
-using WinSDK.Client.Common.Def;
 
 namespace WinSDK.Client.SDKUI.RegisterUI
 {

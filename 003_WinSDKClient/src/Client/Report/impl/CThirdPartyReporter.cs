@@ -71,7 +71,7 @@ namespace Client.Report.impl
         {
             Dictionary<int, Dictionary<String, String>> pd = parameters.getThirdPartyChannelextra();
             if (pd == null) {
-                WinSDK.TRACE.ErrorLn("CThirdPartyReporter GetThirdPartyParams:ThirdPartyChannelextra == null");
+                TRACE.ErrorLn("CThirdPartyReporter GetThirdPartyParams:ThirdPartyChannelextra == null");
                 return;
             }
             if (!pd.ContainsKey((int)m_ThirdPartyChannel)) { return; }
