@@ -155,7 +155,7 @@ namespace calrivio.Common
                 return false;
             }
 
-            return !(r1 < r2);
+            return r2 < r1;
         }
 
         /// <summary>

@@ -32,11 +32,5 @@ namespace calrivio.Common
             calrivio.CoroutinePoolExecutor pCoroutinePool = GetUpdateEngine().GetCoroutinePool();
             return pCoroutinePool;
         }
-
-        public static calrivio.CTimerManager GetTimerAxis()
-        {
-            calrivio.CTimerManager pTimerAxis = GetUpdateEngine().GetTimerAxis();
-            return pTimerAxis;
-        }
     }
 }

@@ -8,6 +8,17 @@ namespace calrivio.Common
     /// </summary>  
     public partial class Help_Update
     {
+        /// <summary>
+        /// The running update engine's timer axis. When none runs (a caller drives the download
+        /// engine alone), the shared Singleton&lt;CTimerManager&gt;, which that caller pumps.
+        /// </summary>
+        public static calrivio.CTimerManager GetTimerAxis()
+        {
+            IUpdateEngine engine = calrivio.Api.GetUpdateEngine() as IUpdateEngine;
+            calrivio.CTimerManager pTimerAxis = engine != null ? engine.GetTimerAxis() : Singleton<calrivio.CTimerManager>.Instance;
+            return pTimerAxis;
+        }
+
         public static void TraceLn(string szFormat)
         {
             calrivio.TRACE.TraceLn(szFormat);

@@ -1,10 +1,15 @@
 namespace calrivio.Common
 {
     /// <summary>
-    /// The update engine as the host holds it.
+    /// The update engine as the host holds it, and as the download engine reads it when one runs
+    /// (registered with Api.SetUpdateEngine); without one, the download engine's timers go on the
+    /// caller's Singleton&lt;CTimerManager&gt; (see Help_Update.GetTimerAxis).
     /// </summary>
     public interface IUpdateEngine
     {
+        CTimerManager GetTimerAxis();
+        REMOTE_VERSION GetRemoteVersion();
+        int GetLastError();
     }
 
     /// <summary>

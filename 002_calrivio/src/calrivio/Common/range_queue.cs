@@ -118,8 +118,8 @@ namespace calrivio.Common
             }
             if (0 != r.length())
             {
-                // Lower_bound returns 0 when r is not found, so `it` is only a starting hint; the
-                // check against it-1 and the loop that follows deal with the ranges around it.
+                // `it` is the first range not before r; only the range before it can reach into r
+                // from the left.
                 var it = Lower_bound(_range_q, r);
                 if (it != 0)
                 {
@@ -210,20 +210,18 @@ namespace calrivio.Common
                 {
                     it = 0;
                 }
-                // The `it > 0` condition stops the loop when it == 0, so in that case ranges to
-                // the right that r overlaps are not merged.
-                for (; it > 0 && it != _range_q.Count && _range_q[it].pos() <= r.end(); )
+                // Ranges to the right that r overlaps or touches are absorbed; after each removal
+                // the next one moves into slot it.
+                for (; it != _range_q.Count && _range_q[it].pos() <= r.end(); )
                 {
                     if (_range_q[it].end() <= r.end())
                     {
-                        _range_q.RemoveAt(it);
-                        it--; 	// 被包含的Range移除
+                        _range_q.RemoveAt(it);	// 被包含的Range移除
                     }
                     else
                     {
                         temp_end = _range_q[it].end();
                         _range_q.RemoveAt(it);
-                        it--;
                     }
                 }
                 // A single range covering temp_pos..temp_end is inserted where the absorbed ranges
@@ -1391,9 +1389,8 @@ namespace calrivio.Common
         }
 
         /// <summary>
-        /// Binary search that returns the index of an element equal to r. When there is no equal
-        /// element it returns 0 instead of an insertion point, so callers then begin their scan at
-        /// the start of the list.
+        /// Binary search for the first element not less than r: the index of an equal element, or
+        /// else the point where r would be inserted to keep the list sorted.
         /// </summary>
         public static int Lower_bound(List<range> v_r, range r)
         {
@@ -1416,7 +1413,7 @@ namespace calrivio.Common
                     return mid;
                 }
             }
-            return 0;
+            return first;
         }
 
     }

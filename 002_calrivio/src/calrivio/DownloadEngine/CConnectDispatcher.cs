@@ -37,16 +37,16 @@ namespace calrivio.DownloadEngine
 		// 全局
 		public Boolean Start()
 		{
-            Help_Update.GetTimerAxis().AddTimer(this, (uint)EMTimerInfo.Connect_Timer, (uint)EMTimerInfo.Connect_Interval, "CConnectDispatcher Connect_Timer");
-            Help_Update.GetTimerAxis().AddTimer(this, (uint)EMTimerInfo.Retry_Timer, (uint)EMTimerInfo.Retry_Interval, "CConnectDispatcher Retry_Timer");
-            Help_Update.GetTimerAxis().AddTimer(this, (uint)EMTimerInfo.Abandon_Timer, (uint)EMTimerInfo.Abandon_Interval, "CConnectDispatcher Abandon_Timer");
+            Help_Update.GetTimerAxis().AddTimer(this, (int)EMTimerInfo.Connect_Timer, (int)EMTimerInfo.Connect_Interval, "CConnectDispatcher Connect_Timer");
+            Help_Update.GetTimerAxis().AddTimer(this, (int)EMTimerInfo.Retry_Timer, (int)EMTimerInfo.Retry_Interval, "CConnectDispatcher Retry_Timer");
+            Help_Update.GetTimerAxis().AddTimer(this, (int)EMTimerInfo.Abandon_Timer, (int)EMTimerInfo.Abandon_Interval, "CConnectDispatcher Abandon_Timer");
             return true;
 		}
 		public void Stop()
 		{
-            Help_Update.GetTimerAxis().RemoveTimer(this, (uint)EMTimerInfo.Connect_Timer);
-            Help_Update.GetTimerAxis().RemoveTimer(this, (uint)EMTimerInfo.Retry_Timer);
-            Help_Update.GetTimerAxis().RemoveTimer(this, (uint)EMTimerInfo.Abandon_Timer);
+            Help_Update.GetTimerAxis().RemoveTimer(this, (int)EMTimerInfo.Connect_Timer);
+            Help_Update.GetTimerAxis().RemoveTimer(this, (int)EMTimerInfo.Retry_Timer);
+            Help_Update.GetTimerAxis().RemoveTimer(this, (int)EMTimerInfo.Abandon_Timer);
             
 		}
         /// <summary>
@@ -84,10 +84,12 @@ namespace calrivio.DownloadEngine
 		public void AddResource(IDispatchableTask task, IDataResource resource)
 		{
 			List<IDataResource> list = null;
-			if (m_TaskMap.TryGetValue(task, out list))
+			if (!m_TaskMap.TryGetValue(task, out list))
 			{
-				list.Add(resource);
+				list = new List<IDataResource>();
+				m_TaskMap.Add(task, list);
 			}
+			list.Add(resource);
 		}
 		public void RemoveResource(IDispatchableTask task, IDataResource resource)
 		{
@@ -173,14 +175,11 @@ namespace calrivio.DownloadEngine
 		
 
 		/// <summary>
-		/// The pending list is emptied before the loop runs, so the loop below never runs and the
-		/// pending list ends each tick empty.
+		/// Resources whose pipes are no longer opening leave the pending list, so they stop
+		/// counting toward the cap. They stay with their task, which releases them.
 		/// </summary>
 		private void CheckPendingConnect()
 		{
-			// 由于无法识别连接是否超时,每次循环是进行重新清理
-			m_PendingList.Clear();
-			
 			for (int i = 0; i < m_PendingList.Count; ++i)
 			{
 				IDataResource resource = m_PendingList[i];
@@ -196,17 +195,16 @@ namespace calrivio.DownloadEngine
 				}
 				if (!bStillOpening)
 				{
-					resource.Release();
 					m_PendingListTemp.Add(i);
 				}
 			}
 
-			// Indexes are removed in the order they were saved. After each removal the later
-			// entries move down one place.
-			for (int i = 0; i < m_PendingListTemp.Count; ++i)
+			// Removed from the highest saved index down, so the lower ones stay valid.
+			for (int i = m_PendingListTemp.Count - 1; i >= 0; --i)
 			{
-				m_PendingList.RemoveAt(i);
+				m_PendingList.RemoveAt(m_PendingListTemp[i]);
 			}
+			m_PendingListTemp.Clear();
 		}
 		// redownload
 

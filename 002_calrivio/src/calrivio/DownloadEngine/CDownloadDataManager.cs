@@ -48,11 +48,12 @@ namespace calrivio.DownloadEngine
             CPath.ToggleFullPath(ref path);
             m_szTempDir = path.str;
 
-            // Failure is tolerated when the last error is 183; any other error stops
-            // initialization.
-            if (!CPath.CreateDirectoryRecursive(m_szTempDir) && Help_Update.GetUpdateEngine().GetLastError() != 183)
+            // Failure is tolerated when the update engine's last error is 183; any other error,
+            // or no update engine, stops initialization.
+            IUpdateEngine engine = Api.GetUpdateEngine() as IUpdateEngine;
+            if (!CPath.CreateDirectoryRecursive(m_szTempDir) && (engine == null || engine.GetLastError() != 183))
 			{
-				Help_Update.ErrorLn("Create directory failed!" + m_szTempDir + " error=" + Help_Update.GetUpdateEngine().GetLastError());
+				Help_Update.ErrorLn("Create directory failed!" + m_szTempDir + " error=" + (engine == null ? 0 : engine.GetLastError()));
 				return false;
 			}
 
@@ -65,7 +66,7 @@ namespace calrivio.DownloadEngine
 
 			string file = string.Format("{0}/{1}", m_szTempDir, m_szFileName);
 			// On open failure the handle is released and cleared, so a later Close does nothing.
-			if (!m_pFile.Open (file, EMOpenMode.MODE_CRWT, this))
+			if (!m_pFile.Open (file, EMOpenMode.READ | EMOpenMode.WRITE, this))
 			{
 				Help_Update.ErrorLn("Open file failed!" + file);
 				m_pFile.Release();
@@ -80,6 +81,17 @@ namespace calrivio.DownloadEngine
 				m_nTotalSize = 1;
 				m_UndownloadRanges = new range_queue (new range (0, m_nTotalSize));
 				m_CompleteRanges = new range_queue (new range (0, 0));
+			}
+
+			// A resumed task takes the progress saved beside the file, when it still fits.
+			if (m_bSupportResume)
+			{
+				DownloadTaskSetting setting = new DownloadTaskSetting();
+				if (setting.Load(string.Format("{0}{1}{2}", m_szConfigDir, m_szFileName, DP_EXTERN_NAME)) && VerifyLoadedProgress(setting))
+				{
+					m_CompleteRanges = setting.GetCompeletedRanges();
+					m_UndownloadRanges = setting.GetUndownloadRanges();
+				}
 			}
 
 			return true;
@@ -128,7 +140,7 @@ namespace calrivio.DownloadEngine
 			}
 
 			// The hash check only runs when a hash has been set on this manager.
-			if (m_SettingFile.GetFileHash().Length > 0 && string.Compare(setting.GetFileHash(), m_SettingFile.GetFileHash()) != 0)
+			if (!string.IsNullOrEmpty(m_SettingFile.GetFileHash()) && string.Compare(setting.GetFileHash(), m_SettingFile.GetFileHash()) != 0)
 			{
 				Help_Update.ErrorLn("载入进度失败,哈西值不匹配" + setting.GetFileHash() + " != " + m_SettingFile.GetFileHash());
 				return false;
@@ -156,9 +168,13 @@ namespace calrivio.DownloadEngine
             return m_CompleteRanges;
 		}
 
+        /// <summary>
+        /// A copy: the pipes and the dispatcher narrow and subtract what they get for their own
+        /// bookkeeping, which must not change this manager's ranges.
+        /// </summary>
         public range_queue GetUndownloadRanges()
 		{
-			return m_UndownloadRanges;
+			return new range_queue(m_UndownloadRanges.ranges().ConvertAll(r => new range(r.pos(), r.length())));
 		}
 
 		/// <summary>

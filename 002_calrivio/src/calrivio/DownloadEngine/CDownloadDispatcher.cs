@@ -76,8 +76,7 @@ namespace calrivio.DownloadEngine
         public void AddPipe(IDispatchableTask task, IDataPipe pipe)
         {
             DISPATCH_INFO dispatchInfo;
-            // A new DISPATCH_INFO is filled in here but never put into m_TaskMap. A later lookup
-            // for the same task still finds nothing.
+            // The first pipe of a task creates its DISPATCH_INFO; later pipes join it.
             if (!m_TaskMap.TryGetValue(task, out dispatchInfo))
             {
                 dispatchInfo = new DISPATCH_INFO();
@@ -90,7 +89,7 @@ namespace calrivio.DownloadEngine
                 dispatchInfo.m_PieceNum = ((uint)task.GetDataManagerPtr().GetTotalSize() + CDownloadDispatcher.DISPATCH_PIECE_SIZE - 1) / CDownloadDispatcher.DISPATCH_PIECE_SIZE;
                 dispatchInfo.m_PieceBitmap = new Byte[dispatchInfo.m_PieceNum];
                 dispatchInfo.m_PriorityIndex.Add(0, 0);
-            
+                m_TaskMap.Add(task, dispatchInfo);
             }
             else
             {
@@ -121,14 +120,14 @@ namespace calrivio.DownloadEngine
 
         public Boolean Start()
         {
-            Help_Update.GetTimerAxis().AddTimer(this, (uint)EMTimerInfo.Dispatch_Timer, (uint)EMTimerInfo.Dispatch_Interval, "CDownloadDispatcher Connect_Timer");
-            Help_Update.GetTimerAxis().AddTimer(this, (uint)EMTimerInfo.UpdateBitmap_Timer, (uint)EMTimerInfo.UpdateBitmap_Interval, "CDownloadDispatcher Connect_Timer");
+            Help_Update.GetTimerAxis().AddTimer(this, (int)EMTimerInfo.Dispatch_Timer, (int)EMTimerInfo.Dispatch_Interval, "CDownloadDispatcher Connect_Timer");
+            Help_Update.GetTimerAxis().AddTimer(this, (int)EMTimerInfo.UpdateBitmap_Timer, (int)EMTimerInfo.UpdateBitmap_Interval, "CDownloadDispatcher Connect_Timer");
             return true;
         }
         public void Stop()
         {
-            Help_Update.GetTimerAxis().RemoveTimer(this, (uint)EMTimerInfo.Dispatch_Timer);
-            Help_Update.GetTimerAxis().RemoveTimer(this, (uint)EMTimerInfo.UpdateBitmap_Timer);
+            Help_Update.GetTimerAxis().RemoveTimer(this, (int)EMTimerInfo.Dispatch_Timer);
+            Help_Update.GetTimerAxis().RemoveTimer(this, (int)EMTimerInfo.UpdateBitmap_Timer);
         }
 
         // 为每个任务分配数据

@@ -1,5 +1,6 @@
 using System;
 using calrivio.Common;
+using calrivio.FileSystem;
 
 namespace calrivio.DownloadEngine
 {
@@ -28,6 +29,9 @@ namespace calrivio.DownloadEngine
 			}
 			g_bDownloadEngineIntialized = true;
 			
+			// The tasks write through the async file frame, which may not be up yet when the
+			// engine runs without the update engine.
+			AsynIoFrame.Initialize();
 			// The factory is created before the dispatchers start, and tasks are released before
 			// they stop.
 			CDownloadTaskFactory.Instance.Create();
@@ -53,16 +57,16 @@ namespace calrivio.DownloadEngine
 		//创建一个HTTP下载任务
 		public UInt32 CreateHttpDownloadTask(string szFileUrl, string szFileName, string szDownloadDir, bool nResume = false)
 		{
-			// 0 is returned for every failure, so it is never a valid task ID.
+			// uint.MaxValue is returned for every failure, the callers' "no task" value.
 			if (szFileUrl == null || szFileUrl.Length <= 0)
             {
             	Help_Update.ErrorLn ("CDownloadEngine CreateHttpDownloadTask failed! Incorrect szFileUrl");
-            	return 0;
+            	return uint.MaxValue;
             }
 			
 			IDownloadTask pTask = CDownloadTaskFactory.Instance.CreateHTTPTask(szFileUrl, szFileName, szDownloadDir, nResume);
 			if(pTask == null){
-				return 0;
+				return uint.MaxValue;
 			}
 			
 			return pTask.GetTaskID();

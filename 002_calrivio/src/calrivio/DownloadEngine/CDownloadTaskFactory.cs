@@ -22,7 +22,7 @@ namespace calrivio.DownloadEngine
 		//创建Http任务
         public IDownloadTask CreateHTTPTask(string szFileUrl, string szFileName, string szDownloadDir, bool nResume)
         {
-            // Pre-increment makes the first ID 1, keeping 0 free as the engine's failure value.
+            // Pre-increment makes the first ID 1.
             UInt32 dwTaskID = ++m_nTaskIDIndex;
             IDownloadTask pTask = new CHttpTask(dwTaskID, szFileUrl, szFileName, szDownloadDir, nResume);
             m_TaskMap[dwTaskID] = pTask;
@@ -71,7 +71,7 @@ namespace calrivio.DownloadEngine
         {
 			// Restarts the walk that GetNextDownloadTask continues.
 			m_TaskMapIter = m_TaskMap.GetEnumerator ();
-			return m_TaskMapIter.Current.Value;
+			return GetNextDownloadTask();
         }
 		
 		//获取下一个下载任务

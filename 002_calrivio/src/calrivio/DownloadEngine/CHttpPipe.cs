@@ -26,7 +26,7 @@ namespace calrivio.DownloadEngine
 
 			// One state per direction, indexed by EMPIPE_DIR; both start closed, so Close before
 			// Open does nothing.
-			m_PipeState = new EMPIPE_STATE[(int)EMPIPE_DIR.PIPE_DIR_COUNT];
+			m_PipeState = new EMPIPE_STATE[(int)EMPIPE_DIR.PIPE_DIR_NUM];
 			m_PipeState[(int)EMPIPE_DIR.PIPE_DIR_DOWNLOAD] = EMPIPE_STATE.PIPE_STATE_CLOSED;
 			m_PipeState[(int)EMPIPE_DIR.PIPE_DIR_UPLOAD] = EMPIPE_STATE.PIPE_STATE_CLOSED;
 
@@ -43,7 +43,7 @@ namespace calrivio.DownloadEngine
 			m_RecvingDataRanges = new range_queue();
 			m_WaitRecvDataRanges = new range_queue();
 
-			m_PipeState = new EMPIPE_STATE[(int)EMPIPE_DIR.PIPE_DIR_COUNT];
+			m_PipeState = new EMPIPE_STATE[(int)EMPIPE_DIR.PIPE_DIR_NUM];
 			m_PipeState[(int)EMPIPE_DIR.PIPE_DIR_DOWNLOAD] = EMPIPE_STATE.PIPE_STATE_CLOSED;
 			m_PipeState[(int)EMPIPE_DIR.PIPE_DIR_UPLOAD] = EMPIPE_STATE.PIPE_STATE_CLOSED;
 
@@ -101,7 +101,7 @@ namespace calrivio.DownloadEngine
 		{
 			// Directions at or past PIPE_DIR_COUNT read as error instead of indexing past the
 			// array.
-			if (dir < EMPIPE_DIR.PIPE_DIR_COUNT)
+			if (dir < EMPIPE_DIR.PIPE_DIR_NUM)
 			{
 				return m_PipeState[(int)dir];
 			}
@@ -300,7 +300,7 @@ namespace calrivio.DownloadEngine
 
         public Int32 OnMessage(Int32 msg, Int32 param)
 		{
-			if (msg == (int)EPIPE_MSG_ID.PIPE_MSG_ID_WHOLE_DOWNLOAD)
+			if (msg == (int)EMPIPE_MSG.PIPE_MSG_WHOLE_DOWNLOAD)
 			{
 				TRACE.TraceLn("HTTP_PIPE 整体下载");
 				// Only param 1 turns whole-download mode on; any other value turns it off.

@@ -36,9 +36,13 @@ namespace calrivio.DownloadEngine
 		public void SetTask(IDispatchableTask task)
 		{
 			m_pTask = task;
+			// A resumed task goes on from the end of the data already on disk.
+			List<range> done = task.GetDataManagerPtr().GetCompleteRanges().ranges();
+			if (done.Count > 0 && done[0].pos() == 0)
+				m_nCompleteBytes = done[0].length();
 			// The request is sent as soon as the task is set; every callback reads the task from
 			// this field.
-			CHttp.Instance.Request(GetCurrentHttpMethod(), m_strFileUrl, this);
+			CHttp.Instance.Request(GetCurrentHttpMethod(), m_strFileUrl, this, m_nCompleteBytes);
 		}
 
 		public IDispatchableTask GetTask()
@@ -154,32 +158,27 @@ namespace calrivio.DownloadEngine
 			m_pTask = null;
 		}
 
+		/// <summary>
+		/// The body has already gone to the data manager chunk by chunk through OnDataStream;
+		/// the task ends once it is all on disk.
+		/// </summary>
 		public void OnResponse(byte[] pContent, UInt32 dwLen, string url)
 		{
-			if (pContent != null && dwLen != 0)
-			{
-				IDataManager dataMgr = m_pTask.GetDataManagerPtr();
-				if (dataMgr == null)
-				{
-					return ;
-				}
-				// A full response is written at offset 0, and the task is marked finished even
-				// when the body is empty.
-				dataMgr.WriteData(0, pContent, (uint)dwLen);
-			}
-
-			// The cast requires the task to be a CHttpTask; any other type throws
-			// InvalidCastException.
-			CDownloadInfo info = ((CHttpTask)m_pTask).GetDownloadInfo();
-			if (info == null)
+			if (m_pTask == null)
 			{
 				return ;
 			}
-			info.nState = DownloadTaskState.enFinished;
+			CHttpDownloadEventCenter.Instance.OnFileOK(m_pTask);
 		}
 
 		public void OnError(UInt32 dwError, string url)
 		{
+			if (m_pTask == null)
+			{
+				return ;
+			}
+			// The cast requires the task to be a CHttpTask; any other type throws
+			// InvalidCastException.
 			CDownloadInfo info = ((CHttpTask)m_pTask).GetDownloadInfo();
 			if (info == null)
 			{
@@ -190,11 +189,19 @@ namespace calrivio.DownloadEngine
 
 		public void OnLocation(string new_url, string url)
 		{
-
+			// The redirect is followed from where the data stands.
+			CHttp.Instance.Request(GetCurrentHttpMethod(), new_url, this, m_nCompleteBytes);
 		}
 
+		/// <summary>
+		/// Returns false, which stops the request, once the task has let this resource go.
+		/// </summary>
 		public bool OnDataStream(byte[] pData, UInt32 dwLen, float fProgress, string url)
 		{
+			if (m_pTask == null)
+			{
+				return false;
+			}
 			if (pData != null && dwLen != 0)
 			{
 				IDataManager dataMgr = m_pTask.GetDataManagerPtr();

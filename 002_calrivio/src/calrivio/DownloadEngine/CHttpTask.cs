@@ -23,6 +23,7 @@ namespace calrivio.DownloadEngine
         private bool m_bResume;
         private DownloadTaskState m_nState;
         private CDownloadInfo m_DownloadInfo;
+        private bool m_bFileOK;
 
         public CHttpTask(uint id ,string szFileUrl , string szFileName , string szDownloadDir , bool nResume)
         {
@@ -61,16 +62,21 @@ namespace calrivio.DownloadEngine
             }
 
             m_DownloadInfo = new CDownloadInfo();
-            // The expected size comes from the remote version. Without one, nTotalBytes stays 0
-            // until SetFileHashInfo supplies a size.
-            REMOTE_VERSION remoteVer = Help_Update.GetUpdateEngine().GetRemoteVersion();
-            if (remoteVer == null)
+            // The expected size comes from the running update engine's remote version. Without
+            // one (or without an update engine), nTotalBytes stays 0 until SetFileHashInfo
+            // supplies a size.
+            IUpdateEngine engine = Api.GetUpdateEngine() as IUpdateEngine;
+            if (engine != null)
             {
-                Help_Update.ErrorLn("UpdateFlow_Download Run pRemoteVer==null");
-            }
-            else
-            {
-                m_DownloadInfo.nTotalBytes = (ulong)remoteVer.nFileSize;
+                REMOTE_VERSION remoteVer = engine.GetRemoteVersion();
+                if (remoteVer == null)
+                {
+                    Help_Update.ErrorLn("UpdateFlow_Download Run pRemoteVer==null");
+                }
+                else
+                {
+                    m_DownloadInfo.nTotalBytes = (ulong)remoteVer.nFileSize;
+                }
             }
         }
 
@@ -169,12 +175,17 @@ namespace calrivio.DownloadEngine
 
         /// <summary>
         /// Only a 20-byte whole-file hash is copied into the download info, and only then is
-        /// nTotalBytes overridden. Every mode is still passed to the verifier, and its answer is
-        /// returned.
+        /// nTotalBytes overridden. The size and hash also go to the data manager (the verifier
+        /// reads that many bytes; saved progress must match the hash). Every mode is passed to
+        /// the verifier, and its answer is returned.
         /// </summary>
         public bool SetFileHashInfo(byte[] pHashInfo, uint nInfoLen, int nHashMode, ulong nFileSize)
         {
-            if(nInfoLen == 20 && nHashMode == (int)EMDownloadVerifyType.enHashOfFile)
+            if (nFileSize > 0)
+                m_DataManager.SetFileSize(nFileSize);
+            m_DataManager.SetFileHash(BitConverter.ToString(pHashInfo, 0, (int)nInfoLen));
+
+            if(nInfoLen == 20 && nHashMode == (int)EMHASH_MODE.HASH_MODE_SHA1)
             {
                 if (m_DownloadInfo.TaskHash == null)
                     m_DownloadInfo.TaskHash = new byte[nInfoLen];
@@ -197,12 +208,19 @@ namespace calrivio.DownloadEngine
         public void OnRecvData(IDispatchableTask task, string strUrl, ulong offset, byte[] data, uint dataLen)
         {
         }
+        /// <summary>
+        /// The whole body has gone to the data manager; OnTimer ends the task once it is on disk.
+        /// </summary>
         public void OnFileOK(IDispatchableTask task)
         {
+            m_bFileOK = true;
         }
 
         public void OnDownloadError(IDispatchableTask task, int nErrorCode, string szErrorMsg)
         {
+            m_nState = DownloadTaskState.enFailed;
+            m_DownloadInfo.nState = m_nState;
+            m_DownloadInfo.szErrorMsg = szErrorMsg;
         }
 
         public IDataManager GetDataManagerPtr()
@@ -220,8 +238,33 @@ namespace calrivio.DownloadEngine
             return null;
         }
 
+        /// <summary>
+        /// Once the whole body is on disk the task ends: finished, or, when a hash was given,
+        /// finished or failed by what the verifier finds. The file is then released.
+        /// </summary>
         public void OnTimer(TimerInfo ti)
         {
+            if (m_DownloadInfo.nState != DownloadTaskState.enStarted || !m_bFileOK
+                || m_DataManager.GetCompleteRanges().all_range_length() < m_DownloadInfo.nCompleteBytes)
+                return;
+
+            switch ((EMHASH_VERIFY)m_HashVerifier.GetVerifyState())
+            {
+                case EMHASH_VERIFY.HASH_VERIFY_STATE_IDLE:
+                    m_HashVerifier.StartVerify(m_DataManager, 0, (uint)m_DataManager.GetTotalSize());
+                    return;
+                case EMHASH_VERIFY.HASH_VERIFY_STATE_PENDING:
+                    return;
+                case EMHASH_VERIFY.HASH_VERIFY_STATE_FAILED:
+                    m_nState = DownloadTaskState.enFailed;
+                    m_DownloadInfo.szErrorMsg = "Hash not match";
+                    break;
+                default:
+                    m_nState = DownloadTaskState.enFinished;
+                    break;
+            }
+            m_DownloadInfo.nState = m_nState;
+            m_DataManager.Close();
         }
 
         /// <summary>

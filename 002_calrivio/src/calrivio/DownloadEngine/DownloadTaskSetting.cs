@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using calrivio.Common;
 
 namespace calrivio.DownloadEngine
@@ -21,15 +23,55 @@ namespace calrivio.DownloadEngine
 			m_UnDownloadRanges = setting.m_UnDownloadRanges;
 			m_strFileHash = setting.m_strFileHash;
 		}
-		//载入进度文件
+		/// <summary>
+		/// 载入进度文件: the lines Save writes (total size, file hash, done ranges, missing
+		/// ranges). False when the file is absent or not of that form.
+		/// </summary>
 		public bool Load(string file)
 		{
-			return false;
+			if (!File.Exists(file))
+				return false;
+			try
+			{
+				string[] lines = File.ReadAllLines(file);
+				m_nTotalSize = UInt64.Parse(lines[0]);
+				m_strFileHash = lines[1];
+				m_CompeleteRanges = ParseRanges(lines[2]);
+				m_UnDownloadRanges = ParseRanges(lines[3]);
+				return true;
+			}
+			catch (Exception ex)
+			{
+				Help_Update.WarningLn("DownloadTaskSetting Load " + file + ": " + ex.Message);
+				return false;
+			}
 		}
-		//保存进度文件
+
+		/// <summary>
+		/// 保存进度文件, the ranges in range_queue's own text form ("[pos,length],...").
+		/// </summary>
 		public bool Save(string file)
 		{
-			return false;
+			try
+			{
+				File.WriteAllLines(file, new string[] { m_nTotalSize.ToString(), m_strFileHash ?? "",
+					m_CompeleteRanges == null ? "" : m_CompeleteRanges.to_string(),
+					m_UnDownloadRanges == null ? "" : m_UnDownloadRanges.to_string() });
+				return true;
+			}
+			catch (Exception ex)
+			{
+				Help_Update.ErrorLn("DownloadTaskSetting Save " + file + ": " + ex.Message);
+				return false;
+			}
+		}
+
+		private static range_queue ParseRanges(string text)
+		{
+			range_queue ranges = new range_queue();
+			foreach (Match m in Regex.Matches(text, @"\[(\d+),(\d+)\]"))
+				ranges.Add(new range(UInt64.Parse(m.Groups[1].Value), UInt64.Parse(m.Groups[2].Value)));
+			return ranges;
 		}
         //获取完成部分
         public range_queue GetCompeletedRanges()

@@ -47,13 +47,12 @@ namespace calrivio.DownloadEngine
         private Dictionary<long, long> m_ErrorResult; 
 
         /// <summary>
-        /// Whole-file mode moves the state to enReadyToVerify. Block mode only stores hashes and
-        /// leaves the state unchanged. Block hashes are kept as hyphenated hex text so they compare
-        /// directly with BitConverter.ToString of a computed hash.
+        /// Either mode moves the state to enReadyToVerify. Block hashes are kept as hyphenated hex
+        /// text so they compare directly with BitConverter.ToString of a computed hash.
         /// </summary>
         public virtual bool SetHashInfo(byte[] pInfo, uint nLen, int nHashMode)
         {
-            if (nHashMode == (int)EMDownloadVerifyType.enHashOfFile)
+            if (nHashMode == (int)EMHASH_MODE.HASH_MODE_SHA1)
             {
                 if (nLen != 20)
                 {
@@ -66,7 +65,7 @@ namespace calrivio.DownloadEngine
                 return true;
 
             }
-            else  if (nHashMode == (int)EMDownloadVerifyType.enHashOfMultiBlock)
+            else  if (nHashMode == (int)EMHASH_MODE.HASH_BLOCK_SHA1)
             {
                 // pInfo holds consecutive 20-byte hashes, so nLen 60 yields three blocks. Repeated
                 // calls append to the list.
@@ -80,6 +79,7 @@ namespace calrivio.DownloadEngine
                 {
                     m_BlockHashs.Add(BitConverter.ToString(pInfo, i, SHA1_HASH_LENGTH));
                 }
+                m_nVerifyState = (int)EMVerifyState.enReadyToVerify;
                 return true;
 
             }
@@ -88,8 +88,8 @@ namespace calrivio.DownloadEngine
         }
         public virtual void StartVerify(IDataManager pDataManager, ulong pos, uint len)
         {
-            // Nothing starts until a whole-file hash has been set, and nothing starts while a
-            // check is already running.
+            // Nothing starts until a hash has been set, and nothing starts while a check is
+            // already running.
             if (m_nVerifyState == (int)EMVerifyState.enWaitForVerify ||
                 m_nVerifyState == (int)EMVerifyState.enDoing)
                 return;
@@ -104,7 +104,7 @@ namespace calrivio.DownloadEngine
             int nBlockCount = (int)((pDataManager.GetTotalSize() - 1) / HASH_BLOCK_SIZE + 1);
             if (m_BlockHashs.Count == nBlockCount)
             {
-                pDataManager.ReadData(0, HASH_BLOCK_SIZE, this, BLOCK_VERIFY);
+                pDataManager.ReadData(0, (uint)Math.Min(pDataManager.GetTotalSize(), HASH_BLOCK_SIZE), this, BLOCK_VERIFY);
             }
             else
             {

@@ -95,12 +95,15 @@ namespace calrivio.FileSystem
         public void ReleaseRef(bool bForce=false)
         {
             // Throws NullReferenceException when Create did not succeed or the device was already
-            // released, because m_fs is then null.
+            // released, because m_fs is then null. A read or write still in flight keeps the
+            // stream until it completes.
+            m_ioLock.Wait();
             m_fs.Dispose();
             m_fs.Close();
             m_fs = null;
             m_pReader = null;
             m_pWriter = null;
+            m_ioLock.Release();
         }
 
         public void AddRef()
@@ -186,7 +189,7 @@ namespace calrivio.FileSystem
         /// <returns></returns>
         public UInt64 GetSize()
         {
-            return (UInt64)(0);
+            return m_fs == null ? 0 : (UInt64)m_fs.Length;
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace calrivio.FileSystem
 
         public ulong Size()
         {
-            return 0;
+            return m_pDevice == null ? 0 : m_pDevice.GetSize();
         }
 
         /// <summary>
@@ -147,9 +147,6 @@ namespace calrivio.FileSystem
                             // owns it.
                             return;
                         }
-
-                        ((FileStream)m_pDevice.GetHandle()).Close();
-                        ((FileStream)m_pDevice.GetHandle()).Dispose();
 
                         // Detaches the buffer from the result so the release below cannot null it.
                         // The callback keeps the array.
