@@ -187,6 +187,16 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void IntersectionKeepsEveryOverlap()
+        {
+            var q = new range_queue(new System.Collections.Generic.List<range> { new range(0, 10), new range(20, 10) });
+
+            q.same(new range_queue(new range(5, 20)));
+
+            Assert.Equal("[5,5],[20,5]", q.to_string());
+        }
+
+        [Fact]
         public void SubtractSplitsTrimsAndDropsRanges()
         {
             var q = new range_queue(new range(0, 100));

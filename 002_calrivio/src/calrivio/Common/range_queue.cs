@@ -650,8 +650,7 @@ namespace calrivio.Common
         {
             result.Clear();
 
-            // One temp_r object is changed and added on every pass, so every entry in result
-            // refers to that single range, which ends up with the values of the last overlap.
+            // temp_r is worked on in every pass; result gets a copy of it each time.
             range temp_r = new range(0, 0);
 
             int it1 = 0;
@@ -687,7 +686,7 @@ namespace calrivio.Common
                     temp_r.set_length(_range_q[it1].end() - temp_r.pos());
                     ++it1;
                 }
-                result.Add(temp_r);
+                result.Add(new range(temp_r.pos(), temp_r.length()));
             }
             return _range_q;
         }
@@ -743,7 +742,7 @@ namespace calrivio.Common
                     temp_r.set_length(_range_q[it1].end() - temp_r.pos());
                     ++it1;
                 }
-                result.Add(temp_r);
+                result.Add(new range(temp_r.pos(), temp_r.length()));
             }
 
             return _range_q;
@@ -789,13 +788,13 @@ namespace calrivio.Common
                     // This range reaches past r.end(), so no later range can overlap r and the
                     // loop stops.
                     temp_r.set_length(r.end() - temp_r.pos());
-                    result.Add(temp_r);
+                    result.Add(new range(temp_r.pos(), temp_r.length()));
                     break;
                 }
                 else
                 {
                     temp_r.set_length(_range_q[it].end() - temp_r.pos());
-                    result.Add(temp_r);
+                    result.Add(new range(temp_r.pos(), temp_r.length()));
                 }
             }
             return _range_q;
@@ -866,8 +865,7 @@ namespace calrivio.Common
 
         /// <summary>
         /// In one pass this fills sub_q with this minus r_q and same_q with this intersected with
-        /// r_q; both outputs are cleared first. Every entry added to same_q is the same temp_r
-        /// object.
+        /// r_q; both outputs are cleared first.
         /// </summary>
         public void sub_same_to(
    range_queue r_q,			//the second range queue to cacul
@@ -951,7 +949,7 @@ namespace calrivio.Common
 
                         it2++;
                     }
-                    same_queue.Add(temp_r);
+                    same_queue.Add(new range(temp_r.pos(), temp_r.length()));
                 }
             }
 
