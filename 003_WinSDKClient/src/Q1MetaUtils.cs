@@ -23,12 +23,7 @@ namespace WinSDK.Client
         private static XDocument load()
         {
             string path = getPath();
-            if (!File.Exists(path))
-            {
-                TRACE.WarningLn("Q1MetaUtils: no " + FILE_NAME + " in the work directory");
-                return null;
-            }
-            return XDocument.Load(path);
+            return File.Exists(path) ? XDocument.Load(path) : null;
         }
 
         private static string getString(string key)

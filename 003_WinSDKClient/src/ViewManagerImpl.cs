@@ -189,7 +189,15 @@ namespace WinSDK.Client
             }
             try
             {
-                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    // Mono's shell execute does not hand URLs on: xdg-open is the system's handler.
+                    Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
+                }
+                else
+                {
+                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                }
             }
             catch (Exception e)
             {

@@ -172,6 +172,9 @@ namespace WinSDK.Client.SDKUI.LoginUI
 
         void AccountLogin_Disposed(object sender, EventArgs e)
         {
+            // While this dialog is itself being disposed, its Close would dispose it again (Mono
+            // does so), and round again: nothing is left to release then.
+            if (Disposing) return;
             Release();
         }
 

@@ -1,0 +1,91 @@
+using System;
+using System.Windows.Forms;
+using WinSDK.Client;
+using WinSDK.Common.Def.Params;
+
+namespace GameHost
+{
+    /// <summary>
+    /// What a game does with the SDK: gives it its settings and callback, starts it, makes the SDK
+    /// call named by the first argument and runs its window until it is closed.
+    /// </summary>
+    public static class Program
+    {
+        private class Callback : Q1Callback
+        {
+            public void onLoginCallback(LoginResult result) { print("onLoginCallback", result); }
+            public void onAuthCallback(AuthResult authResult) { print("onAuthCallback", authResult); }
+            public void onBindingCallback(BindingResult bindingResult) { print("onBindingCallback", bindingResult); }
+            public void onAgreePriCallback(bool isAgree) { print("onAgreePriCallback", isAgree); }
+            public void onPayCallback(bool isSuccess) { print("onPayCallback", isSuccess); }
+
+            private static void print(string name, object value)
+            {
+                Console.WriteLine(name + ": " + value);
+            }
+        }
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            string call = args.Length > 0 ? args[0] : "login";
+            Application.EnableVisualStyles();
+
+            Form window = new Form() { Text = "GameHost: " + call, Width = 480, Height = 320 };
+            window.FormClosed += (s, e) => Q1PlatformSDK.Exit();
+            // Makes the window handle, so the SDK's windows have a message loop on this thread.
+            IntPtr handle = window.Handle;
+
+            SdkConfig config = new SdkConfig();
+            config.setLoginUI(true);
+            config.setEnvironment(4);
+            config.setCallback(new Callback());
+            Q1PlatformSDK.init(config);
+            Console.WriteLine("init: " + Q1PlatformSDK.isInit());
+            if (!Q1PlatformSDK.isInit())
+            {
+                return 1;
+            }
+
+            switch (call)
+            {
+                case "login": Q1PlatformSDK.login(); break;
+                case "register": Q1PlatformSDK.register(); break;
+                case "switchAccount": Q1PlatformSDK.switchAccount(); break;
+                case "logout": Q1PlatformSDK.logout(); break;
+                case "authentication": Q1PlatformSDK.authentication(); break;
+                case "RetrievePassWord": Q1PlatformSDK.RetrievePassWord(); break;
+                case "BindingPhone": Q1PlatformSDK.BindingPhone(); break;
+                case "ShowFloatBall": Q1PlatformSDK.ShowFloatBall(); break;
+                case "pay":
+                    PayParams pay = new PayParams()
+                    {
+                        orderNo = "GH" + DateTime.Now.ToString("yyyyMMddHHmmss"),
+                        orderItem = "60 gems",
+                        orderSign = "",
+                        currencyType = "CNY",
+                        developerPayload = "",
+                        money = "6",
+                        userId = "",
+                        roleId = "1",
+                        serverId = 1,
+                    };
+                    Q1PlatformSDK.pay(pay);
+                    break;
+                case "openLink": Q1PlatformSDK.openLink(args.Length > 1 ? args[1] : "http://www.example.com/"); break;
+                case "showPrivacyPolicyView": Q1PlatformSDK.showPrivacyPolicyView(); break;
+                case "trackEvent": Q1PlatformSDK.trackEvent("gamehost_event", "{\"level\":1}"); break;
+                case "Exit":
+                    Q1PlatformSDK.Exit();
+                    Console.WriteLine("init after Exit: " + Q1PlatformSDK.isInit());
+                    return 0;
+                default:
+                    Console.WriteLine("unknown call: " + call);
+                    return 2;
+            }
+
+            Application.Run(window);
+            return 0;
+        }
+    }
+}

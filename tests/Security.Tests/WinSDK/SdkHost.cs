@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using WinSDK.Client;
+
+namespace Security.Tests.WinSDK
+{
+    /// <summary>
+    /// What a game gives the SDK for one test: a work directory with SdkConfig.xml, the stand-in
+    /// server as the HTTP proxy, a UI thread with a message loop and a callback that records what
+    /// the SDK tells the game. Disposing calls Exit and ends the UI thread.
+    /// </summary>
+    public sealed class SdkHost : IDisposable
+    {
+        public const string APP_KEY = "test-app-key";
+
+        private readonly Thread m_thread;
+        private Control m_ui;
+
+        public WorkDir Dir { get; } = new WorkDir();
+        public StubServer Server { get; } = new StubServer();
+        public List<string> Calls { get; } = new List<string>();
+
+        private class Callback : Q1Callback
+        {
+            private readonly SdkHost m_host;
+            public Callback(SdkHost host) { m_host = host; }
+            public void onLoginCallback(LoginResult result) { m_host.add("login:" + result.getResult()); }
+            public void onAuthCallback(AuthResult authResult) { m_host.add("auth"); }
+            public void onBindingCallback(BindingResult bindingResult) { m_host.add("binding"); }
+            public void onAgreePriCallback(bool isAgree) { m_host.add("agree:" + isAgree); }
+            public void onPayCallback(bool isSuccess) { m_host.add("pay:" + isSuccess); }
+        }
+
+        public SdkHost(string appId = "1001")
+        {
+            File.WriteAllText(Dir.File("SdkConfig.xml"),
+                "<SdkConfig>" + (appId == null ? "" : "<Q1_APPID>" + appId + "</Q1_APPID>") +
+                "<Q1_APPKEY>" + APP_KEY + "</Q1_APPKEY><Q1_Pid>7</Q1_Pid>" +
+                "<Q1_THINKING_APPID>t1</Q1_THINKING_APPID><Q1_THINKING_URL>http://analytics.test.gamevendor.example:800/report/thinking</Q1_THINKING_URL></SdkConfig>");
+            WebRequest.DefaultWebProxy = new WebProxy(Server.Url);
+            var ready = new ManualResetEvent(false);
+            m_thread = new Thread(() =>
+            {
+                m_ui = new Control();
+                IntPtr handle = m_ui.Handle;
+                ready.Set();
+                Application.Run();
+            });
+            m_thread.SetApartmentState(ApartmentState.STA);
+            m_thread.IsBackground = true;
+            m_thread.Start();
+            ready.WaitOne();
+        }
+
+        private void add(string call)
+        {
+            lock (Calls) Calls.Add(call);
+        }
+
+        public void Ui(Action action) => m_ui.Invoke(action);
+
+        public T Ui<T>(Func<T> func) => (T)m_ui.Invoke(func);
+
+        /// <summary>
+        /// Q1PlatformSDK.init on the UI thread, with login UI on and environment 4.
+        /// </summary>
+        public void Init()
+        {
+            var config = new SdkConfig();
+            config.setLoginUI(true);
+            config.setEnvironment(4);
+            config.setCallback(new Callback(this));
+            Ui(() => Q1PlatformSDK.init(config));
+        }
+
+        /// <summary>
+        /// The open SDK window of type T, waiting for it up to 10 s (null if none came).
+        /// </summary>
+        public T Form<T>() where T : Form
+        {
+            T found = null;
+            Until(() => (found = Ui(() => { foreach (Form f in Application.OpenForms) if (f is T && f.Visible) return (T)f; return null; })) != null);
+            return found;
+        }
+
+        public bool HasCall(string call)
+        {
+            return Until(() => { lock (Calls) return Calls.Contains(call); });
+        }
+
+        public static bool Until(Func<bool> condition, int ms = 10000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > ms) return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Clicks a button field of a form, on the UI thread, as a user would.
+        /// </summary>
+        public void Click(Form form, string field)
+        {
+            Ui(() => ((Button)form.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).PerformClick());
+        }
+
+        public void Dispose()
+        {
+            try { Ui(() => Q1PlatformSDK.Exit()); } catch (Exception) { }
+            try { m_ui.Invoke(new Action(Application.ExitThread)); } catch (Exception) { }
+            m_thread.Join(5000);
+            WebRequest.DefaultWebProxy = null;
+            Server.Dispose();
+            Dir.Dispose();
+        }
+    }
+}

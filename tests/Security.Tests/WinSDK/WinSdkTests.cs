@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Windows.Forms;
+using WinSDK.Client;
+using WinSDK.Client.SDKUI.AuthenticationUI;
+using WinSDK.Client.SDKUI.BindUI;
+using WinSDK.Client.SDKUI.FloatBallUI;
+using WinSDK.Client.SDKUI.ForgetPasswordUI;
+using WinSDK.Client.SDKUI.LoadingUI;
+using WinSDK.Client.SDKUI.LoginUI;
+using WinSDK.Client.SDKUI.PreventAddictionUI;
+using WinSDK.Client.SDKUI.PrivacyPolicyUI;
+using WinSDK.Client.SDKUI.RegisterUI;
+using WinSDK.Common.Def;
+using WinSDK.Common.Def.Utils;
+using WinSDK_Client.SDKUI.CommonUI;
+using Xunit;
+
+namespace Security.Tests.WinSDK
+{
+    public class WinSdkTests
+    {
+        [Fact]
+        public void Init_FetchesAppsettingCachesItSendsStartLogsAndOpensPrivacyPolicy()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init();
+
+                Assert.True(Q1PlatformSDK.isInit());
+                var cached = EncryptToFileUtil.ReadSerializeDataFromFile<ConfigEntity>(host.Dir.File("q1sdk\\config.cache"), "WELVOBEX")
+                    ?? EncryptToFileUtil.ReadSerializeDataFromFile<ConfigEntity>(host.Dir.File("q1sdk/config.cache"), "WELVOBEX");
+                Assert.Equal(1, cached.getIsPrivacyPolicy());
+                string recorded = host.Server.Get("_stub/recorded");
+                Assert.Contains("AddAppStartLog", recorded);
+                Assert.Contains("onCreate", recorded);
+                Assert.NotNull(host.Form<PrivacyPolicyDialog>());
+
+                Assert.Equal(4, Q1PlatformSDK.getConfig().getEnvironment());
+                Assert.Equal("1001", Q1PlatformSDK.getConfiguration().getAppId());
+                // setEnvironment fetches the appsetting again.
+                host.Server.Get("_stub/recorded");
+                new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":{\"loginMainPage\":1}}");
+                host.Ui(() => Q1PlatformSDK.setEnvironment(4));
+                Assert.Equal(1, IOC.GetService<ConfigManager>().getLoginMainPage());
+            }
+        }
+
+        [Fact]
+        public void Init_WithoutAppId_LeavesSdkUninitialised()
+        {
+            using (var host = new SdkHost(appId: null))
+            {
+                host.Init();
+                Assert.False(Q1PlatformSDK.isInit());
+            }
+        }
+
+        [Fact]
+        public void PrivacyPolicy_AgreeAndRefuse_ReachTheGameAndAreRemembered()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init();
+                host.Click(host.Form<PrivacyPolicyDialog>(), "btn_aggree");
+                Assert.True(host.HasCall("agree:True"));
+                Assert.True(Q1PlatformSDK.IsAgreePrivacyPolicy());
+
+                // Once agreed, asking again answers at once without the dialog.
+                host.Calls.Clear();
+                host.Ui(() => Q1PlatformSDK.showPrivacyPolicyView());
+                Assert.Equal(new[] { "agree:True" }, host.Calls);
+
+                Q1SpUtils.saveAgreePrivacyPolicy(0);
+                host.Ui(() => Q1PlatformSDK.showPrivacyPolicyView());
+                var dialog = host.Form<PrivacyPolicyDialog>();
+                // The refusal asks for confirmation in a modal tip: confirm it once it is shown.
+                host.Ui(() =>
+                {
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        var tip = Application.OpenForms.OfType<frmTip>().FirstOrDefault(f => f.Visible);
+                        if (tip == null) return;
+                        timer.Dispose();
+                        ((Button)typeof(frmTip).GetField("btn_ok", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tip)).PerformClick();
+                    };
+                    timer.Start();
+                    ((Button)typeof(PrivacyPolicyDialog).GetField("btn_refuse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                });
+                Assert.True(host.HasCall("agree:False"));
+                Assert.False(Q1PlatformSDK.IsAgreePrivacyPolicy());
+            }
+        }
+
+        [Fact]
+        public void FloatBall_ExitClosesItAndReportsOnlineTime()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init();
+                host.Ui(() => Q1PlatformSDK.ShowFloatBall());
+                var ball = host.Form<FloatBallDialog>();
+                Assert.NotNull(ball);
+
+                host.Ui(() => Q1PlatformSDK.Exit());
+                Assert.False(Q1PlatformSDK.isInit());
+                Assert.True(SdkHost.Until(() => host.Ui(() => ball.IsDisposed)));
+                Assert.True(SdkHost.Until(() => host.Server.Get("_stub/recorded").Contains("onlineTime")));
+            }
+        }
+
+        [Fact]
+        public void OpenLink_OpensTheUrlWithTheSystemHandler()
+        {
+            using (var host = new SdkHost())
+            {
+                string bin = host.Dir.File("bin");
+                Directory.CreateDirectory(bin);
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + host.Dir.File("opened.txt") + "\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+                try
+                {
+                    host.Init();
+                    host.Ui(() => Q1PlatformSDK.openLink("http://www.example.com/help"));
+                    Assert.True(SdkHost.Until(() => File.Exists(host.Dir.File("opened.txt"))));
+                    Assert.Equal("http://www.example.com/help", File.ReadAllText(host.Dir.File("opened.txt")).Trim());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                }
+            }
+        }
+
+        [Fact]
+        public void EachForm_OpensWithItsResources()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init();
+                var view = IOC.GetService<ViewManager>();
+                var opened = new Dictionary<Type, Action>
+                {
+                    { typeof(AccountLoginWayDialog), () => view.showLoginWay(2) },
+                    { typeof(AccountRegisterDialog), view.showAccountRegister },
+                    { typeof(AuthenticationDialog), view.showAuthentication },
+                    { typeof(RetrievePassDialog), () => view.showRetrievePassword("") },
+                    { typeof(VisitorLoginHintDialog), view.showBindingPhone },
+                    { typeof(VisitorLoginBindOldAccountDialog), view.showBindAccount },
+                    { typeof(LoadingDialog), view.showLoading },
+                };
+                foreach (var pair in opened)
+                {
+                    host.Ui(pair.Value);
+                    Assert.True(host.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType() == pair.Key && f.Visible)), pair.Key.Name);
+                }
+                host.Ui(() => view.showLoginWay(1));
+            }
+        }
+
+        /// <summary>
+        /// Account requests are signed: HMAC-SHA256 under Q1_APPKEY of the public query parameters
+        /// and the JSON body (as "body"), sorted by name, as k=v joined by '&amp;'.
+        /// </summary>
+        [Fact]
+        public void AccountRequest_CarriesTheSignatureOfItsQueryAndBody()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init();
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                string request = null;
+                var thread = new Thread(() =>
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        var text = new StringBuilder();
+                        var buffer = new byte[8192];
+                        bool continued = false;
+                        while (true)
+                        {
+                            text.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+                            string s = text.ToString();
+                            int end = s.IndexOf("\r\n\r\n");
+                            if (end < 0) continue;
+                            if (s.IndexOf("Expect: 100-continue", StringComparison.OrdinalIgnoreCase) >= 0 && !continued)
+                            {
+                                byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                                stream.Write(go, 0, go.Length);
+                                continued = true;
+                                continue;
+                            }
+                            int length = int.Parse(s.Split('\n').First(l => l.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)).Substring(15).Trim());
+                            if (Encoding.UTF8.GetByteCount(s) - end - 4 >= length) break;
+                        }
+                        request = text.ToString();
+                        byte[] reply = Encoding.UTF8.GetBytes("{\"result\":null,\"errorCode\":1,\"message\":\"x\"}");
+                        var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + reply.Length + "\r\nConnection: close\r\n\r\n");
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                });
+                thread.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+                try
+                {
+                    HttpRequestHelper.loginByPassword("player01", "secret1", new HttpRequestReturnCallback<LoginEntity>(1, 4));
+                    thread.Join(10000);
+                }
+                finally
+                {
+                    listener.Stop();
+                }
+
+                var uri = new Uri(request.Substring(5, request.IndexOf(" HTTP/1.1") - 5));
+                string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
+                var query = HttpUtility.ParseQueryString(uri.Query);
+                var signed = query.AllKeys.Where(k => k != "sign").ToDictionary(k => k, k => query[k]);
+                signed["body"] = body;
+                string text2 = string.Join("&", signed.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + "=" + p.Value));
+                string expected = string.Concat(new HMACSHA256(Encoding.ASCII.GetBytes(SdkHost.APP_KEY)).ComputeHash(Encoding.ASCII.GetBytes(text2)).Select(b => b.ToString("x2")));
+                Assert.Equal("/api/sdk/v2/accounts/action/login/account", uri.AbsolutePath);
+                Assert.Contains("\"account\":\"player01\"", body);
+                Assert.Equal(expected, query["sign"]);
+            }
+        }
+
+        [Fact]
+        public void ServiceProvider_InjectsRegisteredServicesIntoConstructorsOnce()
+        {
+            var provider = new global::WinSDK.Client.ServiceProvider();
+            provider.AddSingleton(typeof(IFormShowFrontHelper), typeof(FormShowFrontHelper));
+            provider.AddSingleton(typeof(ViewManager), typeof(ViewManagerImpl));
+            provider.AddSingleton(typeof(FreeManager), typeof(FreeManagerImpl));
+
+            var free = provider.GetService(typeof(FreeManager));
+            Assert.IsType<FreeManagerImpl>(free);
+            Assert.Same(free, provider.GetService(typeof(FreeManager)));
+            Assert.Same(provider.GetService(typeof(ViewManager)), typeof(FreeManagerImpl).GetField("mViewManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(free));
+            Assert.Null(provider.GetService(typeof(UserManager)));
+        }
+
+        [Fact]
+        public void MetaUtils_ReadsTheGameSettingsFromSdkConfigXml()
+        {
+            using (var dir = new WorkDir())
+            {
+                Assert.Equal("", Q1MetaUtils.appId());
+                File.WriteAllText(dir.File("SdkConfig.xml"), "<SdkConfig><Q1_APPID>1001</Q1_APPID><Q1_APPKEY>key</Q1_APPKEY><Q1_Pid>7</Q1_Pid>" +
+                    "<Q1_THIRDPARTYCHANNEL>2,3</Q1_THIRDPARTYCHANNEL><Q1_LOGNAME>game_log</Q1_LOGNAME></SdkConfig>");
+                Assert.Equal("1001", Q1MetaUtils.appId());
+                Assert.Equal("key", Q1MetaUtils.appKey());
+                Assert.Equal("7", Q1MetaUtils.pid());
+                Assert.Equal("game_log", Q1MetaUtils.tencentLogName());
+                Assert.Equal(-1, Q1MetaUtils.getEnvironment());
+                Assert.Equal(new[] { EMThirdPartyChannel.enumTencent, EMThirdPartyChannel.CTPC_AOCHUANG360 }, Q1MetaUtils.GetThirdParty().Keys.ToArray());
+
+                Q1MetaUtils.SetAOChuangOLDSID("S12");
+                Assert.Equal("S12", Q1MetaUtils.AOChuangOLDSID());
+                Assert.Equal("1001", Q1MetaUtils.appId());
+            }
+        }
+    }
+}
