@@ -8,7 +8,8 @@ engines. Python 3 standard library only.
 Prints "listening on <port>" once it accepts requests. The SDK reaches it through the standard
 proxy setting (http_proxy=http://127.0.0.1:<port>): the request line then carries the whole URL.
 Files under FOLDER are served for any path no other handler takes, with Range requests answered
-as HTTP does. GET /_stub/recorded lists the requests that the log and analytics handlers kept.
+as HTTP does. GET /_stub/recorded lists the requests that the log and analytics handlers kept (with the
+"Signature" header of those that carry one).
 """
 import argparse
 import importlib
@@ -27,9 +28,12 @@ RECORDED = []
 RECORD_LOCK = threading.Lock()
 
 
-def record(kind, url, body):
+def record(kind, url, body, signature=None):
+    entry = {"kind": kind, "url": url, "body": body}
+    if signature:
+        entry["signature"] = signature
     with RECORD_LOCK:
-        RECORDED.append({"kind": kind, "url": url, "body": body})
+        RECORDED.append(entry)
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -52,7 +56,7 @@ class Handler(BaseHTTPRequestHandler):
             self.wfile.write(body)
 
     def record(self, kind, url, body):
-        record(kind, url, body)
+        record(kind, url, body, self.headers.get("Signature"))
 
     def send_json(self, obj, status=200):
         self.send_body(status, json.dumps(obj, ensure_ascii=False))
