@@ -24,14 +24,9 @@ namespace WinSDK.Client
             // remain.
             var extra = Q1Utils.wrapperPayExtra(paras);
             urlEncodeDeveloperPayload(paras);
-            Singleton<Reporter>.Instance.trackPayBegin(paras);
             // Begin events are sent before the user check, so a payment that stops on a null user
             // still reports as started.
-            ReportHelper.track(ReportConstants.Q1_PAY_BEGIN, ParamsHelper.createParams()
-                .put(ReportConstants.ORDER_NO, paras.orderNo)
-                .put(ReportConstants.ORDER_ITEM, paras.orderItem)
-                .put(ReportConstants.ORDER_SIGN, paras.orderSign)
-                .put(ReportConstants.ORDER_NUM, paras.money).build());
+            Singleton<Reporter>.Instance.trackPayBegin(paras);
             var configManager = IOC.GetService<ConfigManager>();
             var userInfo = IOC.GetService<UserManager>().getUserInfo();
             if (null == userInfo)

@@ -7,8 +7,8 @@ using WinSDK.Common.Def.Utils;
 namespace WinSDK
 {
     /// <summary>
-    /// Synchronous HTTP for the log reporters: sends one request, hands the reply body to the
-    /// callback (as text, or parsed from JSON) and returns the status code.
+    /// Synchronous HTTP for the log reporters: sends one request, logs the answer, hands the reply
+    /// body to the callback (as text, or parsed from JSON) and returns the status code.
     /// </summary>
     public class HttpHelper
     {
@@ -60,6 +60,7 @@ namespace WinSDK
                         code = response.StatusCode;
                         text = reader.ReadToEnd();
                     }
+                    TRACE.DebugLog(m_szName + " " + method + " " + url + ": " + (int)code + " " + text);
                     if (callBack != null)
                     {
                         callBack(typeof(T) == typeof(string) ? (T)(object)text : JsonUtils.JsonToObject<T>(text));

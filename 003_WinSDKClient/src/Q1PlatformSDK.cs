@@ -251,7 +251,7 @@ namespace WinSDK.Client
         }
         
         /// <summary>
-        /// Sends a GET and ignores the response.
+        /// Sends a GET; the answer goes to the log.
         /// </summary>
         public static void TestUrl(string szUrl)
         {

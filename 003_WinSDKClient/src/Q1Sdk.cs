@@ -86,6 +86,7 @@ namespace WinSDK.Client
                 mConfigManager = IOC.GetService<ConfigManager>();
             }
             mOnlineTimeManager = IOC.GetService<OnlineTimeManager>();
+            mChannelService = IOC.GetService<ChannelManager>();
             // This dictionary is created only here, so putSharedParams before init throws, while
             // the getters return defaults.
             mSharedParams = new Dictionary<string, object>();

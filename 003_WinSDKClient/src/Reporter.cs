@@ -264,9 +264,8 @@ namespace WinSDK.Client
 
 
         /// <summary>
-        /// The same payParams object goes through trackUserEvent twice with action "payBegin", once
-        /// before and once after the ReportHelper event, so user-event reporters and the 360
-        /// channel each see two payBegin events.
+        /// One "payBegin" user event (the role log, and the 360 channel when registered) and one
+        /// Q1_PAY_BEGIN analytics event.
         /// </summary>
         public void trackPayBegin(PayParams parameters)
         {
@@ -283,9 +282,6 @@ namespace WinSDK.Client
                     .put(ReportConstants.ORDER_SIGN, parameters.orderSign)
                     .put(ReportConstants.ORDER_NUM, parameters.money)
                     .build());
-
-            payParams.setAction("payBegin");
-            trackUserEvent(payParams);
         }
 
         public void trackPayEnd(EventParams parameters)

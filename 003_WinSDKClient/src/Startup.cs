@@ -44,6 +44,7 @@ namespace WinSDK.Client
             services.AddSingleton(typeof(LoginManager), typeof(ShanYanLoginManagerImpl));
             services.AddSingleton(typeof(FreeManager), typeof(FreeManagerImpl));
             services.AddSingleton(typeof(OnlineTimeManager), typeof(OnlineTimeManagerImpl));
+            services.AddSingleton(typeof(ChannelManager), typeof(ChannelManagerImpl));
 
             // The global IOC provider is set only after every registration, so resolving through
             // IOC before this line does not see these services.

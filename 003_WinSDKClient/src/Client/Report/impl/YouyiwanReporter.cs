@@ -22,7 +22,7 @@ namespace Client.Report.impl
 
         public YouyiwanReporter() : base(EMThirdPartyChannel.CTPC_YouyiwanReporter)
         {
-            m_szSecretKey = Q1MetaUtils.tencentSecretKey();
+            m_szSecretKey = Q1MetaUtils.YouyiwanAppKey();
             m_szAppId = Q1MetaUtils.YouyiwanAppId();
             m_szAppKey = Q1MetaUtils.YouyiwanAppKey();
             m_szReporterUrl = Q1MetaUtils.YouyiwanReportUrl();
