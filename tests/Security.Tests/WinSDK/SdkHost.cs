@@ -67,14 +67,16 @@ namespace Security.Tests.WinSDK
         public T Ui<T>(Func<T> func) => (T)m_ui.Invoke(func);
 
         /// <summary>
-        /// Q1PlatformSDK.init on the UI thread, with login UI on and environment 4.
+        /// Q1PlatformSDK.init on the UI thread, with login UI on and environment 4 (and what
+        /// configure sets).
         /// </summary>
-        public void Init()
+        public void Init(Action<SdkConfig> configure = null)
         {
             var config = new SdkConfig();
             config.setLoginUI(true);
             config.setEnvironment(4);
             config.setCallback(new Callback(this));
+            configure?.Invoke(config);
             Ui(() => Q1PlatformSDK.init(config));
         }
 
