@@ -13,7 +13,19 @@ namespace GameHost
     {
         private class Callback : Q1Callback
         {
-            public void onLoginCallback(LoginResult result) { print("onLoginCallback", result); }
+            /// <summary>
+            /// What the game does once its user is logged in.
+            /// </summary>
+            public Action<UserInfo> loggedIn;
+
+            public void onLoginCallback(LoginResult result)
+            {
+                print("onLoginCallback", result);
+                if (result.getResult() == 0 && loggedIn != null)
+                {
+                    loggedIn(result.getUserInfo());
+                }
+            }
             public void onAuthCallback(AuthResult authResult) { print("onAuthCallback", authResult); }
             public void onBindingCallback(BindingResult bindingResult) { print("onBindingCallback", bindingResult); }
             public void onAgreePriCallback(bool isAgree) { print("onAgreePriCallback", isAgree); }
@@ -36,10 +48,11 @@ namespace GameHost
             // Makes the window handle, so the SDK's windows have a message loop on this thread.
             IntPtr handle = window.Handle;
 
+            Callback callback = new Callback();
             SdkConfig config = new SdkConfig();
             config.setLoginUI(true);
             config.setEnvironment(4);
-            config.setCallback(new Callback());
+            config.setCallback(callback);
             Q1PlatformSDK.init(config);
             Console.WriteLine("init: " + Q1PlatformSDK.isInit());
             if (!Q1PlatformSDK.isInit())
@@ -58,23 +71,30 @@ namespace GameHost
                 case "BindingPhone": Q1PlatformSDK.BindingPhone(); break;
                 case "ShowFloatBall": Q1PlatformSDK.ShowFloatBall(); break;
                 case "pay":
-                    PayParams pay = new PayParams()
+                    // A game pays for its logged-in user: log in (a saved session logs in without
+                    // the dialog), then pay on the UI thread.
+                    callback.loggedIn = user => window.BeginInvoke((Action)(() =>
                     {
-                        orderNo = "GH" + DateTime.Now.ToString("yyyyMMddHHmmss"),
-                        orderItem = "60 gems",
-                        orderSign = "",
-                        currencyType = "CNY",
-                        developerPayload = "",
-                        money = "6",
-                        userId = "",
-                        roleId = "1",
-                        serverId = 1,
-                    };
-                    Q1PlatformSDK.pay(pay);
+                        PayParams pay = new PayParams()
+                        {
+                            orderNo = "GH" + DateTime.Now.ToString("yyyyMMddHHmmss"),
+                            orderItem = "60gems",
+                            orderSign = "",
+                            currencyType = "CNY",
+                            developerPayload = "",
+                            money = "6",
+                            userId = user.getUserId(),
+                            roleId = "1",
+                            serverId = 1,
+                        };
+                        Q1PlatformSDK.pay(pay);
+                    }));
+                    Q1PlatformSDK.login();
                     break;
                 case "openLink": Q1PlatformSDK.openLink(args.Length > 1 ? args[1] : "http://www.example.com/"); break;
                 case "showPrivacyPolicyView": Q1PlatformSDK.showPrivacyPolicyView(); break;
                 case "trackEvent": Q1PlatformSDK.trackEvent("gamehost_event", "{\"level\":1}"); break;
+                case "track": track(); break;
                 case "Exit":
                     Q1PlatformSDK.Exit();
                     Console.WriteLine("init after Exit: " + Q1PlatformSDK.isInit());
@@ -86,6 +106,31 @@ namespace GameHost
 
             Application.Run(window);
             return 0;
+        }
+
+        /// <summary>
+        /// A game's tracking calls from its update to a role's logout, and one log for the
+        /// third-party channels that SdkConfig.xml turns on.
+        /// </summary>
+        private static void track()
+        {
+            Q1PlatformSDK.setUserId("gamehost-user");
+            Q1PlatformSDK.trackUpdateBegin("version=1.0.1");
+            Q1PlatformSDK.trackUpdateEnd("version=1.0.1");
+            Q1PlatformSDK.trackSelectServer(role());
+            Q1PlatformSDK.trackCreateRole(role());
+            Q1PlatformSDK.trackRoleLogin(role());
+            Q1PlatformSDK.trackLevelUp(role());
+            Q1PlatformSDK.trackEvent("gamehost_event", "{\"level\":2}");
+            EventParams log = role();
+            log.setThirdPartyChannelextra("{\"1\":{\"scene\":\"town\"},\"2\":{\"scene\":\"town\"},\"3\":{\"event_key\":\"enter_town\"}}");
+            Q1PlatformSDK.trackLog(log);
+            Q1PlatformSDK.trackRoleLogout(role());
+        }
+
+        private static EventParams role()
+        {
+            return new EventParams.Builder().serverId(1).serverName("s1").userId("gamehost-user").roleId("1").roleName("hero").roleLevel(2).build();
         }
     }
 }
