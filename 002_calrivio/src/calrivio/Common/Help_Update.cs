@@ -36,9 +36,9 @@ namespace calrivio.Common
 
 
         /// <summary>
-        /// Returns the CRC32 of ApplicationBase/szPath+szFilename. It returns an empty string when
-        /// the name is empty or the file is absent, so empty means "not there". szPath must end
-        /// with its own separator.
+        /// Returns the CRC32 of WorkDir/szPath+szFilename, where the download engine puts the
+        /// packages. It returns an empty string when the name is empty or the file is absent, so
+        /// empty means "not there". szPath must end with its own separator.
         /// </summary>
         public static string CheckFileExit(string szPath, string szFilename)
         {
@@ -52,7 +52,7 @@ namespace calrivio.Common
 
             string szFile = string.Empty;
             // szPath and szFilename are joined with no separator between them.
-            szFile = string.Format("{0}/{1}{2}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, szPath, szFilename);
+            szFile = string.Format("{0}/{1}{2}", calrivio.Api.GetWorkDir(), szPath, szFilename);
 
             if (CFile.Exists(szFile))
             {

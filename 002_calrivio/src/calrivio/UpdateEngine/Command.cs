@@ -143,7 +143,7 @@ namespace calrivio.UpdateEngine
                         if (segment_len <= 1)
                         {
                             m_Output = "Invalid parameter in ^";
-                            m_Output = crtcmd.Substring(begin_segment);
+                            m_Output += crtcmd.Substring(begin_segment);
                             return false;
                         }
 
@@ -155,7 +155,7 @@ namespace calrivio.UpdateEngine
                         if (!m_Params.ContainsKey(subparam))
                         {
                             m_Output = "Invalid parameter in ^";
-                            m_Output = crtcmd.Substring(begin_segment);
+                            m_Output += crtcmd.Substring(begin_segment);
                             return false;
                         }
 
@@ -180,7 +180,7 @@ namespace calrivio.UpdateEngine
                         if (!m_Params.ContainsKey(subparam))
                         {
                             m_Output = "Invalid parameter in ^";
-                            m_Output = crtcmd.Substring(begin_segment);
+                            m_Output += crtcmd.Substring(begin_segment);
                             return false;
                         }
                         Parameter p = m_Params[subparam];
@@ -188,7 +188,7 @@ namespace calrivio.UpdateEngine
                         if (p.m_Type == Parameter.TYPE.T_BOOL)
                         {
                             m_Output = "Invalid parameter in ^";
-                            m_Output = crtcmd.Substring(begin_segment);
+                            m_Output += crtcmd.Substring(begin_segment);
                             return false;
                         }
 
@@ -201,7 +201,7 @@ namespace calrivio.UpdateEngine
                     if (crtcmd[begin_segment] == '-')
                     {
                         m_Output = "Invalid parameter in ^";
-                        m_Output = crtcmd.Substring(begin_segment);
+                        m_Output += crtcmd.Substring(begin_segment);
                         return false;
                     }
                     string strTm = string.Empty;
@@ -435,8 +435,27 @@ namespace calrivio.UpdateEngine
         {
             return true;
         }
+        /// <summary>
+        /// Starts a program and does not wait for it; false, with the reason in the output, when
+        /// it can't be started.
+        /// </summary>
         protected bool RunProcess(string szAppName, string szParams, string szCurDir)
         {
+            System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo(szAppName, szParams);
+            info.UseShellExecute = false;
+            if (!string.IsNullOrEmpty(szCurDir))
+            {
+                info.WorkingDirectory = szCurDir;
+            }
+            try
+            {
+                System.Diagnostics.Process.Start(info).Dispose();
+            }
+            catch (Exception e) when (e is System.ComponentModel.Win32Exception || e is InvalidOperationException)
+            {
+                m_Output = e.Message;
+                return false;
+            }
             return true;
         }
         protected void FilloutPath(ref string path)

@@ -63,8 +63,8 @@ namespace calrivio.UpdateEngine
     }
 
     /// <summary>
-    /// Keeps the flow handle given through SetProcessHandle; Execute returns true and does nothing
-    /// else.
+    /// Starts the program with its parameters, then lets the flow given through SetProcessHandle
+    /// go on with its next command.
     /// </summary>
     public class Command_Run : Command
     {
@@ -91,7 +91,7 @@ namespace calrivio.UpdateEngine
 
         public override bool Execute()
         {
-            return true;
+            return DoStart();
         }
 
         private bool DoStart()
@@ -103,10 +103,23 @@ namespace calrivio.UpdateEngine
                 Help_Update.ErrorLn("Command_Run unnamed0 Error");
                 return false;
             }
+            string Param = string.Empty;
+            string Param1 = string.Empty;
+            GetStrParam("unnamed1", ref Param);
+            GetStrParam("unnamed2", ref Param1);
+            FilloutPath(ref Path);
+            FilloutPath(ref Param);
+            FilloutPath(ref Param1);
+            if (!RunProcess(Path, (Param + " " + Param1).Trim(), ""))
+            {
+                return false;
+            }
 
-            // Needs SetProcessHandle to have been called first, because m_hProcess starts out
-            // null.
-            m_hProcess.OnEvent(null);
+            // Only UpdateFlow_Execute sets the handle; the callback flow runs the command alone.
+            if (m_hProcess != null)
+            {
+                m_hProcess.OnEvent(null);
+            }
             return true;
         }
 
@@ -143,7 +156,7 @@ namespace calrivio.UpdateEngine
 
         public override bool Execute()
         {
-            return true;
+            return DoStart();
         }
 
         private bool DoStart()
@@ -155,8 +168,22 @@ namespace calrivio.UpdateEngine
                 Help_Update.ErrorLn("Command_Exec unnamed0 Error");
                 return false;
             }
+            string Param = string.Empty;
+            string Param1 = string.Empty;
+            GetStrParam("unnamed1", ref Param);
+            GetStrParam("unnamed2", ref Param1);
+            FilloutPath(ref Path);
+            FilloutPath(ref Param);
+            FilloutPath(ref Param1);
+            if (!RunProcess(Path, (Param + " " + Param1).Trim(), ""))
+            {
+                return false;
+            }
 
-            m_hProcess.OnEvent(null);
+            if (m_hProcess != null)
+            {
+                m_hProcess.OnEvent(null);
+            }
             return true;
         }
 

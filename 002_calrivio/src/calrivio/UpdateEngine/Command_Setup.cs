@@ -4,8 +4,8 @@ using calrivio.Common;
 namespace calrivio.UpdateEngine
 {
 	/// <summary>
-	/// Console command "setup": unpacks a package into a folder under the application directory on
-	/// a background thread.
+	/// Console command "setup": unpacks a package into a folder under the work directory on a
+	/// background thread.
 	/// </summary>
 	public class Command_Setup : Command
 	{
@@ -18,9 +18,9 @@ namespace calrivio.UpdateEngine
 			DeclareStrParam("", "", false, "dir", Api._GT("目标路径."));
 			DeclareStrParam("", "", false, "overwrite", Api._GT("是否覆盖."));
 
-			// Ends with "/" because the second argument is empty, so the later joins produce a
-			// double slash.
-			m_szWorkDir = string.Format("{0}/{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "");
+			// The work directory, where the download engine puts the packages. Ends with "/"
+			// because the second argument is empty, so the later joins produce a double slash.
+			m_szWorkDir = string.Format("{0}/{1}", Api.GetWorkDir(), "");
 		}
 
 		public override bool Execute()

@@ -148,7 +148,7 @@ namespace calrivio.UpdateEngine
             Singleton<UpdateIni>.Instance.SetString("Login", "server_list", serv_list_url);
 
 	        int nUpdateScheme = 0;  //0-no Nochange  1-change  2-newAdd
-	        path = "ServiceEntry>0>UpdateScheme";
+	        path = "Root>0>ServiceEntry>0>UpdateScheme";
 	        services = root.GetNodeList(path);
 	        if (services == null)
 		        return true;
@@ -201,8 +201,8 @@ namespace calrivio.UpdateEngine
         }
 
         /// <summary>
-        /// Returns true only when the value differs from the current one. For local_version,
-        /// int.Parse throws on a non-numeric value.
+        /// Sets the named field of the project; returns true only when the value differs from the
+        /// current one. For local_version, int.Parse throws on a non-numeric value.
         /// </summary>
         bool ModifyUpdateScheme(UPDATE_PROJECT prj, string name, string val)
         {
@@ -220,29 +220,30 @@ namespace calrivio.UpdateEngine
 		        return true;
 	        }
 
-            String str = string.Empty;
+            String none = null;
+            ref String str = ref none;
 	        if (name == "remote_version")
-		        str = prj.strRemoteUrl;
+		        str = ref prj.strRemoteUrl;
 
 	        if (name == "backup_url")
-		        str = prj.strBackupUrl;
+		        str = ref prj.strBackupUrl;
 
 	        if (name == "temp_dir")
-		        str = prj.strTempDir;
+		        str = ref prj.strTempDir;
 
 	        if (name == "district_limit")
-		        str = prj.strDistrictLimit;
+		        str = ref prj.strDistrictLimit;
 
 	        if (name == "district_allow")
-		        str = prj.strDistrictAllow;
+		        str = ref prj.strDistrictAllow;
 
 	        if (name == "alias")
-		        str = prj.strAlias;
+		        str = ref prj.strAlias;
 
 	        if (name == "show_name")
-		        str = prj.strShowName;
+		        str = ref prj.strShowName;
 
-            if (!string.IsNullOrEmpty(str) && str != val)
+            if (str != null && str != val)
 	        {
 		        str = val;	
 		        return true;

@@ -70,12 +70,13 @@ namespace calrivio.UpdateEngine
             string relativePath,string name,object userdata)
         {
             // Directory visitor. Scanning stops at the first file whose relative path contains
-            // ".nm!" after its first character.
+            // ".nm!" after its first character, and the bool array userdata records it.
             if(isFile)
             {
                 String filter_id = relativePath;
                 if (filter_id.Length > 4 && filter_id.IndexOf(".nm!") > 0 )
                 {
+                    ((Boolean[])userdata)[0] = true;
                     return DFP_RESULT.DFR_BREAK;
                 }
             }
@@ -86,23 +87,22 @@ namespace calrivio.UpdateEngine
         public Boolean has_nm_file()
         {
             string setup_dir = Api.GetWorkDir();
-            Boolean has_file = false;
+            Boolean[] has_file = { false };
 
-            // has_file is boxed into userdata, and the visitor never writes to it. The returned
-            // value is therefore the local false.
+            // The visitor sets has_file[0] when it finds a ".nm!" file.
             CPath.BrowseDirectoryEx(setup_dir,"",new DirFileProc(this.dirFileProc),(object)has_file,1,false,false);
 
-            return has_file;
+            return has_file[0];
         }
 
         ////////////////////////////////////////////////////////////
         private Boolean patch_is_nm_status(String patch_dir)
         {
-            bool has_file = false;
+            bool[] has_file = { false };
 
             CPath.BrowseDirectoryEx(patch_dir,"",new DirFileProc(this.dirFileProc),(object)has_file,1,false,false);
             
-            return has_file;
+            return has_file[0];
         }
 
         /////////////////////////////////////////////////////
@@ -452,15 +452,15 @@ namespace calrivio.UpdateEngine
                 if(m_bOverwrite == false && File.Exists(setup_path))
                     continue;
 
-                bool isMPK = (lower_name.IndexOf(".MPK") >= 0);
+                bool isMPK = (lower_name.IndexOf(".mpk") >= 0);
                 bool isPatchMPK = false;
                 if(isMPK)
                 {
-                    isPatchMPK = (lower_name.IndexOf("PATCH.MPK") >= 0);
+                    isPatchMPK = (lower_name.IndexOf("patch.mpk") >= 0);
                     if(!isPatchMPK)
-                        isPatchMPK = (lower_name.IndexOf("PATCH_U.MPK") >= 0);
+                        isPatchMPK = (lower_name.IndexOf("patch_u.mpk") >= 0);
                     if(!isPatchMPK)
-                        isPatchMPK = (lower_name.IndexOf("PATCH_S.MPK") >= 0);
+                        isPatchMPK = (lower_name.IndexOf("patch_s.mpk") >= 0);
 
                 }
 
@@ -489,7 +489,7 @@ namespace calrivio.UpdateEngine
 
                     String lower_file_name = lower_name;
                     // Entries under DATA/NEICE or DATA/YACE are extracted with forced compression.
-                    if(lower_file_name.IndexOf("DATA/NEICE") >= 0 ||lower_file_name.IndexOf("DATA/YACE")>=0) {
+                    if(lower_file_name.IndexOf("data/neice") >= 0 ||lower_file_name.IndexOf("data/yace")>=0) {
                         force_compress_mask = 1;
                         final_compress_mask = 2;
                     }

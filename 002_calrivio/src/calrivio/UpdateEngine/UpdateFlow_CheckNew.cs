@@ -106,7 +106,7 @@ namespace calrivio.UpdateEngine
             calrivio.Common.Help_Update.GetUpdateEngine().SetLastestVersion(0);
 
             // 从配置文检查版本
-            string district = Singleton<UpdateIni>.Instance.GetString("Login", "server", "");
+            string district = Singleton<UpdateIni>.Instance.GetString("Login", "District", "");
             ulong bytes = 0;
             CPath x = new CPath(project.strTempDir, true, 0, 0);
             x.normalize();
@@ -228,10 +228,10 @@ namespace calrivio.UpdateEngine
         //获得更新相关的消息
         private void SetUpdateInfo(calrivio.Common.REMOTE_VERSION ver)
         {
+            calrivio.Common.Help_Update.GetUpdateEngine().SetRemoteVersion(ver);
             calrivio.Common.REMOTE_VERSION pRemoteVer = calrivio.Common.Help_Update.GetUpdateEngine().GetRemoteVersion();
             if (pRemoteVer == null)
                 calrivio.Common.Help_Update.ErrorLn("UpdateFlow_CheckNew SetUpdateInfo pRemoteVer==null");
-            calrivio.Common.Help_Update.GetUpdateEngine().SetRemoteVersion(ver);
 
             // 如果没有banner则用此项设置Banner
             if (pRemoteVer.strBanner != "")

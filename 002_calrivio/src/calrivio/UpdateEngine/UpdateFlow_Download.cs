@@ -121,15 +121,20 @@ namespace calrivio.UpdateEngine
                 m_strExpectedHash = pRemoteVer.strFileHash;
 
                 m_dwTaskID = calrivio.Common.Help_Update.GetDownloadEngine().CreateHttpDownloadTask(remoteurl, "", strTempDir, true);
+                // The SHA-1 hashes go to the task, whose verifier checks the file once it is down.
                 if (pRemoteVer.strFileHash.Length == 40)
                 {
                     string file_hash = Api.HexString2BinString(pRemoteVer.strFileHash, 20);
+                    calrivio.Common.Help_Update.GetDownloadEngine().SetFileHashInfo(m_dwTaskID, System.Text.Encoding.GetEncoding(28591).GetBytes(file_hash), 20,
+                        (int)calrivio.Common.EMHASH_MODE.HASH_MODE_SHA1, (ulong)pRemoteVer.nFileSize);
                 }
 
                 if (pRemoteVer.strBlockHash.Length != 0 && pRemoteVer.strBlockHash.Length % 40 == 0)
                 {
                     int block_count = pRemoteVer.strBlockHash.Length / 2;
                     string block_hash = Api.HexString2BinString(pRemoteVer.strBlockHash, block_count);
+                    calrivio.Common.Help_Update.GetDownloadEngine().SetFileHashInfo(m_dwTaskID, System.Text.Encoding.GetEncoding(28591).GetBytes(block_hash), (uint)block_count,
+                        (int)calrivio.Common.EMHASH_MODE.HASH_BLOCK_SHA1, (ulong)pRemoteVer.nFileSize);
                 }
             }
             else

@@ -57,8 +57,8 @@ namespace calrivio.UpdateEngine
         }
 
         /// <summary>
-        /// Whatever flag is passed is stored and bState is ignored, so passing any flag other than
-        /// Net clears the callback path in OnResponse.
+        /// Whatever flag is passed is stored and bState is ignored; Net and CHECK_URLVERSION turn
+        /// OnResponse to the callback path.
         /// </summary>
         public void SetFlag(EMUpateFlowFlag flag, bool bState)
         {
@@ -423,9 +423,9 @@ namespace calrivio.UpdateEngine
             #endregion 解析强制更新版本号
 
             // The callback path skips the install check, the validity flag and the empty-list
-            // retry; it runs when the Net flag was set or the retry count reached RetryCount, and
-            // then no UpdateFlow_CheckNew is queued.
-            if (m_UpateFlowFlag == EMUpateFlowFlag.Net || m_nRetryCount >= RetryCount)
+            // retry; it runs when the Net or CHECK_URLVERSION flag was set (CheckNewVersion) or
+            // the retry count reached RetryCount, and then no UpdateFlow_CheckNew is queued.
+            if (m_UpateFlowFlag == EMUpateFlowFlag.Net || m_UpateFlowFlag == EMUpateFlowFlag.CHECK_URLVERSION || m_nRetryCount >= RetryCount)
             {
                 if (m_CallBack != null)
                     m_CallBack.Invoke();

@@ -62,7 +62,7 @@ public class UpdateScheme : Singleton<UpdateScheme>
         m_SchemeVariables[UpdateDef.SCHEME_SYSTEM_DIR] = szSystemDir;
 
         //得到升级方案的全路径，例如\Game\bin\update\UpdateScheme.xml
-        string szSchemeFilePath = szUpdateDir + m_szName;
+        string szSchemeFilePath = szUpdateDir + m_szName + ".xml";
 
         CPath szTmpPath = new CPath("", true, 0, 0);
         CPath.ToggleFullPath(ref szTmpPath);
@@ -126,6 +126,7 @@ public class UpdateScheme : Singleton<UpdateScheme>
         if (string.IsNullOrEmpty(m_szPath))
         {
             callback(false);
+            return;
         }
 
         m_bRet = ReLoad();
@@ -394,7 +395,7 @@ public class UpdateScheme : Singleton<UpdateScheme>
         }
 
         CFile fs = new CFile();
-        fs.Start(szDestPath, szDestDir);
+        fs.Start(szDestPath, szDestDir + "/");
         string str = rootNode.ToString();
         fs.WriteFile(str);
         fs.CloseStreamWriter();
@@ -514,7 +515,7 @@ public class UpdateScheme : Singleton<UpdateScheme>
         {    // 最新拉回来的数据引擎配置表
             CPath szTmpPath = new CPath("", true, 0, 0);
             CPath.ToggleFullPath(ref szTmpPath);
-            path = string.Format("{0}/{1}", szTmpPath.str, m_szName);
+            path = string.Format("{0}/{1}.xml", szTmpPath.str, m_szName);
             xn = Api.GetXmlReaderByPath(path);
 
         }
