@@ -20,6 +20,7 @@ namespace Security.Tests
             Directory.CreateDirectory(Path);
             Directory.SetCurrentDirectory(Path);
             calrivio.Singleton<calrivio.GameIni>.Instance.Open();
+            calrivio.Singleton<calrivio.UpdateIni>.Instance.Open();
         }
 
         public string File(string name) => System.IO.Path.Combine(Path, name);

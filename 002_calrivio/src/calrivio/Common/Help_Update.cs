@@ -6,8 +6,33 @@ namespace calrivio.Common
     /// 取得更新引擎
     /// 返回更新引擎的引用  
     /// </summary>  
-    public partial class Help_Update
+    public class Help_Update
     {
+        public static calrivio.UpdateEngine.CUpdateEngine GetUpdateEngine()
+        {
+            // This cast fails if the engine stored in Api is not a CUpdateEngine.
+            calrivio.UpdateEngine.CUpdateEngine ptrUpdateEngine = (UpdateEngine.CUpdateEngine)calrivio.Api.GetUpdateEngine();
+            return ptrUpdateEngine;
+        }
+
+        public static IDownloadEngine GetDownloadEngine()
+        {
+            IDownloadEngine dl = GetUpdateEngine().GetDownloadEngine();
+            return dl;
+        }
+
+        public static calrivio.IEventEngine GetEventEngine()
+        {
+            calrivio.IEventEngine pEventEngine = GetUpdateEngine().GetEventEngine();
+            return pEventEngine;
+        }
+
+        public static calrivio.CoroutinePoolExecutor GetCoroutinePool()
+        {
+            calrivio.CoroutinePoolExecutor pCoroutinePool = GetUpdateEngine().GetCoroutinePool();
+            return pCoroutinePool;
+        }
+
         /// <summary>
         /// The running update engine's timer axis. When none runs (a caller drives the download
         /// engine alone), the shared Singleton&lt;CTimerManager&gt;, which that caller pumps.
