@@ -289,7 +289,7 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
-        public void CommandLinesTakeSchemeVariables()
+        public void CommandLinesTakeQuotedValuesAndSchemeVariables()
         {
             UpdateScheme.Instance.SetDownloadDir("download/");
             ICommand setvar = new Command_SetVar();
@@ -298,6 +298,11 @@ namespace Security.Tests.Calrivio
             string line = "setup %PKG% game 1";
             UpdateScheme.Instance.ReplaceVariables(ref line);
             Assert.Equal("setup download/1.mpk game 1", line);
+
+            ICommand set = new Command_SetConfig();
+            Assert.True(set.Parse("setconfig Game Name \"two words\" 0"));
+            Assert.True(set.Execute());
+            Assert.Equal("two words", Singleton<GameIni>.Instance.GetString("Name", ""));
 
             ICommand bad = new Command_SetConfig();
             Assert.False(bad.Parse("setconfig -x"));

@@ -231,6 +231,12 @@ namespace calrivio.UpdateEngine
                 }
 
                 crtcmd = crtcmd.Substring(begin_segment + segment_len);
+                // A quoted value ends before its closing quote, which is passed over here so
+                // that it does not open a new quote.
+                if (crtcmd[0] == '"')
+                {
+                    crtcmd = crtcmd.Substring(1);
+                }
             }
 
             // check required parameters
