@@ -191,7 +191,7 @@ namespace WinSDK.Client
 
         public  void onFailure(int errorCode, string msg)
         {
-            Response<bool> res = new Response<bool>();
+            Response<LoginEntity> res = new Response<LoginEntity>();
             res.setErrorCode(errorCode);
             res.setMessage(msg);
             if (support)
@@ -249,7 +249,7 @@ namespace WinSDK.Client
                 IOC.GetService<IEventEngine>().FireExecute((ushort)1, (byte)6, (uint)2, (object)res);
                 ReportHelper.setReport(ReportConstants.REQUEST_PHONE_LOGIN_FAILED, msg, errorCode);
             }
-            else if (reportType == LoginType.TYPE_REGISTER)
+            else if (loginType == LoginType.TYPE_REGISTER)
             {
                 IOC.GetService<IEventEngine>().FireExecute((ushort)1, (byte)2, (uint)2, (object)res);
                 ReportHelper.setReport(ReportConstants.REQUEST_REGISTER_FAILED, msg, errorCode);

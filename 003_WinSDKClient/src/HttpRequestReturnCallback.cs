@@ -25,8 +25,9 @@ namespace WinSDK.Client
         }
         public void onFailure(int errorCode, string msg)
         {
-            // Failures are sent as a string response carrying only the error code and message.
-            Response <string> res = new Response<string>();
+            // Failures are sent as a response of the same type, carrying only the error code and
+            // message.
+            Response<T> res = new Response<T>();
             res.setErrorCode(errorCode);
             res.setMessage(msg);
             IOC.GetService<IEventEngine>().FireExecute((ushort)_eventCode, ((byte)_sourceCode), ((uint)this._sourceFailType), (object)res);

@@ -412,10 +412,11 @@ namespace WinSDK.Client
         }
 
         /// <summary>
-        /// Returns 0 when login UI is off.
+        /// Returns -1 before init and 0 when login UI is off.
         /// </summary>
         public int getIdAuth()
         {
+            if (!mInit) return -1;
             if (mConfig.getLoginUI())
             {
                 return mUserManager.getIdAuth();

@@ -28,18 +28,13 @@ namespace WinSDK.Client
         }
 
         /// <summary>
-        /// Writes 1 before reading, so this always returns 1 whatever was stored earlier.
+        /// The number of this start: 1 until incrementStartNum has stored a count.
         /// </summary>
         public static int getStartNum()
         {
-            Singleton<GameIni>.Instance.SetInt("q1_start_num", 1);
-            return Singleton<GameIni>.Instance.GetInt("q1_start_num", 0);
+            return Singleton<GameIni>.Instance.GetInt("q1_start_num", 1);
         }
 
-        /// <summary>
-        /// Because getStartNum resets the value to 1 first, the stored count after this call is
-        /// always 2.
-        /// </summary>
         public static void incrementStartNum()
         {
             Singleton<GameIni>.Instance.SetInt("q1_start_num", Q1SpUtils.getStartNum() + 1);

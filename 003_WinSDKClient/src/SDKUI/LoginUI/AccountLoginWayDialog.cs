@@ -68,6 +68,9 @@ namespace WinSDK.Client.SDKUI.LoginUI
             else
             {
                 cbc_PrivacyPolicy.Visible = false;
+                // With no policy to agree to, agreement counts as given (as in
+                // AccountRegisterDialog), so the login panels let the user in.
+                Q1SpUtils.savePolicy("SelectPolicy", 1);
             }
 
             var a = configM.needAccountLogin();

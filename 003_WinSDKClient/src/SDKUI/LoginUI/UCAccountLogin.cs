@@ -204,7 +204,7 @@ namespace WinSDK.Client.SDKUI.LoginUI {
                 return;
             }
             if (bSrcType == 4) {
-                var response = pContext as Response<bool>;
+                var response = pContext as Response<LoginEntity>;
                 if (dwSrcID == 1) {
                     // CloseAction is a plain public field and is null until the owner assigns it;
                     // it must be set before this event, Register or Forgot Password can fire.

@@ -221,7 +221,7 @@ namespace WinSDK.Client.SDKUI.LoginUI
                     }
                     if (dwSrcID == 2)
                     {
-                        Response<bool> result = pContext as Response<bool>;
+                        Response<LoginEntity> result = pContext as Response<LoginEntity>;
                         this.Invoke(new Action(() =>
                         {
                             ControlHelper.SetErrorPrompt(label_PhoneTip, result.message);

@@ -71,7 +71,7 @@ namespace WinSDK.Client.SDKUI.PrivacyPolicyUI
             if (f.ShowDialog() == DialogResult.Yes)
             {
                 ReportHelper.track(ReportConstants.PRI_CLICK_AGREEMENT_REFUSE);
-                // Refusal saves 0 for agreement. Both buttons save 0 under "SelectPolicy".
+                // Refusal saves 0 for agreement and for the login dialog's "SelectPolicy" box.
                 Q1SpUtils.saveAgreePrivacyPolicy(0);
                 Q1SpUtils.savePolicy("SelectPolicy", 0);
                 // On refusal the callback fires before this dialog closes. On agreement the dialog
@@ -88,7 +88,7 @@ namespace WinSDK.Client.SDKUI.PrivacyPolicyUI
         {
             ReportHelper.track(ReportConstants.PRI_CLICK_AGREEMENT_AGREE);
             Q1SpUtils.saveAgreePrivacyPolicy(1);
-            Q1SpUtils.savePolicy("SelectPolicy", 0);
+            Q1SpUtils.savePolicy("SelectPolicy", 1);
             Release();
             CallbackManager.getInstance().onAgreeResult(true);
         }

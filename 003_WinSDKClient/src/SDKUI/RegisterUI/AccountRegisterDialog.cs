@@ -231,7 +231,8 @@ namespace WinSDK.Client.SDKUI.RegisterUI
         /// bSrcType selects the request: 1 is the name-existence check and 2 is registration.
         /// dwSrcID selects the outcome: 1 is success and 2 is failure. These pairs must stay in
         /// step with the subscriptions in Init and with the (1, 1) callback built in
-        /// checkUserNameExist. Label updates go through Invoke so they run on the form's thread.
+        /// checkUserNameExist. Label updates and the close go through Invoke so they run on the
+        /// form's thread.
         /// </summary>
         public void OnExecute(ushort wEventID, byte bSrcType, uint dwSrcID, object pContext)
         {
@@ -269,7 +270,7 @@ namespace WinSDK.Client.SDKUI.RegisterUI
                         (int) ReportErrorCode.correct);
                     // Only success closes the dialog. On failure it stays open with the server
                     // message.
-                    Release();
+                    this.Invoke(new Action(Release));
                 }
                 else if (dwSrcID == 2)
                 {
