@@ -6,6 +6,7 @@ Accounts, captcha codes, sessions and orders are kept in memory. A captcha code 
 request and handed back in the reply's message, as a debug server does. Tokens are HS256 JWTs
 with the claims the SDK reads. Business errors come as a non-zero errorCode with HTTP 200.
 The pay page answers unpaid; only a test's own call (POST /_stub/pay) marks an order paid.
+Account API requests are recorded like the logs, so a test can see which were made.
 POST /_stub/set changes the appsetting fields, token lifetimes or the anti-addiction answer.
 """
 import base64
@@ -275,6 +276,7 @@ def account_api(handler, cmd, query, body):
 
 def sdk_route(handler, method, url, body):
     cmd = url.path.split("/api/sdk/v2/", 1)[1]
+    handler.record("sdk", handler.path, body.decode("utf-8", "replace"))
     try:
         data = json.loads(body.decode("utf-8")) if body else {}
     except ValueError:

@@ -8,8 +8,8 @@ engines. Python 3 standard library only.
 Prints "listening on <port>" once it accepts requests. The SDK reaches it through the standard
 proxy setting (http_proxy=http://127.0.0.1:<port>): the request line then carries the whole URL.
 Files under FOLDER are served for any path no other handler takes, with Range requests answered
-as HTTP does. GET /_stub/recorded lists the requests that the log and analytics handlers kept (with the
-"Signature" header of those that carry one).
+as HTTP does. GET /_stub/recorded lists the requests that the account API, log and analytics
+handlers kept (with the "Signature" header of those that carry one).
 """
 import argparse
 import importlib
