@@ -107,11 +107,19 @@ namespace Security.Tests.WinSDK
         }
 
         /// <summary>
-        /// Clicks a button field of a form, on the UI thread, as a user would.
+        /// Clicks a button field of a form or panel, on the UI thread, as a user would.
         /// </summary>
-        public void Click(Form form, string field)
+        public void Click(Control owner, string field)
         {
-            Ui(() => ((Button)form.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).PerformClick());
+            Ui(() => Field<Button>(owner, field).PerformClick());
+        }
+
+        /// <summary>
+        /// A private field of a form or panel (a text box, a button, a panel).
+        /// </summary>
+        public static T Field<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(owner);
         }
 
         public void Dispose()
