@@ -20,7 +20,7 @@ namespace GameHost
 
             public void onLoginCallback(LoginResult result)
             {
-                print("onLoginCallback", result);
+                print("onLoginCallback", result.getResult() + " " + result.getMessage() + " " + result.getUserInfo());
                 if (result.getResult() == 0 && loggedIn != null)
                 {
                     loggedIn(result.getUserInfo());
