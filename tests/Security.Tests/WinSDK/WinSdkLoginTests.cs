@@ -210,6 +210,18 @@ namespace Security.Tests.WinSDK
         }
 
         [Fact]
+        public void Login_WithThePrivacyPolicyOff_IsNotHeldBack()
+        {
+            using (var host = new SdkHost())
+            {
+                new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":{\"isPrivacyPolicy\":0}}");
+                host.Init();
+                Assert.True(host.HasCall("agree:True"));
+                loginAsGuest(host);
+            }
+        }
+
+        [Fact]
         public void AutoLogin_RefreshesTheSavedSessionWithoutTheDialog()
         {
             using (var host = new SdkHost())
