@@ -54,14 +54,18 @@ namespace WinSDK.Client
             {
                 return;
             }
-            // The queue is not locked while this thread and the worker both touch it; callers
-            // should add from a single thread.
-            _ExecuteMethod.Enqueue( executeMethod );
-
-            if ( !_Signal )
+            // Callers add from several threads (the UI thread and the HTTP callbacks): the queue
+            // and the signal are changed under one lock, so the worker never sleeps on a queued
+            // task.
+            lock ( _ExecuteMethod )
             {
-                _Signal = true;
-                _SignalHandler.Set();
+                _ExecuteMethod.Enqueue( executeMethod );
+
+                if ( !_Signal )
+                {
+                    _Signal = true;
+                    _SignalHandler.Set();
+                }
             }
         }
 
@@ -78,17 +82,27 @@ namespace WinSDK.Client
             {
                 // Sleeps only when the queue is empty; Reset comes before WaitOne so a Set from an
                 // earlier cycle does not wake it spuriously.
-                if ( _ExecuteMethod.Count == 0 )
+                bool wait;
+                lock ( _ExecuteMethod )
                 {
-                    _Signal = false;
-                    _SignalHandler.Reset();
+                    wait = _ExecuteMethod.Count == 0;
+                    if ( wait )
+                    {
+                        _Signal = false;
+                        _SignalHandler.Reset();
+                    }
+                }
+                if ( wait )
+                {
                     _SignalHandler.WaitOne();
-
                 }
 
                 Action executeMethod;
 
-                executeMethod = _ExecuteMethod.Dequeue();
+                lock ( _ExecuteMethod )
+                {
+                    executeMethod = _ExecuteMethod.Dequeue();
+                }
 
                 if ( executeMethod != null )
                 {
