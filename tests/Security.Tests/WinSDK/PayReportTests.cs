@@ -99,7 +99,7 @@ namespace Security.Tests.WinSDK
             else
                 HttpRequestHelper.registerByPassword(account, "secret1", false, new DefaultLoginCallback.Builder().SetUserName(account)
                     .SetPassWord("secret1").SetLoginType(LoginType.PASSWORD).SetReportType((int)ReportType.REGISTER_BY_PASSWORD).build());
-            Assert.True(host.HasCall("login:0"));
+            Assert.True(host.HasCall("login:0"), "login " + account);
             return IOC.GetService<UserManager>().getUserInfo().getUserId();
         }
 
@@ -183,23 +183,42 @@ namespace Security.Tests.WinSDK
 
                     login(host, null);
                     host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.True(SdkHost.Until(hint));
+                    Assert.True(SdkHost.Until(hint), "guest hint");
 
                     login(host, "payer02");
                     host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.NotNull(host.Form<AuthenticationDialog>());
+                    Assert.True(host.Form<AuthenticationDialog>() != null, "verification");
                     Assert.False(File.Exists(opened));
 
                     setConfig(host, "{\"visitorPay\":1}");
                     host.Ui(() => Q1PlatformSDK.setEnvironment(4));
                     login(host, null);
                     host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.True(SdkHost.Until(() => File.Exists(opened)));
+                    Assert.True(SdkHost.Until(() => File.Exists(opened)), "pay page");
                 }
                 finally
                 {
                     Environment.SetEnvironmentVariable("PATH", path);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The game's callbacks go through ThreadExecuteHelper: work added while its worker is
+        /// about to sleep still runs.
+        /// </summary>
+        [Fact]
+        public void ThreadExecuteHelper_RunsWorkAddedInBursts()
+        {
+            var helper = new ThreadExecuteHelper();
+            var random = new Random(1);
+            for (int i = 0; i < 2000; i++)
+            {
+                var done = new ManualResetEvent(false);
+                helper.AddMethod(() => { });
+                Thread.SpinWait(random.Next(0, 3000));
+                helper.AddMethod(() => done.Set());
+                Assert.True(done.WaitOne(2000), "work " + i);
             }
         }
 
