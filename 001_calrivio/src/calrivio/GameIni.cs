@@ -1,20 +1,17 @@
 namespace calrivio
 {
     /// <summary>
-    /// The game's persistent settings, kept in game.ini in the work directory. Keys without a
-    /// section belong to [Game]; setconfig commands may write any section.
+    /// Settings kept by section in an ini file in the work directory, loaded on first use.
     /// </summary>
-    public class GameIni : Singleton<GameIni>
+    public class CIniStore<T> : Singleton<T> where T : new()
     {
-        private const string FILE_NAME = "game.ini";
-        private const string SECTION = "Game";
-
-        /// <summary>
-        /// The game's application identifier (package name); the host sets it.
-        /// </summary>
-        public static string ApplicationIdentier = string.Empty;
-
+        private readonly string m_fileName;
         private INIParser m_ini = null;
+
+        protected CIniStore(string fileName)
+        {
+            m_fileName = fileName;
+        }
 
         private INIParser Ini
         {
@@ -32,25 +29,20 @@ namespace calrivio
         public bool Open()
         {
             INIParser ini = new INIParser();
-            ini.Open(Api.GetWorkDir() + FILE_NAME);
+            ini.Open(Api.GetWorkDir() + m_fileName);
             m_ini = ini;
             return true;
         }
 
-        public string GetString(string key, string def)
+        public string GetString(string section, string key, string def)
         {
-            return Ini.ReadValue(SECTION, key, def);
+            return Ini.ReadValue(section, key, def);
         }
 
-        public int GetInt(string key, int def)
+        public int GetInt(string section, string key, int def)
         {
             int value;
-            return int.TryParse(GetString(key, null), out value) ? value : def;
-        }
-
-        public void SetString(string key, string value)
-        {
-            SetString(SECTION, key, value);
+            return int.TryParse(GetString(section, key, null), out value) ? value : def;
         }
 
         public void SetString(string section, string key, string value)
@@ -61,9 +53,47 @@ namespace calrivio
             }
         }
 
+        public void SetInt(string section, string key, int value)
+        {
+            SetString(section, key, value.ToString());
+        }
+    }
+
+    /// <summary>
+    /// The game's persistent settings, kept in game.ini in the work directory. Keys without a
+    /// section belong to [Game]; setconfig commands may write any section.
+    /// </summary>
+    public class GameIni : CIniStore<GameIni>
+    {
+        private const string SECTION = "Game";
+
+        /// <summary>
+        /// The game's application identifier (package name); the host sets it.
+        /// </summary>
+        public static string ApplicationIdentier = string.Empty;
+
+        public GameIni() : base("game.ini")
+        {
+        }
+
+        public string GetString(string key, string def)
+        {
+            return GetString(SECTION, key, def);
+        }
+
+        public int GetInt(string key, int def)
+        {
+            return GetInt(SECTION, key, def);
+        }
+
+        public void SetString(string key, string value)
+        {
+            SetString(SECTION, key, value);
+        }
+
         public void SetInt(string key, int value)
         {
-            SetString(key, value.ToString());
+            SetInt(SECTION, key, value);
         }
     }
 }
