@@ -75,7 +75,7 @@ namespace WinSDK.Client
             if (captchaType == 3)
             {
                 IOC.GetService<IEventEngine>().FireExecute((ushort)2, (byte)8, (uint)2, (object)res);
-                ReportHelper.track(ReportConstants.REQUEST_BIND_ACCOUNT_GETECAPTCHA_SUC, ReportHelper.getPropertiesMap(msg, 0));
+                ReportHelper.track(ReportConstants.REQUEST_BIND_ACCOUNT_GETECAPTCHA_FAILED, ReportHelper.getPropertiesMap(msg, 0));
             }
             else if (captchaType == 5)
             {
@@ -85,12 +85,12 @@ namespace WinSDK.Client
             else if (captchaType == 4)
             {
                 IOC.GetService<IEventEngine>().FireExecute((ushort)2, (byte)17, (uint)2, (object)res);
-                ReportHelper.track(ReportConstants.REQUEST_FINDPW_CAPTCHA_SUC, ReportHelper.getPropertiesMap(msg, 0));
+                ReportHelper.track(ReportConstants.REQUEST_FINDPW_CAPTCHA_FAILED, ReportHelper.getPropertiesMap(msg, 0));
             }
             else if (captchaType == 1)
             {
                 IOC.GetService<IEventEngine>().FireExecute((ushort)2, (byte)11, (uint)2, (object)res);
-                ReportHelper.track(ReportConstants.REQUEST_PHONE_CAPTCHA_SUC, ReportHelper.getPropertiesMap(msg, 0));
+                ReportHelper.track(ReportConstants.REQUEST_PHONE_CAPTCHA_FAILED, ReportHelper.getPropertiesMap(msg, 0));
             }
         }
     }

@@ -91,7 +91,7 @@ namespace Security.Tests.WinSDK
         /// Logs in as the SDK's own dialogs do: the guest button's request, or the register
         /// dialog's (which logs the new account in). Returns the user id.
         /// </summary>
-        private static string login(SdkHost host, string account)
+        internal static string login(SdkHost host, string account)
         {
             lock (host.Calls) host.Calls.Clear();
             if (account == null)
@@ -113,7 +113,7 @@ namespace Security.Tests.WinSDK
         /// Puts an xdg-open first on PATH that writes the URL it is given to the file returned;
         /// the caller restores PATH.
         /// </summary>
-        private static string fakeBrowser(SdkHost host)
+        internal static string fakeBrowser(SdkHost host)
         {
             string bin = host.Dir.File("bin");
             Directory.CreateDirectory(bin);

@@ -12,14 +12,14 @@ namespace Security.Tests.WinSDK
     /// <summary>
     /// What a game gives the SDK for one test: a work directory with SdkConfig.xml, the stand-in
     /// server as the HTTP proxy, a UI thread with a message loop and a callback that records what
-    /// the SDK tells the game. Disposing calls Exit and ends the UI thread.
+    /// the SDK tells the game. Disposing calls Exit. The UI thread is one for all tests and keeps
+    /// running, as a game's does: the SDK's countdown timers post to it after their dialog closed.
     /// </summary>
     public sealed class SdkHost : IDisposable
     {
         public const string APP_KEY = "test-app-key";
 
-        private readonly Thread m_thread;
-        private Control m_ui;
+        private static Control m_ui;
 
         public WorkDir Dir { get; } = new WorkDir();
         public StubServer Server { get; } = new StubServer();
@@ -30,8 +30,8 @@ namespace Security.Tests.WinSDK
             private readonly SdkHost m_host;
             public Callback(SdkHost host) { m_host = host; }
             public void onLoginCallback(LoginResult result) { m_host.add("login:" + result.getResult()); }
-            public void onAuthCallback(AuthResult authResult) { m_host.add("auth"); }
-            public void onBindingCallback(BindingResult bindingResult) { m_host.add("binding"); }
+            public void onAuthCallback(AuthResult authResult) { m_host.add("auth:" + authResult.getResult()); }
+            public void onBindingCallback(BindingResult bindingResult) { m_host.add("binding:" + bindingResult.getResult()); }
             public void onAgreePriCallback(bool isAgree) { m_host.add("agree:" + isAgree); }
             public void onPayCallback(bool isSuccess) { m_host.add("pay:" + isSuccess); }
         }
@@ -43,17 +43,18 @@ namespace Security.Tests.WinSDK
                 "<Q1_APPKEY>" + APP_KEY + "</Q1_APPKEY><Q1_Pid>7</Q1_Pid>" +
                 "<Q1_THINKING_APPID>t1</Q1_THINKING_APPID><Q1_THINKING_URL>http://analytics.test.gamevendor.example:800/report/thinking</Q1_THINKING_URL></SdkConfig>");
             WebRequest.DefaultWebProxy = new WebProxy(Server.Url);
+            if (m_ui != null) return;
             var ready = new ManualResetEvent(false);
-            m_thread = new Thread(() =>
+            var thread = new Thread(() =>
             {
                 m_ui = new Control();
                 IntPtr handle = m_ui.Handle;
                 ready.Set();
                 Application.Run();
             });
-            m_thread.SetApartmentState(ApartmentState.STA);
-            m_thread.IsBackground = true;
-            m_thread.Start();
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
             ready.WaitOne();
         }
 
@@ -125,8 +126,6 @@ namespace Security.Tests.WinSDK
         public void Dispose()
         {
             try { Ui(() => Q1PlatformSDK.Exit()); } catch (Exception) { }
-            try { m_ui.Invoke(new Action(Application.ExitThread)); } catch (Exception) { }
-            m_thread.Join(5000);
             WebRequest.DefaultWebProxy = null;
             Server.Dispose();
             Dir.Dispose();

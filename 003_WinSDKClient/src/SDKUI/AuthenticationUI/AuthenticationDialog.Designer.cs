@@ -36,7 +36,8 @@ namespace WinSDK.Client.SDKUI.AuthenticationUI
 
             authentication.SuccessAction = () =>
             {
-                this.Release();    //关闭界面
+                // The reply comes on a worker thread: the dialog closes on its own thread.
+                this.Invoke(new Action(this.Release));    //关闭界面
             };
 
             authentication.CloseAction = () =>

@@ -162,7 +162,7 @@ namespace WinSDK.Client.SDKUI.BindUI
         /// </summary>
         public void OnExecute(ushort wEventID, byte bSrcType, uint dwSrcID, object pContext)
         {
-            if (bSrcType == EventMainTypes.MAIN_REQUEST_CHECK)
+            if (bSrcType == CommonRequestServerType.SERVER_REQUEST_CHECK)
             {
                 Response<bool> responseRegisterCheckExist = pContext as Response<bool>;
                 if (dwSrcID == EventConstants.ACCOUNT_REGISTER_CHECK_EXIST_SUC)

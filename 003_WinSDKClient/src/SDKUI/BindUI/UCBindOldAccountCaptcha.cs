@@ -133,7 +133,8 @@ namespace WinSDK.Client.SDKUI.BindUI
             // For 2/8 a success needs no action, and only a failure message is shown.
             if (wEventID == 2 && bSrcType == 8)
             {
-                var varContext = pContext as Response<String>;
+                // DefaultCodeCallback reports a failure as a Response<bool>.
+                var varContext = pContext as Response<bool>;
                 if (dwSrcID == 1u)//请求成功
                 {
                     return;

@@ -58,8 +58,12 @@ namespace WinSDK.Client.SDKUI.BindUI
                     bindOldAccountCaptcha = new UCBindOldAccountCaptcha(username);
                     bindOldAccountCaptcha.CloseAction = () =>
                     {
-                        this.panel_loginType.Controls.Clear();
-                        this.Release();
+                        // The reply comes on a worker thread: the dialog closes on its own thread.
+                        this.Invoke(new Action(() =>
+                        {
+                            this.panel_loginType.Controls.Clear();
+                            this.Release();
+                        }));
                     };
                     bindOldAccountCaptcha.BackAction = () =>
                     {
@@ -81,8 +85,12 @@ namespace WinSDK.Client.SDKUI.BindUI
                     this.bindOldAccountPassword = new UCBindOldAccountPassword(username);
                     this.bindOldAccountPassword.CloseAction = () =>
                     {
-                        this.panel_loginType.Controls.Clear();
-                        this.Release();
+                        // The reply comes on a worker thread: the dialog closes on its own thread.
+                        this.Invoke(new Action(() =>
+                        {
+                            this.panel_loginType.Controls.Clear();
+                            this.Release();
+                        }));
                     };
                     this.bindOldAccountPassword.BackAction = () =>
                     {

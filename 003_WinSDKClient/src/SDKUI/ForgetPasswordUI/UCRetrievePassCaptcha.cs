@@ -87,10 +87,12 @@ namespace WinSDK.Client.SDKUI.ForgetPasswordUI {
             // A successful resend is only reported. A failed resend shows the server message on
             // label_tipCaptcha.
             if(wEventID == 2 && bSrcType == 17) {
-                Response<string> response = pContext as Response<string>;
                 if(dwSrcID == 1u) {
+                    Response<string> response = pContext as Response<string>;
                     ReportHelper.setReport(ReportConstants.REQUEST_BIND_GET_CAPTCHA_SUC, response.getMessage(), response.getErrorCode());
                 } else if(dwSrcID == 2u) {
+                    // DefaultCodeCallback reports a failure as a Response<bool>.
+                    Response<bool> response = pContext as Response<bool>;
                     ReportHelper.setReport(ReportConstants.REQUEST_BIND_GET_CAPTCHA_FAILED, response.getMessage(), response.getErrorCode());
                     this.Invoke(new Action(() => {
                         ControlHelper.SetErrorPrompt(label_tipCaptcha, response.message);
