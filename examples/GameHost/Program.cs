@@ -14,20 +14,23 @@ namespace GameHost
         private class Callback : Q1Callback
         {
             /// <summary>
-            /// What the game does once its user is logged in.
+            /// What the game does once its user is logged in (once: a later login, such as a
+            /// refreshed session, is only printed).
             /// </summary>
             public Action<UserInfo> loggedIn;
 
             public void onLoginCallback(LoginResult result)
             {
                 print("onLoginCallback", result.getResult() + " " + result.getMessage() + " " + result.getUserInfo());
-                if (result.getResult() == 0 && loggedIn != null)
+                Action<UserInfo> then = loggedIn;
+                if (result.getResult() == 0 && then != null)
                 {
-                    loggedIn(result.getUserInfo());
+                    loggedIn = null;
+                    then(result.getUserInfo());
                 }
             }
-            public void onAuthCallback(AuthResult authResult) { print("onAuthCallback", authResult); }
-            public void onBindingCallback(BindingResult bindingResult) { print("onBindingCallback", bindingResult); }
+            public void onAuthCallback(AuthResult authResult) { print("onAuthCallback", authResult.getResult() + " " + authResult.getMessage() + " age " + authResult.getAge()); }
+            public void onBindingCallback(BindingResult bindingResult) { print("onBindingCallback", bindingResult.getResult() + " " + bindingResult.getMessage()); }
             public void onAgreePriCallback(bool isAgree) { print("onAgreePriCallback", isAgree); }
             public void onPayCallback(bool isSuccess) { print("onPayCallback", isSuccess); }
 
@@ -66,14 +69,18 @@ namespace GameHost
                 case "register": Q1PlatformSDK.register(); break;
                 case "switchAccount": Q1PlatformSDK.switchAccount(); break;
                 case "logout": Q1PlatformSDK.logout(); break;
-                case "authentication": Q1PlatformSDK.authentication(); break;
+                case "authentication": afterLogin(callback, window, user => Q1PlatformSDK.authentication()); break;
+                case "getIdAuth": afterLogin(callback, window, user => Console.WriteLine("getIdAuth: " + Q1PlatformSDK.getIdAuth())); break;
                 case "RetrievePassWord": Q1PlatformSDK.RetrievePassWord(); break;
-                case "BindingPhone": Q1PlatformSDK.BindingPhone(); break;
+                case "BindingPhone": afterLogin(callback, window, user => Q1PlatformSDK.BindingPhone()); break;
+                case "bindOldAccount":
+                    // No Q1PlatformSDK call opens the binding of an old account to a guest: the
+                    // game asks the SDK's view manager for it.
+                    afterLogin(callback, window, user => IOC.GetService<ViewManager>().showBindAccount());
+                    break;
                 case "ShowFloatBall": Q1PlatformSDK.ShowFloatBall(); break;
                 case "pay":
-                    // A game pays for its logged-in user: log in (a saved session logs in without
-                    // the dialog), then pay on the UI thread.
-                    callback.loggedIn = user => window.BeginInvoke((Action)(() =>
+                    afterLogin(callback, window, user =>
                     {
                         PayParams pay = new PayParams()
                         {
@@ -88,8 +95,7 @@ namespace GameHost
                             serverId = 1,
                         };
                         Q1PlatformSDK.pay(pay);
-                    }));
-                    Q1PlatformSDK.login();
+                    });
                     break;
                 case "openLink": Q1PlatformSDK.openLink(args.Length > 1 ? args[1] : "http://www.example.com/"); break;
                 case "showPrivacyPolicyView": Q1PlatformSDK.showPrivacyPolicyView(); break;
@@ -106,6 +112,16 @@ namespace GameHost
 
             Application.Run(window);
             return 0;
+        }
+
+        /// <summary>
+        /// What a game does for its logged-in user: log in (a saved session logs in without the
+        /// dialog), then make the call on the UI thread.
+        /// </summary>
+        private static void afterLogin(Callback callback, Form window, Action<UserInfo> call)
+        {
+            callback.loggedIn = user => window.BeginInvoke((Action)(() => call(user)));
+            Q1PlatformSDK.login();
         }
 
         /// <summary>
