@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -180,54 +179,12 @@ namespace Security.Tests.WinSDK
             using (var host = new SdkHost())
             {
                 host.Init();
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                string request = null;
-                var thread = new Thread(() =>
-                {
-                    using (var client = listener.AcceptTcpClient())
-                    {
-                        var stream = client.GetStream();
-                        var text = new StringBuilder();
-                        var buffer = new byte[8192];
-                        bool continued = false;
-                        while (true)
-                        {
-                            text.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
-                            string s = text.ToString();
-                            int end = s.IndexOf("\r\n\r\n");
-                            if (end < 0) continue;
-                            if (s.IndexOf("Expect: 100-continue", StringComparison.OrdinalIgnoreCase) >= 0 && !continued)
-                            {
-                                byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-                                stream.Write(go, 0, go.Length);
-                                continued = true;
-                                continue;
-                            }
-                            int length = int.Parse(s.Split('\n').First(l => l.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)).Substring(15).Trim());
-                            if (Encoding.UTF8.GetByteCount(s) - end - 4 >= length) break;
-                        }
-                        request = text.ToString();
-                        byte[] reply = Encoding.UTF8.GetBytes("{\"result\":null,\"errorCode\":1,\"message\":\"x\"}");
-                        var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + reply.Length + "\r\nConnection: close\r\n\r\n");
-                        stream.Write(head, 0, head.Length);
-                        stream.Write(reply, 0, reply.Length);
-                    }
-                });
-                thread.Start();
-                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
-                try
-                {
-                    HttpRequestHelper.loginByPassword("player01", "secret1", new HttpRequestReturnCallback<LoginEntity>(1, 4));
-                    thread.Join(10000);
-                }
-                finally
-                {
-                    listener.Stop();
-                }
+                HttpRequestHelper.loginByPassword("player01", "secret1", new HttpRequestReturnCallback<LoginEntity>(1, 4));
 
-                var uri = new Uri(request.Substring(5, request.IndexOf(" HTTP/1.1") - 5));
-                string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
+                var request = Newtonsoft.Json.Linq.JArray.Parse(host.Server.Get("_stub/recorded"))
+                    .Last(r => ((string)r["url"]).Contains("/accounts/action/login/account"));
+                var uri = new Uri((string)request["url"]);
+                string body = (string)request["body"];
                 var query = HttpUtility.ParseQueryString(uri.Query);
                 var signed = query.AllKeys.Where(k => k != "sign").ToDictionary(k => k, k => query[k]);
                 signed["body"] = body;
