@@ -96,7 +96,8 @@ namespace Security.Tests.Calrivio
             timers.AddTimer(endless, 2, 50, "endless");
             Assert.False(timers.AddTimer(counted, 1, 50, 3, "same id again"));
 
-            while (Environment.TickCount - start < 600)
+            // run until the endless timer has outlived the counted one, however slow the machine
+            while (endless.Ticks.Count < 6 && Environment.TickCount - start < 10000)
             {
                 timers.Dispatch();
                 Thread.Sleep(5);
@@ -110,7 +111,9 @@ namespace Security.Tests.Calrivio
             Assert.Equal(3, counted.Ticks.Count);
             Assert.True(counted.Ticks[0] - start >= 50);
             Assert.True(counted.Ticks[1] - counted.Ticks[0] >= 50);
-            Assert.InRange(after, 6, 12);
+            Assert.Equal(6, after);
+            for (int i = 1; i < after; i++)
+                Assert.True(endless.Ticks[i] - endless.Ticks[i - 1] >= 50);
             Assert.Equal(after, endless.Ticks.Count);
         }
     }

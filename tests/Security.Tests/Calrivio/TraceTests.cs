@@ -65,15 +65,23 @@ namespace Security.Tests.Calrivio
                     TRACE.DebugLog("over the wire");
                     var stream = client.GetStream();
                     stream.ReadTimeout = 5000;
-                    var head = new byte[3];
-                    Assert.Equal(3, stream.Read(head, 0, 3));
-                    int len = head[0] | head[1] << 8;
-                    var text = new byte[len - 1];
-                    int got = 0;
-                    while (got < text.Length)
-                        got += stream.Read(text, got, text.Length - got);
-                    Assert.Equal((byte)EMTraceLevel.Info, head[2]);
-                    Assert.EndsWith(" over the wire", Encoding.UTF8.GetString(text));
+                    // other tests trace at the same time: read frames until this one's
+                    string line;
+                    byte level;
+                    do
+                    {
+                        var head = new byte[3];
+                        Assert.Equal(3, stream.Read(head, 0, 3));
+                        int len = head[0] | head[1] << 8;
+                        var text = new byte[len - 1];
+                        int got = 0;
+                        while (got < text.Length)
+                            got += stream.Read(text, got, text.Length - got);
+                        level = head[2];
+                        line = Encoding.UTF8.GetString(text);
+                        Assert.DoesNotContain("below the level", line);
+                    } while (!line.EndsWith(" over the wire"));
+                    Assert.Equal((byte)EMTraceLevel.Info, level);
                 }
                 module.Release();
                 peer.Stop();
