@@ -65,7 +65,7 @@ namespace Security.Tests.Calrivio
                     TRACE.DebugLog("over the wire");
                     var stream = client.GetStream();
                     stream.ReadTimeout = 5000;
-                    // other tests trace at the same time: read frames until this one's
+                    // threads that earlier tests started may still trace: read frames until this one's
                     string line;
                     byte level;
                     do

@@ -191,55 +191,47 @@ namespace Security.Tests.WinSDK
         [Fact]
         public void RetrievePassword_SendsTheCodeToTheSecurePhoneChecksItAndLogsInWithTheNewPassword()
         {
-            string path = Environment.GetEnvironmentVariable("PATH");
             using (var host = new SdkHost())
             {
-                try
-                {
-                    host.Init();
-                    PayReportTests.login(host, "nophone01");
-                    PayReportTests.login(host, "finder01");
-                    bindPhone("13800000001");
-                    host.Ui(Q1PlatformSDK.logout);
+                host.Init();
+                PayReportTests.login(host, "nophone01");
+                PayReportTests.login(host, "finder01");
+                bindPhone("13800000001");
+                host.Ui(Q1PlatformSDK.logout);
 
-                    host.Ui(Q1PlatformSDK.RetrievePassWord);
-                    var dialog = host.Form<RetrievePassDialog>();
-                    var input = SdkHost.Field<UCRetrieveInputAccount>(dialog, "retrieveInputAccount");
-                    fill(host, input, "tbx_AccountRegister", "nobody01");
-                    host.Click(input, "btn_Nextstep");
-                    Assert.True(shown(host, "没有此账户"));
-                    fill(host, input, "tbx_AccountRegister", "nophone01");
-                    host.Click(input, "btn_Nextstep");
-                    Assert.True(shown(host, "账号未绑定安全手机"));
+                host.Ui(Q1PlatformSDK.RetrievePassWord);
+                var dialog = host.Form<RetrievePassDialog>();
+                var input = SdkHost.Field<UCRetrieveInputAccount>(dialog, "retrieveInputAccount");
+                fill(host, input, "tbx_AccountRegister", "nobody01");
+                host.Click(input, "btn_Nextstep");
+                Assert.True(shown(host, "没有此账户"));
+                fill(host, input, "tbx_AccountRegister", "nophone01");
+                host.Click(input, "btn_Nextstep");
+                Assert.True(shown(host, "账号未绑定安全手机"));
 
-                    var code = new Code(1, (byte)EventBaseDef.REQUEST_EVENT_SRC_FORGET_PW);
-                    fill(host, input, "tbx_AccountRegister", "finder01");
-                    host.Click(input, "btn_Nextstep");
-                    var captcha = shownIn<UCRetrievePassCaptcha>(host, dialog);
-                    fill(host, captcha, "tbx_Captcha", code.Value);
-                    host.Click(captcha, "btn_Bind");
-                    var password = shownIn<UCInputNewAccountPassword>(host, dialog);
-                    fill(host, password, "tbx_Password", "newpass1");
-                    lock (host.Calls) host.Calls.Clear();
-                    host.Click(password, "btn_Bind");
+                var code = new Code(1, (byte)EventBaseDef.REQUEST_EVENT_SRC_FORGET_PW);
+                fill(host, input, "tbx_AccountRegister", "finder01");
+                host.Click(input, "btn_Nextstep");
+                var captcha = shownIn<UCRetrievePassCaptcha>(host, dialog);
+                fill(host, captcha, "tbx_Captcha", code.Value);
+                host.Click(captcha, "btn_Bind");
+                var password = shownIn<UCInputNewAccountPassword>(host, dialog);
+                fill(host, password, "tbx_Password", "newpass1");
+                lock (host.Calls) host.Calls.Clear();
+                host.Click(password, "btn_Bind");
 
-                    Assert.True(host.HasCall("login:0"));
-                    Assert.Equal("finder01", IOC.GetService<UserManager>().getUserInfo().getUserName());
-                    Assert.True(SdkHost.Until(() => host.Ui(() => dialog.IsDisposed)));
+                Assert.True(host.HasCall("login:0"));
+                Assert.Equal("finder01", IOC.GetService<UserManager>().getUserInfo().getUserName());
+                Assert.True(SdkHost.Until(() => host.Ui(() => dialog.IsDisposed)));
 
-                    // "Need help" opens the user centre.
-                    string opened = PayReportTests.fakeBrowser(host);
-                    host.Ui(Q1PlatformSDK.RetrievePassWord);
-                    dialog = host.Form<RetrievePassDialog>();
-                    host.Click(SdkHost.Field<UCRetrieveInputAccount>(dialog, "retrieveInputAccount"), "btn_NeedHelp");
-                    host.Click(shownIn<UCRetrievePassNeedHelp>(host, dialog), "btn_GotoAccountCenter");
-                    Assert.True(SdkHost.Until(() => File.Exists(opened)));
-                    Assert.Equal("http://passport.test.gamevendor.example:800/", File.ReadAllText(opened).Trim());
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("PATH", path);
-                }
+                // "Need help" opens the user centre.
+                string opened = host.FakeBrowser();
+                host.Ui(Q1PlatformSDK.RetrievePassWord);
+                dialog = host.Form<RetrievePassDialog>();
+                host.Click(SdkHost.Field<UCRetrieveInputAccount>(dialog, "retrieveInputAccount"), "btn_NeedHelp");
+                host.Click(shownIn<UCRetrievePassNeedHelp>(host, dialog), "btn_GotoAccountCenter");
+                Assert.True(SdkHost.Until(() => File.Exists(opened)));
+                Assert.Equal("http://passport.test.gamevendor.example:800/", File.ReadAllText(opened).Trim());
             }
         }
 

@@ -113,16 +113,6 @@ namespace Security.Tests.WinSDK
         /// Puts an xdg-open first on PATH that writes the URL it is given to the file returned;
         /// the caller restores PATH.
         /// </summary>
-        internal static string fakeBrowser(SdkHost host)
-        {
-            string bin = host.Dir.File("bin");
-            Directory.CreateDirectory(bin);
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + host.Dir.File("opened.txt") + "\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
-            return host.Dir.File("opened.txt");
-        }
-
         private static void setConfig(SdkHost host, string json)
         {
             new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":" + json + "}");
@@ -131,34 +121,26 @@ namespace Security.Tests.WinSDK
         [Fact]
         public void Pay_OpensTheUnpaidPayPageOfTheLoggedInUserAndReportsTheBeginOnce()
         {
-            string path = Environment.GetEnvironmentVariable("PATH");
             using (var host = new SdkHost())
             {
-                try
-                {
-                    string opened = fakeBrowser(host);
-                    setConfig(host, "{\"payAuthenticate\":1}");
-                    host.Init();
-                    string userId = login(host, "payer01");
-                    PayParams pay = payParams(userId);
-                    host.Ui(() => Q1PlatformSDK.pay(pay));
+                string opened = host.FakeBrowser();
+                setConfig(host, "{\"payAuthenticate\":1}");
+                host.Init();
+                string userId = login(host, "payer01");
+                PayParams pay = payParams(userId);
+                host.Ui(() => Q1PlatformSDK.pay(pay));
 
-                    Assert.True(SdkHost.Until(() => File.Exists(opened)));
-                    string url = File.ReadAllText(opened).Trim();
-                    Assert.StartsWith(PAY_HOST + "?UserID=" + userId + "&money=6&GameID=1001&serverid=1&OrderItem=gems&OrderNO=" + pay.orderNo, url);
-                    string page = new WebClient { Encoding = Encoding.UTF8 }.DownloadString(url);
-                    Assert.Contains(pay.orderNo, page);
-                    Assert.Contains("未支付", page);
+                Assert.True(SdkHost.Until(() => File.Exists(opened)));
+                string url = File.ReadAllText(opened).Trim();
+                Assert.StartsWith(PAY_HOST + "?UserID=" + userId + "&money=6&GameID=1001&serverid=1&OrderItem=gems&OrderNO=" + pay.orderNo, url);
+                string page = new WebClient { Encoding = Encoding.UTF8 }.DownloadString(url);
+                Assert.Contains(pay.orderNo, page);
+                Assert.Contains("未支付", page);
 
-                    Assert.True(SdkHost.Until(() => logs(host, "AddAppLoginLog", "payBegin").Count > 0 && events(host).Contains("q1_pay_begin")));
-                    Thread.Sleep(1000);
-                    Assert.Single(logs(host, "AddAppLoginLog", "payBegin"));
-                    Assert.Single(events(host), "q1_pay_begin");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("PATH", path);
-                }
+                Assert.True(SdkHost.Until(() => logs(host, "AddAppLoginLog", "payBegin").Count > 0 && events(host).Contains("q1_pay_begin")));
+                Thread.Sleep(1000);
+                Assert.Single(logs(host, "AddAppLoginLog", "payBegin"));
+                Assert.Single(events(host), "q1_pay_begin");
             }
         }
 
@@ -170,36 +152,28 @@ namespace Security.Tests.WinSDK
         [Fact]
         public void Pay_ChoosesTheGuestHintTheVerificationOrThePayPage()
         {
-            string path = Environment.GetEnvironmentVariable("PATH");
             using (var host = new SdkHost())
             {
-                try
-                {
-                    string opened = fakeBrowser(host);
-                    Func<bool> hint = () => host.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible &&
-                        f.Controls.OfType<Label>().Any(l => l.Text.StartsWith("游客账号无法充值"))));
-                    setConfig(host, "{\"visitorPay\":2,\"payAuthenticate\":2}");
-                    host.Init();
+                string opened = host.FakeBrowser();
+                Func<bool> hint = () => host.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible &&
+                    f.Controls.OfType<Label>().Any(l => l.Text.StartsWith("游客账号无法充值"))));
+                setConfig(host, "{\"visitorPay\":2,\"payAuthenticate\":2}");
+                host.Init();
 
-                    login(host, null);
-                    host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.True(SdkHost.Until(hint), "guest hint");
+                login(host, null);
+                host.Ui(() => Q1PlatformSDK.pay(payParams("")));
+                Assert.True(SdkHost.Until(hint), "guest hint");
 
-                    login(host, "payer02");
-                    host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.True(host.Form<AuthenticationDialog>() != null, "verification");
-                    Assert.False(File.Exists(opened));
+                login(host, "payer02");
+                host.Ui(() => Q1PlatformSDK.pay(payParams("")));
+                Assert.True(host.Form<AuthenticationDialog>() != null, "verification");
+                Assert.False(File.Exists(opened));
 
-                    setConfig(host, "{\"visitorPay\":1}");
-                    host.Ui(() => Q1PlatformSDK.setEnvironment(4));
-                    login(host, null);
-                    host.Ui(() => Q1PlatformSDK.pay(payParams("")));
-                    Assert.True(SdkHost.Until(() => File.Exists(opened)), "pay page");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("PATH", path);
-                }
+                setConfig(host, "{\"visitorPay\":1}");
+                host.Ui(() => Q1PlatformSDK.setEnvironment(4));
+                login(host, null);
+                host.Ui(() => Q1PlatformSDK.pay(payParams("")));
+                Assert.True(SdkHost.Until(() => File.Exists(opened)), "pay page");
             }
         }
 

@@ -20,6 +20,7 @@ namespace Security.Tests.WinSDK
         public const string APP_KEY = "test-app-key";
 
         private static Control m_ui;
+        private string m_path;
 
         public WorkDir Dir { get; } = new WorkDir();
         public StubServer Server { get; } = new StubServer();
@@ -123,8 +124,24 @@ namespace Security.Tests.WinSDK
             return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(owner);
         }
 
+        /// <summary>
+        /// Puts first on PATH, until Dispose, an xdg-open that writes the URL it is given to the
+        /// file whose name it returns, as a browser would open it.
+        /// </summary>
+        public string FakeBrowser()
+        {
+            string bin = Dir.File("bin");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + Dir.File("opened.txt") + "\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
+            m_path = m_path ?? Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + m_path);
+            return Dir.File("opened.txt");
+        }
+
         public void Dispose()
         {
+            if (m_path != null) Environment.SetEnvironmentVariable("PATH", m_path);
             try { Ui(() => Q1PlatformSDK.Exit()); } catch (Exception) { }
             WebRequest.DefaultWebProxy = null;
             Server.Dispose();

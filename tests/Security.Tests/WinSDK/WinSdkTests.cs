@@ -123,23 +123,11 @@ namespace Security.Tests.WinSDK
         {
             using (var host = new SdkHost())
             {
-                string bin = host.Dir.File("bin");
-                Directory.CreateDirectory(bin);
-                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + host.Dir.File("opened.txt") + "\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
-                string path = Environment.GetEnvironmentVariable("PATH");
-                Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
-                try
-                {
-                    host.Init();
-                    host.Ui(() => Q1PlatformSDK.openLink("http://www.example.com/help"));
-                    Assert.True(SdkHost.Until(() => File.Exists(host.Dir.File("opened.txt"))));
-                    Assert.Equal("http://www.example.com/help", File.ReadAllText(host.Dir.File("opened.txt")).Trim());
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("PATH", path);
-                }
+                string opened = host.FakeBrowser();
+                host.Init();
+                host.Ui(() => Q1PlatformSDK.openLink("http://www.example.com/help"));
+                Assert.True(SdkHost.Until(() => File.Exists(opened)));
+                Assert.Equal("http://www.example.com/help", File.ReadAllText(opened).Trim());
             }
         }
 
