@@ -464,6 +464,21 @@ namespace calrivio.UpdateEngine
             }
             return true;
         }
+        /// <summary>
+        /// Starts the program of a "run" or "exec" command with its two optional parameters, the
+        /// scheme's variables filled in.
+        /// </summary>
+        protected bool RunDeclaredProcess(string Path)
+        {
+            string Param = string.Empty;
+            string Param1 = string.Empty;
+            GetStrParam("unnamed1", ref Param);
+            GetStrParam("unnamed2", ref Param1);
+            FilloutPath(ref Path);
+            FilloutPath(ref Param);
+            FilloutPath(ref Param1);
+            return RunProcess(Path, (Param + " " + Param1).Trim(), "");
+        }
         protected void FilloutPath(ref string path)
         {
             Singleton<UpdateScheme>.Instance.ReplaceVariables(ref path);

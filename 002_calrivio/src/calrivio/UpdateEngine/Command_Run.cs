@@ -103,14 +103,7 @@ namespace calrivio.UpdateEngine
                 Help_Update.ErrorLn("Command_Run unnamed0 Error");
                 return false;
             }
-            string Param = string.Empty;
-            string Param1 = string.Empty;
-            GetStrParam("unnamed1", ref Param);
-            GetStrParam("unnamed2", ref Param1);
-            FilloutPath(ref Path);
-            FilloutPath(ref Param);
-            FilloutPath(ref Param1);
-            if (!RunProcess(Path, (Param + " " + Param1).Trim(), ""))
+            if (!RunDeclaredProcess(Path))
             {
                 return false;
             }
@@ -168,14 +161,7 @@ namespace calrivio.UpdateEngine
                 Help_Update.ErrorLn("Command_Exec unnamed0 Error");
                 return false;
             }
-            string Param = string.Empty;
-            string Param1 = string.Empty;
-            GetStrParam("unnamed1", ref Param);
-            GetStrParam("unnamed2", ref Param1);
-            FilloutPath(ref Path);
-            FilloutPath(ref Param);
-            FilloutPath(ref Param1);
-            if (!RunProcess(Path, (Param + " " + Param1).Trim(), ""))
+            if (!RunDeclaredProcess(Path))
             {
                 return false;
             }
