@@ -19,8 +19,6 @@ namespace SevenZip.Compression.LZMA
     /// </summary>
     public class Encoder : ICoder, ISetCoderProperties, IWriteCoderProperties
     {
-        private const int CHUNK_SIZE = 64 * 1024;
-
         private int m_nDictionarySize = 1 << 22;
         private int m_nNumFastBytes = 32;
         private bool m_bEndMarker = false;
@@ -68,27 +66,15 @@ namespace SevenZip.Compression.LZMA
         public IEnumerator AsynCode(Stream inStream, Stream outStream, Int64 inSize, Int64 outSize, ICodeProgress progress, int nMaxTick)
         {
             long outStart = outStream.CanSeek ? outStream.Position : 0;
-            long total = 0;
-            byte[] buffer = new byte[CHUNK_SIZE];
-            int frameStart = Api.GetTickCount();
             using (LzmaStream lzma = new LzmaStream(GetProperties(), false, outStream))
             {
-                while (inSize < 0 || total < inSize)
+                IEnumerator it = Pump.Copy(inStream, lzma, inSize, nMaxTick, total =>
                 {
-                    int want = inSize < 0 ? buffer.Length : (int)Math.Min(buffer.Length, inSize - total);
-                    int read = inStream.Read(buffer, 0, want);
-                    if (read <= 0)
-                        break;
-                    lzma.Write(buffer, 0, read);
-                    total += read;
                     if (progress != null)
                         progress.SetProgress(total, outStream.CanSeek ? outStream.Position - outStart : -1);
-                    if (Api.GetTickCount() - frameStart >= nMaxTick)
-                    {
-                        yield return new WaitForOneFrame();
-                        frameStart = Api.GetTickCount();
-                    }
-                }
+                });
+                while (it.MoveNext())
+                    yield return it.Current;
             }
         }
 
@@ -104,8 +90,6 @@ namespace SevenZip.Compression.LZMA
     /// </summary>
     public class Decoder : ICoder, ISetDecoderProperties
     {
-        private const int CHUNK_SIZE = 64 * 1024;
-
         private byte[] m_properties = null;
 
         public void SetDecoderProperties(byte[] properties)
@@ -130,20 +114,40 @@ namespace SevenZip.Compression.LZMA
         public IEnumerator AsynCode(Stream inStream, Stream outStream, Int64 inSize, Int64 outSize, ICodeProgress progress, int nMaxTick)
         {
             long inStart = inStream.CanSeek ? inStream.Position : 0;
+            LzmaStream lzma = new LzmaStream(m_properties, inStream, -1, outSize);
+            IEnumerator it = Pump.Copy(lzma, outStream, outSize, nMaxTick, total =>
+            {
+                if (progress != null)
+                    progress.SetProgress(inStream.CanSeek ? inStream.Position - inStart : -1, total);
+            });
+            while (it.MoveNext())
+                yield return it.Current;
+        }
+    }
+
+    /// <summary>
+    /// The chunked copy both coders run: size bytes (-1: to the end of from) in 64 KB chunks,
+    /// telling progress the bytes copied so far after each, and yielding a WaitForOneFrame
+    /// whenever nMaxTick milliseconds have passed in the current frame.
+    /// </summary>
+    internal static class Pump
+    {
+        private const int CHUNK_SIZE = 64 * 1024;
+
+        public static IEnumerator Copy(Stream from, Stream to, long size, int nMaxTick, Action<long> progress)
+        {
             long total = 0;
             byte[] buffer = new byte[CHUNK_SIZE];
             int frameStart = Api.GetTickCount();
-            LzmaStream lzma = new LzmaStream(m_properties, inStream, -1, outSize);
-            while (outSize < 0 || total < outSize)
+            while (size < 0 || total < size)
             {
-                int want = outSize < 0 ? buffer.Length : (int)Math.Min(buffer.Length, outSize - total);
-                int read = lzma.Read(buffer, 0, want);
+                int want = size < 0 ? buffer.Length : (int)Math.Min(buffer.Length, size - total);
+                int read = from.Read(buffer, 0, want);
                 if (read <= 0)
                     break;
-                outStream.Write(buffer, 0, read);
+                to.Write(buffer, 0, read);
                 total += read;
-                if (progress != null)
-                    progress.SetProgress(inStream.CanSeek ? inStream.Position - inStart : -1, total);
+                progress(total);
                 if (Api.GetTickCount() - frameStart >= nMaxTick)
                 {
                     yield return new WaitForOneFrame();

@@ -104,14 +104,7 @@ namespace calrivio
                     {
                         // literal run
                         if (t == 0)
-                        {
-                            while (src[ip] == 0)
-                            {
-                                t += 255;
-                                ip++;
-                            }
-                            t += 15 + src[ip++];
-                        }
+                            t = RunLength(src, ref ip, 15);
                         t += 3;
                         Array.Copy(src, ip, dst, op, t);
                         op += t;
@@ -166,14 +159,7 @@ namespace calrivio
                 {
                     t &= 31;
                     if (t == 0)
-                    {
-                        while (src[ip] == 0)
-                        {
-                            t += 255;
-                            ip++;
-                        }
-                        t += 31 + src[ip++];
-                    }
+                        t = RunLength(src, ref ip, 31);
                     mPos = op - 1 - ((src[ip] >> 2) + (src[ip + 1] << 6));
                     ip += 2;
                 }
@@ -182,14 +168,7 @@ namespace calrivio
                     mPos = op - ((t & 8) << 11);
                     t &= 7;
                     if (t == 0)
-                    {
-                        while (src[ip] == 0)
-                        {
-                            t += 255;
-                            ip++;
-                        }
-                        t += 7 + src[ip++];
-                    }
+                        t = RunLength(src, ref ip, 7);
                     mPos -= (src[ip] >> 2) + (src[ip + 1] << 6);
                     ip += 2;
                     if (mPos == op)
@@ -215,6 +194,21 @@ namespace calrivio
             if (ip != ipEnd)
                 throw new InvalidOperationException("MiniLZO: input not consumed exactly");
             dstLen = (uint)op;
+        }
+
+        /// <summary>
+        /// A length written as a zero tag: each further zero byte adds 255, then the first
+        /// non-zero byte and bias.
+        /// </summary>
+        private static int RunLength(byte[] src, ref int ip, int bias)
+        {
+            int t = 0;
+            while (src[ip] == 0)
+            {
+                t += 255;
+                ip++;
+            }
+            return t + bias + src[ip++];
         }
 
         private static int LiteralHeader(byte[] outBuf, int op, int t)
