@@ -205,13 +205,8 @@ namespace calrivio
             if (!IsDirectory(absoluteDir))
                 return false;
 
-            string[] files = Directory.GetFiles(absoluteDir);
-            string[] dirs = Directory.GetDirectories(absoluteDir);
-            if (bSort)
-            {
-                Array.Sort(files, StringComparer.Ordinal);
-                Array.Sort(dirs, StringComparer.Ordinal);
-            }
+            string[] files, dirs;
+            ListEntries(absoluteDir, bSort, out files, out dirs);
 
             foreach (string file in files)
             {
@@ -248,13 +243,8 @@ namespace calrivio
             if (!IsDirectory(absoluteDir) || proc == null)
                 return false;
 
-            string[] files = Directory.GetFiles(absoluteDir);
-            string[] dirs = Directory.GetDirectories(absoluteDir);
-            if (bSort)
-            {
-                Array.Sort(files, StringComparer.Ordinal);
-                Array.Sort(dirs, StringComparer.Ordinal);
-            }
+            string[] files, dirs;
+            ListEntries(absoluteDir, bSort, out files, out dirs);
 
             foreach (string file in files)
             {
@@ -274,6 +264,17 @@ namespace calrivio
                     return false;
             }
             return true;
+        }
+
+        private static void ListEntries(string absoluteDir, bool bSort, out string[] files, out string[] dirs)
+        {
+            files = Directory.GetFiles(absoluteDir);
+            dirs = Directory.GetDirectories(absoluteDir);
+            if (bSort)
+            {
+                Array.Sort(files, StringComparer.Ordinal);
+                Array.Sort(dirs, StringComparer.Ordinal);
+            }
         }
 
         private static string JoinName(string relativeDir, string name)
