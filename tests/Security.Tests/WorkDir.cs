@@ -21,6 +21,7 @@ namespace Security.Tests
             Directory.SetCurrentDirectory(Path);
             calrivio.Singleton<calrivio.GameIni>.Instance.Open();
             calrivio.Singleton<calrivio.UpdateIni>.Instance.Open();
+            calrivio.Singleton<calrivio.PlayerPrefsIni>.Instance.Open();
         }
 
         public string File(string name) => System.IO.Path.Combine(Path, name);

@@ -1,38 +1,36 @@
 namespace calrivio
 {
     /// <summary>
+    /// The player-preferences file, playerprefs.ini in the work directory.
+    /// </summary>
+    public class PlayerPrefsIni : CIniStore<PlayerPrefsIni>
+    {
+        public PlayerPrefsIni() : base("playerprefs.ini")
+        {
+        }
+    }
+
+    /// <summary>
     /// Small values kept between runs by key, as a player-preferences store: the [PlayerPrefs]
-    /// section of playerprefs.ini in the work directory.
+    /// section of playerprefs.ini.
     /// </summary>
     public static class IniHelper
     {
-        private const string FILE_NAME = "playerprefs.ini";
         private const string SECTION = "PlayerPrefs";
-
-        private static INIParser Open()
-        {
-            INIParser ini = new INIParser();
-            ini.Open(Api.GetWorkDir() + FILE_NAME);
-            return ini;
-        }
 
         public static int PlayerPrefGetInt(string key, int def = 0)
         {
-            int value;
-            return int.TryParse(PlayerPrefGetString(key, null), out value) ? value : def;
+            return Singleton<PlayerPrefsIni>.Instance.GetInt(SECTION, key, def);
         }
 
         public static void PlayerPrefSetInt(string key, int value)
         {
-            lock (typeof(IniHelper))
-            {
-                Open().WriteValue(SECTION, key, value.ToString());
-            }
+            Singleton<PlayerPrefsIni>.Instance.SetInt(SECTION, key, value);
         }
 
         public static string PlayerPrefGetString(string key, string def)
         {
-            return Open().ReadValue(SECTION, key, def);
+            return Singleton<PlayerPrefsIni>.Instance.GetString(SECTION, key, def);
         }
     }
 }
