@@ -39,7 +39,7 @@ namespace calrivio.Common
         /// </summary>
         public static calrivio.CTimerManager GetTimerAxis()
         {
-            IUpdateEngine engine = calrivio.Api.GetUpdateEngine() as IUpdateEngine;
+            calrivio.UpdateEngine.CUpdateEngine engine = GetUpdateEngine();
             calrivio.CTimerManager pTimerAxis = engine != null ? engine.GetTimerAxis() : Singleton<calrivio.CTimerManager>.Instance;
             return pTimerAxis;
         }

@@ -50,7 +50,7 @@ namespace calrivio.DownloadEngine
 
             // Failure is tolerated when the update engine's last error is 183; any other error,
             // or no update engine, stops initialization.
-            IUpdateEngine engine = Api.GetUpdateEngine() as IUpdateEngine;
+            calrivio.UpdateEngine.CUpdateEngine engine = Help_Update.GetUpdateEngine();
             if (!CPath.CreateDirectoryRecursive(m_szTempDir) && (engine == null || engine.GetLastError() != 183))
 			{
 				Help_Update.ErrorLn("Create directory failed!" + m_szTempDir + " error=" + (engine == null ? 0 : engine.GetLastError()));

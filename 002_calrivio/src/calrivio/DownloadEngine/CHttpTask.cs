@@ -65,7 +65,7 @@ namespace calrivio.DownloadEngine
             // The expected size comes from the running update engine's remote version. Without
             // one (or without an update engine), nTotalBytes stays 0 until SetFileHashInfo
             // supplies a size.
-            IUpdateEngine engine = Api.GetUpdateEngine() as IUpdateEngine;
+            calrivio.UpdateEngine.CUpdateEngine engine = Help_Update.GetUpdateEngine();
             if (engine != null)
             {
                 REMOTE_VERSION remoteVer = engine.GetRemoteVersion();
