@@ -57,9 +57,10 @@ namespace calrivio
 		/// <summary>
 		/// Starts the request and returns at once; false when the URL can't be requested.
 		/// nRangeBegin asks for the body from that offset on (a Range request); a server that
-		/// answers with the whole body has the first nRangeBegin bytes skipped.
+		/// answers with the whole body has the first nRangeBegin bytes skipped. Without bKeepBody,
+		/// for a handler that takes the body from OnDataStream, OnResponse is given no content.
 		/// </summary>
-		public bool Request(EMHTTP_METHOD method, string url, HTTP_Response_Handler handler, ulong nRangeBegin = 0)
+		public bool Request(EMHTTP_METHOD method, string url, HTTP_Response_Handler handler, ulong nRangeBegin = 0, bool bKeepBody = true)
 		{
 			if (string.IsNullOrEmpty(url) || handler == null)
 				return false;
@@ -83,11 +84,11 @@ namespace calrivio
 				request.AddRange((long)nRangeBegin);
 
 			CHttpRequest req = new CHttpRequest(handler, url);
-			ThreadPool.QueueUserWorkItem(delegate { Transfer(request, req, nRangeBegin); });
+			ThreadPool.QueueUserWorkItem(delegate { Transfer(request, req, nRangeBegin, bKeepBody); });
 			return true;
 		}
 
-		private void Transfer(HttpWebRequest request, CHttpRequest req, ulong nRangeBegin)
+		private void Transfer(HttpWebRequest request, CHttpRequest req, ulong nRangeBegin, bool bKeepBody)
 		{
 			HttpWebResponse response = null;
 			try
@@ -120,7 +121,7 @@ namespace calrivio
 				long skip = (nRangeBegin > 0 && response.StatusCode != HttpStatusCode.PartialContent) ? (long)nRangeBegin : 0;
 				long total = response.ContentLength > 0 ? response.ContentLength - skip : -1;
 				long received = 0;
-				MemoryStream whole = new MemoryStream();
+				MemoryStream whole = bKeepBody ? new MemoryStream() : null;
 				byte[] buff = new byte[HTTP_READ_SIZE];
 				using (Stream body = response.GetResponseStream())
 				{
@@ -140,12 +141,12 @@ namespace calrivio
 
 						byte[] chunk = new byte[n - start];
 						Buffer.BlockCopy(buff, start, chunk, 0, chunk.Length);
-						whole.Write(chunk, 0, chunk.Length);
+						whole?.Write(chunk, 0, chunk.Length);
 						received += chunk.Length;
 						Post(req, CHttpRequest.DATA, null, chunk, (uint)chunk.Length, total > 0 ? (float)received / total : 0.0f, 0);
 					}
 				}
-				Post(req, CHttpRequest.RESPONSE, null, whole.ToArray(), (uint)whole.Length, 1.0f, 0);
+				Post(req, CHttpRequest.RESPONSE, null, whole?.ToArray(), (uint)(whole?.Length ?? 0), 1.0f, 0);
 			}
 			catch (WebException ex)
 			{

@@ -42,7 +42,7 @@ namespace calrivio.DownloadEngine
 				m_nCompleteBytes = done[0].length();
 			// The request is sent as soon as the task is set; every callback reads the task from
 			// this field.
-			CHttp.Instance.Request(GetCurrentHttpMethod(), m_strFileUrl, this, m_nCompleteBytes);
+			CHttp.Instance.Request(GetCurrentHttpMethod(), m_strFileUrl, this, m_nCompleteBytes, false);
 		}
 
 		public IDispatchableTask GetTask()
@@ -190,7 +190,7 @@ namespace calrivio.DownloadEngine
 		public void OnLocation(string new_url, string url)
 		{
 			// The redirect is followed from where the data stands.
-			CHttp.Instance.Request(GetCurrentHttpMethod(), new_url, this, m_nCompleteBytes);
+			CHttp.Instance.Request(GetCurrentHttpMethod(), new_url, this, m_nCompleteBytes, false);
 		}
 
 		/// <summary>
