@@ -49,6 +49,16 @@ namespace Security.Tests
                 return client.DownloadString(Url + path.TrimStart('/'));
         }
 
+        /// <summary>
+        /// Posts to the stand-in's _stub/set, which changes its answers (appsetting fields, token
+        /// lifetimes, the anti-addiction answer).
+        /// </summary>
+        public void Set(string json)
+        {
+            using (var client = new WebClient())
+                client.UploadString(Url + "_stub/set", json);
+        }
+
         public void Dispose()
         {
             try { m_process.Kill(); } catch (InvalidOperationException) { }

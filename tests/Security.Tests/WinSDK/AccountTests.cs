@@ -30,23 +30,6 @@ namespace Security.Tests.WinSDK
         private const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
         /// <summary>
-        /// Types a text into a text box field of a panel, on the UI thread.
-        /// </summary>
-        private static void fill(SdkHost host, Control panel, string field, string text)
-        {
-            host.Ui(() => SdkHost.Field<UCTextWithHLine>(panel, field).InputText = text);
-        }
-
-        /// <summary>
-        /// Waits for a shown window with a label holding the text: the SDK's prompts and tips.
-        /// </summary>
-        private static bool shown(SdkHost host, string text)
-        {
-            return SdkHost.Until(() => host.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible &&
-                f.Controls.OfType<Label>().Any(l => l.Text.Contains(text)))));
-        }
-
-        /// <summary>
         /// Waits for the page of type T that a dialog puts in its panel.
         /// </summary>
         private static T shownIn<T>(SdkHost host, Control dialog) where T : Control
@@ -55,11 +38,6 @@ namespace Security.Tests.WinSDK
             T found = null;
             SdkHost.Until(() => (found = host.Ui(() => panel.Controls.OfType<T>().FirstOrDefault())) != null);
             return found;
-        }
-
-        private static void set(SdkHost host, string json)
-        {
-            new WebClient().UploadString(host.Server.Url + "_stub/set", json);
         }
 
         /// <summary>
@@ -142,19 +120,19 @@ namespace Security.Tests.WinSDK
                 var panel = SdkHost.Field<UCAuthentication>(host.Form<AuthenticationDialog>(), "authentication");
 
                 // Checked here first: an 8-year-old is refused without asking the server.
-                fill(host, panel, "tbx_RealName", "张三");
-                fill(host, panel, "tbx_IDCard", idNumber(DateTime.Today.AddYears(-9).AddDays(1)));
+                host.Type(panel, "tbx_RealName", "张三");
+                host.Type(panel, "tbx_IDCard", idNumber(DateTime.Today.AddYears(-9).AddDays(1)));
                 host.Click(panel, "btn_Authentication");
-                Assert.True(shown(host, "未满8周岁"));
+                Assert.True(host.Shows("未满8周岁"));
 
                 // A 15-digit number passes here; the stand-in refuses it.
-                fill(host, panel, "tbx_IDCard", "110105800101001");
+                host.Type(panel, "tbx_IDCard", "110105800101001");
                 host.Click(panel, "btn_Authentication");
                 Assert.True(host.HasCall("auth:1007"));
-                Assert.True(shown(host, "身份信息有误"));
+                Assert.True(host.Shows("身份信息有误"));
                 Assert.DoesNotContain("auth:0", host.Calls);
 
-                fill(host, panel, "tbx_IDCard", idNumber(DateTime.Today.AddYears(-12)));
+                host.Type(panel, "tbx_IDCard", idNumber(DateTime.Today.AddYears(-12)));
                 host.Click(panel, "btn_Authentication");
                 Assert.True(host.HasCall("auth:0"));
                 Assert.True(SdkHost.Until(() => host.Ui(() => panel.IsDisposed)));
@@ -202,21 +180,21 @@ namespace Security.Tests.WinSDK
                 host.Ui(Q1PlatformSDK.RetrievePassWord);
                 var dialog = host.Form<RetrievePassDialog>();
                 var input = SdkHost.Field<UCRetrieveInputAccount>(dialog, "retrieveInputAccount");
-                fill(host, input, "tbx_AccountRegister", "nobody01");
+                host.Type(input, "tbx_AccountRegister", "nobody01");
                 host.Click(input, "btn_Nextstep");
-                Assert.True(shown(host, "没有此账户"));
-                fill(host, input, "tbx_AccountRegister", "nophone01");
+                Assert.True(host.Shows("没有此账户"));
+                host.Type(input, "tbx_AccountRegister", "nophone01");
                 host.Click(input, "btn_Nextstep");
-                Assert.True(shown(host, "账号未绑定安全手机"));
+                Assert.True(host.Shows("账号未绑定安全手机"));
 
                 var code = new Code(1, (byte)EventBaseDef.REQUEST_EVENT_SRC_FORGET_PW);
-                fill(host, input, "tbx_AccountRegister", "finder01");
+                host.Type(input, "tbx_AccountRegister", "finder01");
                 host.Click(input, "btn_Nextstep");
                 var captcha = shownIn<UCRetrievePassCaptcha>(host, dialog);
-                fill(host, captcha, "tbx_Captcha", code.Value);
+                host.Type(captcha, "tbx_Captcha", code.Value);
                 host.Click(captcha, "btn_Bind");
                 var password = shownIn<UCInputNewAccountPassword>(host, dialog);
-                fill(host, password, "tbx_Password", "newpass1");
+                host.Type(password, "tbx_Password", "newpass1");
                 lock (host.Calls) host.Calls.Clear();
                 host.Click(password, "btn_Bind");
 
@@ -246,13 +224,13 @@ namespace Security.Tests.WinSDK
                 var dialog = host.Form<VisitorLoginHintDialog>();
                 var panel = SdkHost.Field<UCBindPhone>(dialog, "phoneLogin");
                 var code = new Code(2, 9);
-                fill(host, panel, "tbx_Phone", "13900000002");
+                host.Type(panel, "tbx_Phone", "13900000002");
                 host.Click(panel, "btn_CodeIdentifying");
                 // The button counts down until a new code may be asked for.
                 var button = SdkHost.Field<Button>(panel, "btn_CodeIdentifying");
                 Assert.True(SdkHost.Until(() => host.Ui(() => button.Text.StartsWith("重新获取("))));
                 Assert.False(host.Ui(() => button.Enabled));
-                fill(host, panel, "tbx_Captcha", code.Value);
+                host.Type(panel, "tbx_Captcha", code.Value);
                 host.Click(panel, "btn_Bind");
 
                 Assert.True(host.HasCall("binding:0"));
@@ -262,11 +240,11 @@ namespace Security.Tests.WinSDK
                 PayReportTests.login(host, "phone02");
                 host.Ui(Q1PlatformSDK.BindingPhone);
                 panel = SdkHost.Field<UCBindPhone>(host.Form<VisitorLoginHintDialog>(), "phoneLogin");
-                fill(host, panel, "tbx_Phone", "13900000002");
-                fill(host, panel, "tbx_Captcha", "000000");
+                host.Type(panel, "tbx_Phone", "13900000002");
+                host.Type(panel, "tbx_Captcha", "000000");
                 host.Click(panel, "btn_Bind");
                 Assert.True(host.HasCall("binding:1004"));
-                Assert.True(shown(host, "请选择个性升级"));
+                Assert.True(host.Shows("请选择个性升级"));
             }
         }
 
@@ -282,8 +260,8 @@ namespace Security.Tests.WinSDK
                 var dialog = host.Form<VisitorLoginHintDialog>();
                 host.Ui(() => dialog.GetType().GetMethod("LoginWithType", ANY).Invoke(dialog, new object[] { CommConstants.LOGIN_FOR_ACCOUNT }));
                 var panel = SdkHost.Field<UCBindAccount>(dialog, "accountLogin");
-                fill(host, panel, "tbx_AccountRegister", "upgrade01");
-                fill(host, panel, "tbx_Password", "secret1");
+                host.Type(panel, "tbx_AccountRegister", "upgrade01");
+                host.Type(panel, "tbx_Password", "secret1");
                 lock (host.Calls) host.Calls.Clear();
                 host.Click(panel, "btn_Register");
 
@@ -310,10 +288,10 @@ namespace Security.Tests.WinSDK
                 host.Ui(() => IOC.GetService<ViewManager>().showBindAccount());
                 var dialog = host.Form<VisitorLoginBindOldAccountDialog>();
                 var code = new Code(5, 1);
-                fill(host, SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct01");
+                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct01");
                 host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
                 var captcha = shownIn<UCBindOldAccountCaptcha>(host, dialog);
-                fill(host, captcha, "tbx_Captcha", code.Value);
+                host.Type(captcha, "tbx_Captcha", code.Value);
                 host.Click(captcha, "btn_Bind");
                 Assert.True(host.HasCall("binding:0"));
                 Assert.True(SdkHost.Until(() => host.Ui(() => dialog.IsDisposed)));
@@ -324,10 +302,10 @@ namespace Security.Tests.WinSDK
                 PayReportTests.login(host, null);
                 host.Ui(() => IOC.GetService<ViewManager>().showBindAccount());
                 dialog = host.Form<VisitorLoginBindOldAccountDialog>();
-                fill(host, SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct02");
+                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct02");
                 host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
                 var password = shownIn<UCBindOldAccountPassword>(host, dialog);
-                fill(host, password, "tbx_Password", "secret1");
+                host.Type(password, "tbx_Password", "secret1");
                 lock (host.Calls) host.Calls.Clear();
                 host.Click(password, "btn_Bind");
                 Assert.True(host.HasCall("binding:0"));
@@ -343,7 +321,7 @@ namespace Security.Tests.WinSDK
                 try
                 {
                     host.Init();
-                    set(host, "{\"addiction\":{\"errorCode\":1080,\"message\":\"今日游戏时间已用完\"}}");
+                    host.Server.Set("{\"addiction\":{\"errorCode\":1080,\"message\":\"今日游戏时间已用完\"}}");
                     PayReportTests.login(host, "player01");
 
                     var dialog = host.Form<PreventAddictionDialog>();
@@ -384,10 +362,10 @@ namespace Security.Tests.WinSDK
                     PreventAddictionCallback.isFirst = true;
                     foreach (long seconds in new long[] { 4000, 3601, 0, 3600, 1801, 1800, 1 })
                         new PreventAddictionCallback().onSuccess(remain(seconds));
-                    Assert.True(shown(host, "欢迎回来，" + name));
-                    Assert.True(shown(host, "r1"));
+                    Assert.True(host.Shows("欢迎回来，" + name));
+                    Assert.True(host.Shows("r1"));
                     foreach (string text in new[] { "r3600", "r1801", "r1800" })
-                        Assert.True(shown(host, text), text);
+                        Assert.True(host.Shows(text), text);
                     foreach (string text in new[] { "r4000", "r3601", "r0" })
                         Assert.False(host.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.Controls.OfType<Label>().Any(l => l.Text.Contains(text)))), text);
 
@@ -418,12 +396,12 @@ namespace Security.Tests.WinSDK
                 host.Init();
                 Func<string, bool> tick = ttl =>
                 {
-                    set(host, ttl);
+                    host.Server.Set(ttl);
                     PayReportTests.login(host, null);
                     string token = Q1SpUtils.getRefreshToken();
                     lock (host.Calls) host.Calls.Clear();
                     new TimerHelper(TimerType.RefreshToken).TimerTask(0, Timeout.Infinite);
-                    bool refreshed = SdkHost.Until(() => { lock (host.Calls) return host.Calls.Contains("login:0"); }, 3000);
+                    bool refreshed = host.HasCall("login:0", 3000);
                     Assert.Equal(refreshed, token != Q1SpUtils.getRefreshToken());
                     return refreshed;
                 };

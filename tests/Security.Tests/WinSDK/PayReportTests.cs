@@ -109,13 +109,9 @@ namespace Security.Tests.WinSDK
                 currencyType = "CNY", developerPayload = "", money = "6", userId = userId, roleId = "7", serverId = 1 };
         }
 
-        /// <summary>
-        /// Puts an xdg-open first on PATH that writes the URL it is given to the file returned;
-        /// the caller restores PATH.
-        /// </summary>
         private static void setConfig(SdkHost host, string json)
         {
-            new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":" + json + "}");
+            host.Server.Set("{\"config\":" + json + "}");
         }
 
         [Fact]

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using WinSDK.Client;
+using WinSDK.Client.SDKUI.CommonUI;
 
 namespace Security.Tests.WinSDK
 {
@@ -92,9 +94,18 @@ namespace Security.Tests.WinSDK
             return found;
         }
 
-        public bool HasCall(string call)
+        public bool HasCall(string call, int ms = 10000)
         {
-            return Until(() => { lock (Calls) return Calls.Contains(call); });
+            return Until(() => { lock (Calls) return Calls.Contains(call); }, ms);
+        }
+
+        /// <summary>
+        /// Whether a shown SDK window has a label holding the text (its prompts and tips), waiting
+        /// for it up to 10 s.
+        /// </summary>
+        public bool Shows(string text)
+        {
+            return Until(() => Ui(() => Application.OpenForms.OfType<BaseForm>().Any(f => f.Visible && f.Controls.OfType<Label>().Any(l => l.Text.Contains(text)))));
         }
 
         public static bool Until(Func<bool> condition, int ms = 10000)
@@ -114,6 +125,14 @@ namespace Security.Tests.WinSDK
         public void Click(Control owner, string field)
         {
             Ui(() => Field<Button>(owner, field).PerformClick());
+        }
+
+        /// <summary>
+        /// Types a text into a text box field of a form or panel, on the UI thread.
+        /// </summary>
+        public void Type(Control owner, string field, string text)
+        {
+            Ui(() => Field<UCTextWithHLine>(owner, field).InputText = text);
         }
 
         /// <summary>

@@ -31,25 +31,12 @@ namespace Security.Tests.WinSDK
             Assert.True(host.HasCall("agree:True"));
         }
 
-        private static void type(SdkHost host, Control owner, string field, string text)
-        {
-            host.Ui(() => SdkHost.Field<UCTextWithHLine>(owner, field).InputText = text);
-        }
-
         /// <summary>
         /// Puts the caret in the text box of a field (a click on it), on the UI thread.
         /// </summary>
         private static void focus(SdkHost host, Control owner, string field)
         {
             host.Ui(() => SdkHost.Field<UCTextWithHLine>(owner, field).Controls.OfType<TextBox>().First().Focus());
-        }
-
-        /// <summary>
-        /// Whether a prompt of the SDK shows the text, waiting for it up to 10 s.
-        /// </summary>
-        private static bool showsTip(SdkHost host, string text)
-        {
-            return SdkHost.Until(() => host.Ui(() => Application.OpenForms.OfType<BaseForm>().Any(f => f.Visible && f.Controls.OfType<Label>().Any(l => l.Text.Contains(text)))));
         }
 
         private static int count(SdkHost host, string call)
@@ -100,15 +87,15 @@ namespace Security.Tests.WinSDK
                 var dialog = host.Form<AccountLoginWayDialog>();
                 var panel = SdkHost.Field<UCAccountLogin>(dialog, "accountLogin");
                 focus(host, panel, "tbx_Account");
-                type(host, panel, "tbx_Account", "player01");
+                host.Type(panel, "tbx_Account", "player01");
                 focus(host, panel, "tbx_Password");
                 Assert.True(SdkHost.Until(() => host.Server.Get("_stub/recorded").Contains("accounts/action/exist")));
-                type(host, panel, "tbx_Password", "wrong11");
+                host.Type(panel, "tbx_Password", "wrong11");
                 host.Click(panel, "btn_login");
                 Assert.True(host.HasCall("login:1001"));
-                Assert.True(showsTip(host, "密码错误"));
+                Assert.True(host.Shows("密码错误"));
 
-                type(host, panel, "tbx_Password", "secret1");
+                host.Type(panel, "tbx_Password", "secret1");
                 host.Click(panel, "btn_login");
                 Assert.True(host.HasCall("login:0"));
                 Assert.True(SdkHost.Until(() => host.Ui(() => dialog.IsDisposed)));
@@ -140,13 +127,13 @@ namespace Security.Tests.WinSDK
                 host.Ui(() => Q1PlatformSDK.login());
                 var panel = SdkHost.Field<UCAccountLogin>(host.Form<AccountLoginWayDialog>(), "accountLogin");
                 host.Click(panel, "btn_login");
-                Assert.True(showsTip(host, "用户名不能为空！"));
-                type(host, panel, "tbx_Account", "player01");
+                Assert.True(host.Shows("用户名不能为空！"));
+                host.Type(panel, "tbx_Account", "player01");
                 host.Click(panel, "btn_login");
-                Assert.True(showsTip(host, "密码不能为空！"));
-                type(host, panel, "tbx_Password", "12 45");
+                Assert.True(host.Shows("密码不能为空！"));
+                host.Type(panel, "tbx_Password", "12 45");
                 host.Click(panel, "btn_login");
-                Assert.True(showsTip(host, "密码格式不正确！"));
+                Assert.True(host.Shows("密码格式不正确！"));
 
                 Assert.DoesNotContain("accounts/action/login", host.Server.Get("_stub/recorded"));
                 Assert.DoesNotContain(host.Calls, c => c.StartsWith("login:"));
@@ -180,7 +167,7 @@ namespace Security.Tests.WinSDK
                 var dialog = host.Form<AccountLoginWayDialog>();
                 focus(host, dialog, "ucTextWithHLine_PhoneLogin");
                 var panel = SdkHost.Field<UCPhoneLogin>(dialog, "phoneLogin");
-                type(host, panel, "tbx_Phone", "13800138000");
+                host.Type(panel, "tbx_Phone", "13800138000");
                 host.Click(panel, "btn_CodeIdentifying");
                 var button = SdkHost.Field<Button>(panel, "btn_CodeIdentifying");
                 Assert.False(host.Ui(() => button.Enabled));
@@ -188,7 +175,7 @@ namespace Security.Tests.WinSDK
                 string code = null;
                 Assert.True(SdkHost.Until(() => (code = Regex.Match(host.Server.Get("_stub/recorded"), "request_phone_captcha_suc.*?msg\\W+(\\d+)").Groups[1].Value) != ""));
 
-                type(host, panel, "tbx_Captcha", code);
+                host.Type(panel, "tbx_Captcha", code);
                 host.Click(panel, "btn_login");
                 Assert.True(host.HasCall("login:0"));
                 Assert.Equal("13800138000", IOC.GetService<UserManager>().getUserInfo().getMobileNumber());
@@ -214,7 +201,7 @@ namespace Security.Tests.WinSDK
         {
             using (var host = new SdkHost())
             {
-                new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":{\"isPrivacyPolicy\":0}}");
+                host.Server.Set("{\"config\":{\"isPrivacyPolicy\":0}}");
                 host.Init();
                 Assert.True(host.HasCall("agree:True"));
                 loginAsGuest(host);
@@ -244,7 +231,7 @@ namespace Security.Tests.WinSDK
             using (var host = new SdkHost())
             {
                 initAndAgree(host);
-                new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"access_ttl\":-60,\"refresh_ttl\":-60}");
+                host.Server.Set("{\"access_ttl\":-60,\"refresh_ttl\":-60}");
                 loginAsGuest(host);
                 restart(host);
                 host.Ui(() => Q1PlatformSDK.login());
@@ -264,16 +251,16 @@ namespace Security.Tests.WinSDK
                 host.Click(SdkHost.Field<UCAccountLogin>(host.Form<AccountLoginWayDialog>(), "accountLogin"), "btn_register");
                 var dialog = host.Form<AccountRegisterDialog>();
                 focus(host, dialog, "tbx_AccountRegister");
-                type(host, dialog, "tbx_AccountRegister", "player01");
+                host.Type(dialog, "tbx_AccountRegister", "player01");
                 focus(host, dialog, "tbx_Password");
-                Assert.True(showsTip(host, "账户名已存在！"));
-                type(host, dialog, "tbx_Password", "secret2");
+                Assert.True(host.Shows("账户名已存在！"));
+                host.Type(dialog, "tbx_Password", "secret2");
                 host.Ui(() => SdkHost.Field<CheckBox>(dialog, "cbc_PrivacyPolicy").Checked = true);
                 host.Click(dialog, "btn_Register");
                 Assert.True(host.HasCall("login:1003"));
-                Assert.True(showsTip(host, "账号已存在"));
+                Assert.True(host.Shows("账号已存在"));
 
-                type(host, dialog, "tbx_AccountRegister", "player02");
+                host.Type(dialog, "tbx_AccountRegister", "player02");
                 host.Click(dialog, "btn_Register");
                 Assert.True(host.HasCall("login:0"));
                 Assert.True(SdkHost.Until(() => host.Ui(() => dialog.IsDisposed)));

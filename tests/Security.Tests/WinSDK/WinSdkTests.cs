@@ -36,8 +36,7 @@ namespace Security.Tests.WinSDK
                 host.Init();
 
                 Assert.True(Q1PlatformSDK.isInit());
-                var cached = EncryptToFileUtil.ReadSerializeDataFromFile<ConfigEntity>(host.Dir.File("q1sdk\\config.cache"), "WELVOBEX")
-                    ?? EncryptToFileUtil.ReadSerializeDataFromFile<ConfigEntity>(host.Dir.File("q1sdk/config.cache"), "WELVOBEX");
+                var cached = EncryptToFileUtil.ReadSerializeDataFromFile<ConfigEntity>(host.Dir.File("q1sdk\\config.cache"), "WELVOBEX");
                 Assert.Equal(1, cached.getIsPrivacyPolicy());
                 string recorded = host.Server.Get("_stub/recorded");
                 Assert.Contains("AddAppStartLog", recorded);
@@ -47,8 +46,7 @@ namespace Security.Tests.WinSDK
                 Assert.Equal(4, Q1PlatformSDK.getConfig().getEnvironment());
                 Assert.Equal("1001", Q1PlatformSDK.getConfiguration().getAppId());
                 // setEnvironment fetches the appsetting again.
-                host.Server.Get("_stub/recorded");
-                new WebClient().UploadString(host.Server.Url + "_stub/set", "{\"config\":{\"loginMainPage\":1}}");
+                host.Server.Set("{\"config\":{\"loginMainPage\":1}}");
                 host.Ui(() => Q1PlatformSDK.setEnvironment(4));
                 Assert.Equal(1, IOC.GetService<ConfigManager>().getLoginMainPage());
             }
@@ -91,10 +89,10 @@ namespace Security.Tests.WinSDK
                         var tip = Application.OpenForms.OfType<frmTip>().FirstOrDefault(f => f.Visible);
                         if (tip == null) return;
                         timer.Dispose();
-                        ((Button)typeof(frmTip).GetField("btn_ok", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tip)).PerformClick();
+                        SdkHost.Field<Button>(tip, "btn_ok").PerformClick();
                     };
                     timer.Start();
-                    ((Button)typeof(PrivacyPolicyDialog).GetField("btn_refuse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                    SdkHost.Field<Button>(dialog, "btn_refuse").PerformClick();
                 });
                 Assert.True(host.HasCall("agree:False"));
                 Assert.False(Q1PlatformSDK.IsAgreePrivacyPolicy());
@@ -195,7 +193,7 @@ namespace Security.Tests.WinSDK
             var free = provider.GetService(typeof(FreeManager));
             Assert.IsType<FreeManagerImpl>(free);
             Assert.Same(free, provider.GetService(typeof(FreeManager)));
-            Assert.Same(provider.GetService(typeof(ViewManager)), typeof(FreeManagerImpl).GetField("mViewManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(free));
+            Assert.Same(provider.GetService(typeof(ViewManager)), SdkHost.Field<object>(free, "mViewManager"));
             Assert.Null(provider.GetService(typeof(UserManager)));
         }
 
