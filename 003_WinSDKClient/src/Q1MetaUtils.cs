@@ -20,17 +20,38 @@ namespace WinSDK.Client
             return Api.GetWorkDir() + FILE_NAME;
         }
 
+        private static XDocument sDoc;
+        private static string sDocStamp;
+
+        /// <summary>
+        /// The file as last read; read again when the work directory or the file has changed.
+        /// The caller holds the class lock.
+        /// </summary>
         private static XDocument load()
         {
             string path = getPath();
-            return File.Exists(path) ? XDocument.Load(path) : null;
+            FileInfo file = new FileInfo(path);
+            if (!file.Exists)
+            {
+                return null;
+            }
+            string stamp = path + "|" + file.LastWriteTimeUtc.Ticks + "|" + file.Length;
+            if (sDoc == null || stamp != sDocStamp)
+            {
+                sDoc = XDocument.Load(path);
+                sDocStamp = stamp;
+            }
+            return sDoc;
         }
 
         private static string getString(string key)
         {
-            XDocument doc = load();
-            XElement element = doc == null ? null : doc.Root.Element(key);
-            return element == null ? "" : element.Value.Trim();
+            lock (typeof(Q1MetaUtils))
+            {
+                XDocument doc = load();
+                XElement element = doc == null ? null : doc.Root.Element(key);
+                return element == null ? "" : element.Value.Trim();
+            }
         }
 
         private static int getInt(string key, int defaultValue)
@@ -41,9 +62,12 @@ namespace WinSDK.Client
 
         private static void setString(string key, string value)
         {
-            XDocument doc = load() ?? new XDocument(new XElement("SdkConfig"));
-            doc.Root.SetElementValue(key, value);
-            doc.Save(getPath());
+            lock (typeof(Q1MetaUtils))
+            {
+                XDocument doc = load() ?? new XDocument(new XElement("SdkConfig"));
+                doc.Root.SetElementValue(key, value);
+                doc.Save(getPath());
+            }
         }
 
         public static string appId() { return getString(MetaConstants.KEY_APPID); }
