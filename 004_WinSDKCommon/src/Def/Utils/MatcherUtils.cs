@@ -9,7 +9,7 @@ namespace WinSDK.Common.Def.Utils
         /// </summary>
         public static bool isNumber11(string text)
         {
-            return !string.IsNullOrEmpty(text) && Regex.IsMatch(text, "^1[3-9]\\d{9}$");
+            return WinSDK.Client.ToolHelper.IsMobilePhone(text);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace WinSDK.Common.Def.Utils
         /// </summary>
         public static string getNowTimeStamp()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+            return Api.CurrentTimeStamp(false);
         }
 
         /// <summary>
