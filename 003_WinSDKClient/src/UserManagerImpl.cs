@@ -67,14 +67,10 @@ namespace WinSDK.Client
         }
 
         /// <summary>
-        /// -1 SDK not initialised, 0 not verified, 1 minor, 2 adult.
+        /// 0 not verified, 1 minor, 2 adult (Q1Sdk answers -1 before init).
         /// </summary>
         public int getIdAuth()
         {
-            if (!Q1Sdk.sharedInstance().isInit())
-            {
-                return -1;
-            }
             if (mUserInfo == null || mUserInfo.getRealNameStatus() == CommConstants.NOT_AUTHENTICATION)
             {
                 return 0;

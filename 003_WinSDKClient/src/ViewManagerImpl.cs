@@ -233,8 +233,7 @@ namespace WinSDK.Client
 
         public void showWelcome()
         {
-            UserInfo info = IOC.GetService<UserManager>().getUserInfo();
-            showPrompt("欢迎回来，" + (info == null ? "" : info.getUserName()), 3, true);
+            showTopWelcome(IOC.GetService<UserManager>().getUserInfo());
         }
 
         public void showTopicText(string text = "")
