@@ -2,10 +2,10 @@
 (/api/AppLog/...), the analytics and third-party reporters (/report/...) and the pay page
 (the pay host). Loaded by server.py.
 
-Accounts, captcha codes, sessions and orders are kept in memory. A captcha code is made per
+Accounts, captcha codes and sessions are kept in memory. A captcha code is made per
 request and handed back in the reply's message, as a debug server does. Tokens are HS256 JWTs
 with the claims the SDK reads. Business errors come as a non-zero errorCode with HTTP 200.
-The pay page answers unpaid; only a test's own call (POST /_stub/pay) marks an order paid.
+The pay page answers unpaid, whatever its query says.
 Account API requests are recorded like the logs, so a test can see which were made.
 POST /_stub/set changes the appsetting fields, token lifetimes or the anti-addiction answer.
 """
@@ -47,7 +47,6 @@ STATE = {
 USERS = {}        # user id -> user
 SESSIONS = {}     # refresh id -> user id
 CAPTCHAS = {}     # (target, type) -> code
-ORDERS = {}       # order number -> {"paid": bool, ...}
 
 
 def b64url(data):
@@ -307,19 +306,15 @@ def pay_route(handler, method, url, body):
     if not url.netloc.startswith("m.pay.") or url.path not in ("", "/"):
         return False
     q = {k: v[0] for k, v in urllib.parse.parse_qs(url.query).items()}
-    with LOCK:
-        order = ORDERS.setdefault(q.get("OrderNO", ""), {"paid": False})
-        order.update(q)
-        state = "已支付" if order["paid"] else "未支付"
     page = ("<html><head><meta charset=\"utf-8\"><title>支付</title></head><body>"
-            "<p>订单 %s</p><p>金额 %s</p><p id=\"state\">%s</p></body></html>"
-            % (q.get("OrderNO", ""), q.get("money", ""), state))
+            "<p>订单 %s</p><p>金额 %s</p><p id=\"state\">未支付</p></body></html>"
+            % (q.get("OrderNO", ""), q.get("money", "")))
     handler.send_body(200, page, "text/html; charset=utf-8")
     return True
 
 
 def stub_route(handler, method, url, body):
-    """Test controls: the appsetting fields, token lifetimes, anti-addiction answer, paid orders."""
+    """Test controls: the appsetting fields, token lifetimes, anti-addiction answer."""
     data = json.loads(body.decode("utf-8")) if body else {}
     with LOCK:
         if url.path == "/_stub/set":
@@ -329,12 +324,6 @@ def stub_route(handler, method, url, body):
                 if key in data:
                     STATE[key] = data[key]
             handler.send_json(ok(STATE["config"]))
-        elif url.path == "/_stub/pay":
-            ORDERS.setdefault(data.get("OrderNO", ""), {}).update(paid=True)
-            handler.send_json(ok(""))
-        elif url.path == "/_stub/order":
-            q = {k: v[0] for k, v in urllib.parse.parse_qs(url.query).items()}
-            handler.send_json(ok(ORDERS.get(q.get("OrderNO", ""))))
         else:
             return False
     return True
