@@ -3,8 +3,8 @@ using System;
 namespace WinSDK.Client
 {
     /// <summary>
-    /// Every member is an empty stub: the getters return empty strings and the setters ignore their
-    /// input.
+    /// Keeps the radid and rsid in game.ini (Q1SpUtils), where the logs read them; the clipboard
+    /// check does nothing.
     /// </summary>
     public class ChannelManagerImpl : ChannelManager
     {
@@ -18,20 +18,21 @@ namespace WinSDK.Client
 
         public String getRadid()
         {
-            return "";
+            return Q1SpUtils.getRadid();
 
         }
 
         public String getRsid()
         {
-            return "";
+            return Q1SpUtils.getRsid();
 
 
         }
 
         public void setRadidAndRsid(String radid, String rsid)
         {
-
+            Q1SpUtils.saveRadid(radid);
+            Q1SpUtils.saveRsid(rsid);
 
         }
     }

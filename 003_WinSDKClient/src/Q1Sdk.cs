@@ -291,8 +291,9 @@ namespace WinSDK.Client
         }
 
         /// <summary>
-        /// Tears down the SDK. Afterwards mConfig is null, so methods that read it without checking
-        /// mInit will throw.
+        /// Tears down the SDK and releases the trace module init created, whose threads would keep
+        /// the game's process alive. Afterwards mConfig is null, so methods that read it without
+        /// checking mInit will throw.
         /// </summary>
         public void Exit()
         {
@@ -320,6 +321,8 @@ namespace WinSDK.Client
             }
             mConfig = null;
             mInit = false;
+            m_trace.Release();
+            m_trace = null;
         }
 
         /**

@@ -212,12 +212,12 @@ namespace WinSDK.Client
 
         public static string rsid()
         {
-            return "";
+            return Q1SpUtils.getRsid();
         }
 
         public static string radid()
         {
-            return "";
+            return Q1SpUtils.getRadid();
         }
     }
 }

@@ -282,9 +282,15 @@ namespace WinSDK.Client
             show(() => new AuthenticationDialog());
         }
 
+        /// <summary>
+        /// Once the account is verified, the pay that FreeManager saved goes on to the pay page.
+        /// </summary>
         public void showPayAuthentication()
         {
-            show(() => new AuthenticationDialog());
+            show(() => new AuthenticationDialog()
+            {
+                SuccessAction = () => showFreeCenter(Q1Sdk.sharedInstance().getSharedParams<PayParams>(CommConstants.KEY_SHARED_PARAMS_FREE, null))
+            });
         }
 
         /// <summary>

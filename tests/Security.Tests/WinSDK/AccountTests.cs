@@ -83,7 +83,7 @@ namespace Security.Tests.WinSDK
         /// <summary>
         /// An 18-digit ID number of the given birth date, with its check digit.
         /// </summary>
-        private static string idNumber(DateTime birth)
+        internal static string idNumber(DateTime birth)
         {
             string body = "110105" + birth.ToString("yyyyMMdd") + "123";
             int[] weights = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };

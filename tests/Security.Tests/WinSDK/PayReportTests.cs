@@ -174,6 +174,32 @@ namespace Security.Tests.WinSDK
         }
 
         /// <summary>
+        /// An account that must verify before paying goes on to the pay page of its order once it
+        /// is verified in the dialog.
+        /// </summary>
+        [Fact]
+        public void Pay_GoesOnToThePayPageOfItsOrderOnceVerified()
+        {
+            using (var host = new SdkHost())
+            {
+                string opened = host.FakeBrowser();
+                setConfig(host, "{\"payAuthenticate\":2}");
+                host.Init();
+                PayParams pay = payParams(login(host, "payer03"));
+                host.Ui(() => Q1PlatformSDK.pay(pay));
+                var panel = SdkHost.Field<UCAuthentication>(host.Form<AuthenticationDialog>(), "authentication");
+                host.Type(panel, "tbx_RealName", "张三");
+                host.Type(panel, "tbx_IDCard", AccountTests.idNumber(DateTime.Today.AddYears(-20)));
+                host.Click(panel, "btn_Authentication");
+
+                Assert.True(SdkHost.Until(() => File.Exists(opened)));
+                string url = File.ReadAllText(opened).Trim();
+                Assert.Contains("&OrderNO=" + pay.orderNo, url);
+                Assert.Contains("未支付", new WebClient { Encoding = Encoding.UTF8 }.DownloadString(url));
+            }
+        }
+
+        /// <summary>
         /// The game's callbacks go through ThreadExecuteHelper: work added while its worker is
         /// about to sleep still runs.
         /// </summary>
@@ -234,12 +260,21 @@ namespace Security.Tests.WinSDK
         }
 
         [Fact]
-        public void RadidAndRsid_ReachTheChannelManager()
+        public void RadidAndRsid_AreSentWithTheRoleLog()
         {
             using (var host = new SdkHost())
             {
                 host.Init();
-                Q1PlatformSDK.setRadidAndRsid("radid1", "rsid1");
+                host.Ui(() =>
+                {
+                    Q1PlatformSDK.setRadidAndRsid("radid1", "rsid1");
+                    Q1PlatformSDK.trackRoleLogin(new EventParams.Builder().serverId(5).roleId("77").roleName("hero").roleLevel(3).build());
+                });
+
+                Assert.True(SdkHost.Until(() => logs(host, "AddAppLoginLog", "login").Count > 0));
+                JObject role = logs(host, "AddAppLoginLog", "login")[0];
+                Assert.Equal("radid1", (string)role["RADID"]);
+                Assert.Equal("rsid1", (string)role["RSID"]);
             }
         }
 

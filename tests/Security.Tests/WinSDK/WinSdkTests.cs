@@ -100,7 +100,7 @@ namespace Security.Tests.WinSDK
         }
 
         [Fact]
-        public void FloatBall_ExitClosesItAndReportsOnlineTime()
+        public void Exit_ClosesTheFloatBallReportsOnlineTimeAndStopsTheTraceThread()
         {
             using (var host = new SdkHost())
             {
@@ -108,9 +108,13 @@ namespace Security.Tests.WinSDK
                 host.Ui(() => Q1PlatformSDK.ShowFloatBall());
                 var ball = host.Form<FloatBallDialog>();
                 Assert.NotNull(ball);
+                // Init's trace module: its thread is no background thread and would keep the game alive.
+                var trace = SdkHost.Field<Thread>(calrivio.TRACE.m_cTrace, "m_traceThread");
+                Assert.True(trace.IsAlive);
 
                 host.Ui(() => Q1PlatformSDK.Exit());
                 Assert.False(Q1PlatformSDK.isInit());
+                Assert.True(SdkHost.Until(() => !trace.IsAlive));
                 Assert.True(SdkHost.Until(() => host.Ui(() => ball.IsDisposed)));
                 Assert.True(SdkHost.Until(() => host.Server.Get("_stub/recorded").Contains("onlineTime")));
             }

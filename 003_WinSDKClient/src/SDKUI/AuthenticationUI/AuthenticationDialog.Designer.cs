@@ -16,6 +16,9 @@ namespace WinSDK.Client.SDKUI.AuthenticationUI
         private System.Windows.Forms.Panel panel_loginType;
         private CustomButton btn_Close;
 
+        /// <summary>Runs once the verification has succeeded and the dialog has closed.</summary>
+        public Action SuccessAction;
+
         //必需的设计器变量。
 		private System.ComponentModel.IContainer components = null;
 
@@ -38,6 +41,10 @@ namespace WinSDK.Client.SDKUI.AuthenticationUI
             {
                 // The reply comes on a worker thread: the dialog closes on its own thread.
                 this.Invoke(new Action(this.Release));    //关闭界面
+                if (SuccessAction != null)
+                {
+                    SuccessAction.Invoke();
+                }
             };
 
             authentication.CloseAction = () =>
