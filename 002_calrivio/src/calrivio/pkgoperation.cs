@@ -807,7 +807,7 @@ namespace FileSystem
                 // empty file
                 if (newSize == 0)
                 {
-                    if (!(tempOK = InnerAddStream(name, (MemoryStream)null, true, false)))
+                    if (!(tempOK = InnerAddStream(name, new MemoryStream(), true, false)))
                     {
                         Help_Update.WarningLn("innerAddMpk, innerAddStream1 failed, stream:" + name);
                         ret = false;
@@ -1196,7 +1196,7 @@ namespace FileSystem
             byte[] temp_buffer = buffer.GetBuffer();
             uint needLength = (uint)buffer.Length;
             int originalLength = (int)buffer.Length;
-            uint p_compMask = m_compressMask;
+            uint p_compMask = needLength != 0 ? m_compressMask : 0;
             uint p_cryptMask = m_cryptMask;
 
             if (needLength != 0)

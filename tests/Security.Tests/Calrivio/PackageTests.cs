@@ -231,6 +231,38 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void EmptyFileInCompressedPackageReadsExtractsAndMerges()
+        {
+            using (var wd = new WorkDir())
+            {
+                Directory.CreateDirectory(wd.File("e"));
+                File.WriteAllBytes(wd.File("e/empty.txt"), new byte[0]);
+                File.WriteAllText(wd.File("e/full.txt"), "after the empty one");
+                IPkgOperation pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.CreatePackage(wd.File("e"), wd.File("e.mpk"), EMCryptType.CRYPT_TYPE_2, EMCompressType.COMP_TYPE_BZIP2));
+                pkg.ClosePackage();
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(wd.File("e.mpk")));
+                Assert.Empty(ReadEntry(pkg, "empty.txt"));
+                Run(pkg.ExtractPackage(wd.File("all")));
+                pkg.ClosePackage();
+                Assert.Empty(File.ReadAllBytes(wd.File("all/e/empty.txt")));
+
+                string target = MakePackage(wd, "base", EMCryptType.CRYPT_TYPE_EMPTY, EMCompressType.COMP_TYPE_EMPTY, 1, out _);
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(target));
+                Assert.True(pkg.AddMpk(wd.File("e.mpk"), true, null));
+                pkg.ClosePackage();
+                Assert.False(File.Exists(target + ".bak"));
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(target));
+                Assert.Empty(ReadEntry(pkg, "empty.txt"));
+                Assert.Equal("after the empty one", System.Text.Encoding.UTF8.GetString(ReadEntry(pkg, "full.txt")));
+                pkg.ClosePackage();
+            }
+        }
+
+        [Fact]
         public void DamagedPackageIsRefusedAndInterruptedUpdateIsRestored()
         {
             using (var wd = new WorkDir())
