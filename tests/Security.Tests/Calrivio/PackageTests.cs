@@ -263,6 +263,16 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void TwoCiphersDecryptBackToTheInput()
+        {
+            byte[] input = System.Text.Encoding.UTF8.GetBytes("map cipher, then xor cipher");
+            byte[] buf = (byte[])input.Clone();
+            Assert.True(Encrypt.encrypt(ref buf, (uint)buf.Length, 77, 6));
+            Assert.True(Encrypt.decrypt(ref buf, (uint)buf.Length, 77, 6));
+            Assert.Equal(input, buf);
+        }
+
+        [Fact]
         public void DamagedPackageIsRefusedAndInterruptedUpdateIsRestored()
         {
             using (var wd = new WorkDir())

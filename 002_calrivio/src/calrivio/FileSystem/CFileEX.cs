@@ -92,8 +92,8 @@ namespace calrivio.FileSystem
             }
 
             bool bRet = false;
-            // Index 0 holds the empty entry with mask 0 and is skipped; entries run in ascending
-            // index order for both encrypt and decrypt.
+            // Index 0 holds the empty entry with mask 0 and is skipped; encrypt runs the entries in
+            // ascending index order and decrypt undoes them in descending order.
             for (int i = 1; i < g_cryptFuncTable.Length; ++i)
             {
                 // An entry with mask 0 always matches, but its null function is skipped; it still
@@ -123,7 +123,7 @@ namespace calrivio.FileSystem
             }
 
             bool bRet = false;
-            for (int i = 1; i < g_cryptFuncTable.Length; ++i)
+            for (int i = g_cryptFuncTable.Length - 1; i >= 1; --i)
             {
                 if ((mask & g_cryptFuncTable[i].mask) == g_cryptFuncTable[i].mask)
                 {
