@@ -367,6 +367,21 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void AsyncFileRequestWithoutUserdataReachesTheSink()
+        {
+            using (var wd = new WorkDir())
+            {
+                AsynIoFrame.Initialize();
+                File.WriteAllText(wd.File("a.txt"), "no userdata");
+                var sink = new Sink();
+                Assert.True(new CAsyncFileStream(wd.File("a.txt")).Request(sink));
+                Pump(sink);
+                Assert.Equal("no userdata", System.Text.Encoding.UTF8.GetString(sink.Data));
+                Assert.Equal(0, sink.UserData);
+            }
+        }
+
+        [Fact]
         public void AsyncStreamsReadFilesWholeAndDecoded()
         {
             using (var wd = new WorkDir())

@@ -58,9 +58,8 @@ namespace calrivio.FileSystem
             if (m_sink != null)
             {
                 // Compressed and full size are both len, with flags 0 and seek 0, so the bytes are
-                // queued as they are. userdata must be a boxed int; the default null would throw
-                // on the cast.
-                Singleton<CDecodeThread>.Instance.AddDecompress(m_sink, data, len, len, 0, 0, (int)userdata);
+                // queued as they are. userdata is a boxed int; the default null is passed as 0.
+                Singleton<CDecodeThread>.Instance.AddDecompress(m_sink, data, len, len, 0, 0, (int)(userdata ?? 0));
             }
             // Release drops m_stream at once, so the data reaches the sink only through the decode
             // thread, never through this stream.
