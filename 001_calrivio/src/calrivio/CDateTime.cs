@@ -81,11 +81,9 @@ namespace calrivio
         public static int YearOfWeek(DateTime InTime)
         {
             int year = 0;
-            // Counts started seven-day blocks of the year, plus one when January 1 is not a
-            // Monday; day 10 gives 2, or 3.
-            year += InTime.DayOfYear / 7;
-            year += InTime.DayOfYear % 7 > 0 ? 1 : 0;
-            year += InTime.AddDays(1 - InTime.DayOfYear).DayOfWeek == DayOfWeek.Monday ? 0 : 1;
+            // Counts weeks from the Monday on or before January 1, as GetWeekDateRange does; day
+            // 10 gives 2, or 3 when January 1 is a Saturday or Sunday.
+            year += (InTime.DayOfYear - 1 + ((int)InTime.AddDays(1 - InTime.DayOfYear).DayOfWeek + 6) % 7) / 7 + 1;
 
             return year;
         }

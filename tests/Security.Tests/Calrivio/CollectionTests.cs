@@ -52,6 +52,16 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void WeekOfYearRangeHoldsTheDate()
+        {
+            for (DateTime d = new DateTime(2020, 1, 1); d.Year < 2028; d = d.AddDays(1))
+            {
+                Assert.True(CDateTime.GetWeekDateRange(d.Year, CDateTime.YearOfWeek(d), out DateTime begin, out DateTime end));
+                Assert.InRange(d, begin, end);
+            }
+        }
+
+        [Fact]
         public void HelpersFormatHashAndConvert()
         {
             Assert.Same(string.Intern("a-1-b"), ZStringEx.CachedFormat("{0}-{1}-{2}", "a", 1, "b"));
