@@ -115,6 +115,14 @@ namespace Security.Tests.Calrivio
             Assert.Equal(DownloadTaskState.enFailed, info.nState);
         }
 
+        [Fact]
+        public void StoppedTaskReportsStopped()
+        {
+            uint id = Start(false);
+            Assert.True(m_engine.StopDownloadTask(id));
+            Assert.Equal(DownloadTaskState.enStoped, m_engine.GetDownloadInfo(id).nState);
+        }
+
         private class Reply : HTTP_Response_Handler
         {
             public readonly MemoryStream Streamed = new MemoryStream();

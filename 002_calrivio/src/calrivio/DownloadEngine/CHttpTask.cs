@@ -124,6 +124,7 @@ namespace calrivio.DownloadEngine
         public bool Stop()
         {
             m_nState = DownloadTaskState.enStoped ;
+            m_DownloadInfo.nState = m_nState;
             m_DataManager.Close() ;
 
             // Each resource is removed from the dispatcher and released before the list is
