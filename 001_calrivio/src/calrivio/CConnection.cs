@@ -309,6 +309,7 @@ namespace calrivio
                 int len = t.EndReceive(iar);
                 if (0 == len)
                 {
+                    m_bConnected = false;
                     if (null != m_pEventHandler)
                     {
                         m_InfoList.Push(EMNetInfo_Type.EMNetInfo_Close);

@@ -174,6 +174,27 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void ConnectionClosedByThePeerIsNoLongerConnected()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            WithTrace(() =>
+            {
+                IConnectionManager manager = CConnectionManager.Create();
+                var handler = new Handler();
+                IConnection conn = manager.NewConnection(handler);
+                Assert.True(conn.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+                Pump(manager, () => handler.Events.Contains("connected"));
+                listener.AcceptSocket().Close();
+                Pump(manager, () => handler.Events.Contains("close"));
+                Assert.False(conn.IsConnected());
+                Assert.False(conn.SendData(new byte[] { 1, 0, 7 }, 3));
+                conn.Release();
+            });
+            listener.Stop();
+        }
+
+        [Fact]
         public void ConnectErrorReachesOnError()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
