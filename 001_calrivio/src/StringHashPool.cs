@@ -24,9 +24,11 @@ public class StringHashPool {
         //先生成全部的hash放到dic里，计算非冲突值
         Dictionary<int,string> dic = new Dictionary<int, string>();
         List<string> conflitList = new List<string>(strs.Length);
+        HashSet<string> added = new HashSet<string>();
         for (var i = 0; i < strs.Length; i++)
         {
-            conflitList.Add(strs[i]);
+            if (added.Add(strs[i].ToLower()))
+                conflitList.Add(strs[i]);
         }
 
         var offset = 0;
