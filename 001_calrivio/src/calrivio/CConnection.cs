@@ -155,6 +155,9 @@ namespace calrivio
             catch (Exception ex)
             {
                 TRACE.ErrorLn("CConnection::Connect catch a exception ex=" + ex.Message);
+                m_bIsConnecting = false;
+                socket.Close();
+                return false;
             }
 
             return true;
@@ -299,6 +302,11 @@ namespace calrivio
                 }
                 m_bConnected = false;
             }
+            catch (Exception ex)
+            {
+                TRACE.ErrorLn("CConnection::OnSendData catch a exception " + ex.Message);
+                m_bConnected = false;
+            }
         }
 
         void OnRecvData(IAsyncResult iar)
@@ -346,6 +354,11 @@ namespace calrivio
                 {
                     m_InfoList.Push(EMNetErrorCode.NetErrorCode_Recv, se.Message);
                 }
+                m_bConnected = false;
+            }
+            catch (Exception ex)
+            {
+                TRACE.WarningLn("CConnection::OnRecvData catch a exception " + ex.Message);
                 m_bConnected = false;
             }
         }
