@@ -108,6 +108,18 @@ namespace calrivio
 			catch (System.Exception ex)
 			{
                 System.Console.WriteLine("HtmlTraceListener::Create--处理日志文件失败!!! error = " + ex);
+                if (null == m_file)
+                {
+                    try
+                    {
+                        m_file = new CFile();
+                        m_file.Start(m_strFileName, m_strFilePath);
+                    }
+                    catch
+                    {
+                        m_file = null;
+                    }
+                }
 			}
         }
 
@@ -143,7 +155,17 @@ namespace calrivio
 
             if (null != m_traceThread && m_traceThread.IsAlive)
             {
-                m_traceThread.Abort();
+                m_traceThread.Join();
+                STraceMsg[] rest;
+                lock (m_msgInList)
+                {
+                    rest = m_msgInList.ToArray();
+                    m_msgInList.Clear();
+                }
+                foreach (STraceMsg rmsg in rest)
+                {
+                    PopMsg(rmsg.m_time, rmsg.m_string, rmsg.m_level);
+                }
             }
             CloseLogFile();
         }
@@ -180,7 +202,7 @@ namespace calrivio
 				{
 					if (!string.IsNullOrEmpty(m_htmlBuff))
 					{
-						m_file.WriteFile(m_htmlBuff);
+						if (null != m_file) m_file.WriteFile(m_htmlBuff);
 						// The size counts string characters, not encoded bytes, so the 10 MB limit
 						// is approximate.
 						m_nLogSize += (UInt64)m_htmlBuff.Length;
@@ -219,7 +241,7 @@ namespace calrivio
             m_logCount++;
             if (m_logCount > MAX_COUNT)
             {
-                m_file.WriteFile(m_htmlBuff);
+                if (null != m_file) m_file.WriteFile(m_htmlBuff);
                 m_nLogSize += (UInt64)m_htmlBuff.Length;
                 CheckFileFull();
                 m_htmlBuff = "";
