@@ -116,7 +116,7 @@ namespace calrivio
 			}                
 			catch (System.Exception)
 			{
-
+				SetSendFlag(false);
 			}
         }
 
@@ -127,13 +127,13 @@ namespace calrivio
                 Socket remote = (Socket)iar.AsyncState;
                 int sent = remote.EndSend(iar);
 
-                // If EndSend throws, the flag stays set and no further lines are sent.
+                // If EndSend throws, the flag is cleared in the handler below.
                 SetSendFlag(false);
                 StartSend();
             }
-            catch (SocketException)
+            catch (System.Exception)
             {
-                
+                SetSendFlag(false);
             }
         }
 
