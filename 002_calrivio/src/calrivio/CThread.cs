@@ -150,6 +150,9 @@ namespace FileSystem {
                 m_pDelegate.EndInvoke(m_AsyncResult);
                 m_AsyncResult = null;
             }
+            if (m_pDelegate == null) {
+                m_pDelegate = _dispatch;
+            }
             m_AsyncResult = m_pDelegate.BeginInvoke(task, End, m_pDelegate);
             return true;
         }
@@ -161,8 +164,8 @@ namespace FileSystem {
             Release();
         }
         /// <summary>
-        /// m_pDelegate is set to null after this, so a later Spawn on the same instance has no
-        /// delegate to invoke.
+        /// m_pDelegate is set to null after this; a later Spawn on the same instance creates it
+        /// again.
         /// </summary>
         private void Release() {
             if (m_AsyncResult != null && m_pDelegate != null) {
