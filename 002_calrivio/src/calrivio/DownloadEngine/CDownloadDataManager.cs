@@ -287,6 +287,7 @@ namespace calrivio.DownloadEngine
 
         public void HandleWriteFailed(IAsyncFile file, uint err, UInt64 pos, int len, object userdata)
 		{
+			m_UndownloadRanges.Add(new range(pos, (UInt64)len));
 		}
 
         #endregion
