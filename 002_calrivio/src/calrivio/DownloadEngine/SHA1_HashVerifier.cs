@@ -156,7 +156,7 @@ namespace calrivio.DownloadEngine
             // is 16.67 per half, reaching 100 after the last block.
             if (userdata == BLOCK_VERIFY && len <= HASH_BLOCK_SIZE)
             {
-                int nIndex = (int)pos / HASH_BLOCK_SIZE;
+                int nIndex = (int)(pos / HASH_BLOCK_SIZE);
                 if (nIndex >= m_BlockHashs.Count)
                 {
                     Help_Update.ErrorLn("Logic error when verified");
