@@ -227,12 +227,12 @@ namespace calrivio.FileSystem
 		}
 
 		/// <summary>
-		/// Checks the offset against the number of slots (128), not the byte length of the buffer.
+		/// Checks the offset against the byte length of the first buffer.
 		/// </summary>
 		public bool			SetContinueReadOffset(int offset)
 		{
 			if(	GetBufferList() == null || 
-                GetBufferList().Length < offset )
+                GetBufferList()[0].len < offset )
 				return false;
 			m_dwContinueReadOffset = offset;
 			return true;
