@@ -36,13 +36,14 @@ namespace calrivio.FileSystem
             // block.size covers the BlockInfo header plus the data. The data size is therefore
             // block.size minus the header size, and it must equal m_block.cSize.
             int dsize = (int)block.size - Marshal.SizeOf(block);
-            // On a mismatch nothing is queued, so the sink gets no callback for this block.
+            // On a mismatch nothing is queued, and the sink is told the read failed.
             if (m_block.cSize != dsize)
             {
                 Help_Update.WarningLn("Data error, size:" + block.size + ",actual size:" + len + "," + m_path.str);
                 block.size = (uint)len;
                 dsize = len - Marshal.SizeOf(block);
                 sMsgbox++;
+                OnReadFailed();
             }
             else
             {
@@ -56,10 +57,11 @@ namespace calrivio.FileSystem
 
         public void OnReadFailed()
         {
+            IAsyncStreamSink sink = m_sink;
             Close();
-            if (m_sink != null)
+            if (sink != null)
             {
-                m_sink.OnRequest(null, m_userdata);
+                sink.OnRequest(null, m_userdata);
             }
         }
 
@@ -156,6 +158,8 @@ namespace calrivio.FileSystem
             {
                 return 0;
             }
+            if (m_stream == null)
+                return -1;
             object obj = null;
             System.IntPtr pointer2 = System.Runtime.InteropServices.Marshal.AllocHGlobal(iSize);
             byte[] bytes = new byte[iSize];
@@ -242,7 +246,7 @@ namespace calrivio.FileSystem
                 str = "";
                 return false;
             }
-            if (m_stream.Position >= m_stream.Length)
+            if (m_stream == null || m_stream.Position >= m_stream.Length)
             {
                 str = "";
                 return false;
