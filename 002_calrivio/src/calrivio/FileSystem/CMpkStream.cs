@@ -46,6 +46,7 @@ namespace calrivio.FileSystem
                 return false;
 
             if (IsOpen()) Close();
+            if (m_memStream == null) m_memStream = new MemoryStream();
             m_stream = stream;
             m_block = block;
 
@@ -120,14 +121,16 @@ namespace calrivio.FileSystem
             {
                 m_stream.Seek(nPos, SeekOrigin.Begin);
                 m_stream.Read(ref blkInfo);
-                if (!IsChainBlockValid(blkInfo, nReadBytes, blkBuffer.Length, cmpBuffer.Length))
+                int blkLength = (int)blkInfo.size - Marshal.SizeOf(blkInfo);
+                if (!IsChainBlockValid(blkInfo, nReadBytes, blkLength, cmpBuffer.Length))
                 {
                     return false;
                 }
-                m_stream.Read(blkBuffer,0,blkBuffer.Length);
+                if (blkBuffer.Length < blkLength) blkBuffer = new byte[blkLength];
+                m_stream.Read(blkBuffer,0,blkLength);
                 // append buffer
                 Buffer.BlockCopy(blkBuffer, 0, cmpBuffer,
-                    nReadBytes, blkBuffer.Length);
+                    nReadBytes, blkLength);
 
                 nReadBytes += (int)blkInfo.size - Marshal.SizeOf(blkInfo);
 
@@ -257,15 +260,17 @@ namespace calrivio.FileSystem
             {
                 m_stream.Seek(nPos, SeekOrigin.Begin);
                 m_stream.Read(ref blkInfo);
-                if (!IsChainBlockValid(blkInfo, nReadBytes, blkBuffer.Length, cmpBuffer.Length))
+                int blkLength = (int)blkInfo.size - Marshal.SizeOf(blkInfo);
+                if (!IsChainBlockValid(blkInfo, nReadBytes, blkLength, cmpBuffer.Length))
                 {
 					m_bRet = false;
                     yield break;
                 }
-                m_stream.Read(blkBuffer,0,blkBuffer.Length);
+                if (blkBuffer.Length < blkLength) blkBuffer = new byte[blkLength];
+                m_stream.Read(blkBuffer,0,blkLength);
                 // append buffer
                 Buffer.BlockCopy(blkBuffer, 0, cmpBuffer,
-                    nReadBytes, blkBuffer.Length);
+                    nReadBytes, blkLength);
 
                 nReadBytes += (int)blkInfo.size - Marshal.SizeOf(blkInfo);
 
@@ -396,6 +401,7 @@ namespace calrivio.FileSystem
 
             if (!bException)
             {
+                CFile.Delete(filenamePath);
                 CFile.Move(tempFileName, filenamePath);
                 ret=true;
             }
@@ -404,8 +410,7 @@ namespace calrivio.FileSystem
                 CFile.Delete(tempFileName);
                 ret=false;
             }
-            //删除源文件和临时文件
-            CFile.Delete(filenamePath);
+            //删除临时文件
             CFile.Delete(newFileName);
 
             tick = Api.GetTickCount();
@@ -515,7 +520,7 @@ namespace calrivio.FileSystem
 						else
 						{
 							//直接拷贝
-							Buffer.BlockCopy(tempbuffer, 0, MemBytes, 0,tempbuffer.Length);
+							Buffer.BlockCopy(tempbuffer, 0, MemBytes, (int)position,tempbuffer.Length);
 						}
 						//检查Buffer有没有改变，如果没有改变不写
 						bool isequal = true;
@@ -595,7 +600,7 @@ namespace calrivio.FileSystem
 		                }
 		            }			
 		            ms.Seek(0, SeekOrigin.Begin);
-		            CFile.WriteAllBytes(tmpFileDir + filename,MemBytes,0, (int)encodeSize);
+		            CFile.WriteAllBytes(tmpFileDir + filename,ms.GetBuffer(),0, (int)ms.Length);
 				}
 				//结束调用分类		       
 		        yield return new WaitForIEnumerator(ThreadCallUtility.AsyanSaveFileforSaveType(filename,ms));
