@@ -54,13 +54,18 @@ namespace calrivio.FileSystem
             {
                 // The lock is released on both the success and the failure path before returning.
                 s_mutex.Lock();
-                bool ret = funs(outBuffer, inBuffer);
-                if (ret)
+                try
+                {
+                    bool ret = funs(outBuffer, inBuffer);
+                    if (ret)
+                    {
+                        return true;
+                    }
+                }
+                finally
                 {
                     s_mutex.Unlock();
-                    return true;
                 }
-                s_mutex.Unlock();
             }
             return false;
         }
