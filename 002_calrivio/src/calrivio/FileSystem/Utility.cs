@@ -83,12 +83,12 @@ namespace calrivio.FileSystem
                 // always index within the 16-entry table.
                 c = (char)bs_utf8[j];
 
-                if ( Char.IsNumber(c) || c == ':' || c == '/' || c == '\\' || c == '?' || c == '&' ||
+                if ( Char.IsDigit(c) || c == ':' || c == '/' || c == '\\' || c == '?' || c == '&' ||
                      c == '.')
                 {
                     szChangeTemp += c;
                 }
-                else if (Char.IsWhiteSpace(c))
+                else if (c < 0x80 && Char.IsWhiteSpace(c))
                 {
                     szChangeTemp += "%20";
                 }
@@ -142,12 +142,12 @@ namespace calrivio.FileSystem
             {
                 c = (char)bs_utf8[j];
 
-                if (Char.IsNumber(c) || c == ':' || c == '/' || c == '\\' || c == '?' || c == '&' || 
+                if (Char.IsDigit(c) || c == ':' || c == '/' || c == '\\' || c == '?' || c == '&' || 
                     c == '.' || c == '_')
                 {
                     szChangeTemp += c;
                 }
-                else if (Char.IsWhiteSpace(c))
+                else if (c < 0x80 && Char.IsWhiteSpace(c))
                 {
                     szChangeTemp += ".20";
                 }
