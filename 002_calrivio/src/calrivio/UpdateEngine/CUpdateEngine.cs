@@ -111,6 +111,7 @@ namespace calrivio.UpdateEngine
             m_bNeedReStart = false;
             m_nProgress = 0;
             m_totalBytesNeedDownload = 0;
+            m_nLastError = 0;
 
             Singleton<UpdateScheme>.Instance.SetUpdateSchemeName(m_szUpdateSchemeName, EMUpdateSchemeType.BLOCK_DOWNLOAD); 
             OnStart();
