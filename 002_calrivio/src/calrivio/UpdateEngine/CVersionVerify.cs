@@ -33,8 +33,7 @@ public class CVersionVerify : IVersionVerify, HTTP_Response_Handler
     public void VerifyVersion(int nVersion, string szVersionInfoURL, IVersionVerifyHandler pHandler)
     {
         string szVersionInfo = szVersionInfoURL;
-        szVersionInfo = szVersionInfo.ToLower();
-        int nPos = szVersionInfo.IndexOf("http");	//检查URL是否带有HTTP
+        int nPos = szVersionInfo.ToLower().IndexOf("http");	//检查URL是否带有HTTP
         if (nPos >= 0 && nPos < szVersionInfo.Length)
         {
             VERSION_VERIFY_DATA data;
@@ -93,7 +92,7 @@ public class CVersionVerify : IVersionVerify, HTTP_Response_Handler
         {
             return "";
         }
-        if (len <= 0 || len >= s_szVersionInfo.Length)
+        if (len <= 0)
             return "";
 
         string szText = linkInfo.FileVersion;
@@ -169,7 +168,10 @@ public class CVersionVerify : IVersionVerify, HTTP_Response_Handler
         {
             return;
         }
-        m_VerifyTable[index].pHandler.onVersionMatchFailed(m_VerifyTable[index].nVersion, url);
+        IVersionVerifyHandler pHandler = m_VerifyTable[index].pHandler;
+        int nVersion = m_VerifyTable[index].nVersion;
+        m_VerifyTable.RemoveAt(index);
+        pHandler.onVersionMatchFailed(nVersion, url);
     }
     public void OnLocation(string new_url, string url)
     {
