@@ -23,7 +23,10 @@ namespace calrivio.UpdateEngine
         private void CallbackThreadProc(System.Object pParam)
         {
             calrivio.UpdateEngine.UpdateFlow_Callback pFlow = (calrivio.UpdateEngine.UpdateFlow_Callback)pParam;	
-            OnExecute();
+            System.Diagnostics.Process hProcess = pFlow.m_hWaitProcess as System.Diagnostics.Process;
+            if (hProcess != null)
+                hProcess.WaitForExit();
+            pFlow.OnExecute();
         }
 
         public bool CanExit()
@@ -47,7 +50,7 @@ namespace calrivio.UpdateEngine
             if (project == null)
                 return;
 
-            for (int i = 0; i < project.strExecuteList.Count; ++i)
+            for (int i = m_nCallIndex; i < project.strExecuteList.Count; ++i)
             {
                 string szExecute = project.strExecuteList[i];
                 calrivio.Common.ICommand pCommand = calrivio.UpdateEngine.CommandFactory.GetCommandFactory().CreateCommand(szExecute);
@@ -68,7 +71,9 @@ namespace calrivio.UpdateEngine
                 if (pCommand.GetCommandName() == "run")
                 {
                     m_hWaitProcess = ((calrivio.UpdateEngine.Command_Run)pCommand).GetProcessHandle();
+                    m_nCallIndex = i + 1;
                     m_hWaitThread = new System.Threading.Thread(new ParameterizedThreadStart(CallbackThreadProc));
+                    m_hWaitThread.Start(this);
                     return;
                 }
             }
