@@ -31,7 +31,10 @@ namespace calrivio.UpdateEngine
             {
                 calrivio.Common.REMOTE_VERSION pRemoteVer = calrivio.Common.Help_Update.GetUpdateEngine().GetRemoteVersion();
                 if (pRemoteVer == null)
+                {
                     calrivio.Common.Help_Update.ErrorLn("UpdateFlow_CheckConfirm :OnTimer pRemoteVer==null");
+                    return;
+                }
                 if (CheckPartnerInfo(pRemoteVer) == false)
                 {
                     //不在渠道升级内,渠道跳转
@@ -67,6 +70,11 @@ namespace calrivio.UpdateEngine
                 }
             }
                      
+
+            if (remoteVer.nAllowPartners.Count > 0)
+            {
+                return false;
+            }
 
             for (int i = 0; i < remoteVer.nLimitPartners.Count; ++i)
             {
