@@ -219,10 +219,11 @@ namespace calrivio.UpdateEngine
                     Api.split(ref parseLimit,strLimit,",");
                     for (int ex = 0; ex < parseLimit.Count; ex++)
                     {
-                        // int.Parse throws on any entry that is not a whole number, for example
-                        // "12, x" or a trailing comma, which ends the parsing of the whole reply.
-                        int parseInt = int.Parse(parseLimit[ex]);
-                        oneVer.nLimitPartners.Add(parseInt);
+                        // An entry that is not a whole number, for example "12, x" or a trailing
+                        // comma, is skipped.
+                        int parseInt;
+                        if (int.TryParse(parseLimit[ex], out parseInt))
+                            oneVer.nLimitPartners.Add(parseInt);
                     }
                 }
 
@@ -234,8 +235,9 @@ namespace calrivio.UpdateEngine
                     Api.split(ref parseAllow, strAllow, ",");
                     for (int ex = 0; ex < parseAllow.Count; ex++)
                     {
-                        int parseInt = int.Parse(parseAllow[ex]);
-                        oneVer.nAllowPartners.Add(parseInt);
+                        int parseInt;
+                        if (int.TryParse(parseAllow[ex], out parseInt))
+                            oneVer.nAllowPartners.Add(parseInt);
                     }
                 }
 
