@@ -47,13 +47,14 @@ namespace calrivio.UpdateEngine
                 return false;
             }
 
-            // When the create returns uint.MaxValue the timer is still added below, so OnTimer
-            // polls with an invalid id and proceeds only if the engine returns info for it.
+            // When the create returns uint.MaxValue the flow logs an error and adds no timer.
             m_dwTaskID = Help_Update.GetDownloadEngine().CreateHttpDownloadTask(pRemoteVer.strTorrentFile, "", project.strTempDir, true);
-            if (m_dwTaskID != uint.MaxValue)
+            if (m_dwTaskID == uint.MaxValue)
             {
-                Help_Update.GetDownloadEngine().StartDownloadTask(m_dwTaskID);
+                Help_Update.ErrorLn("UpdateFlow_GetTorrent Run: CreateHttpDownloadTask failed, m_nProject=" + m_nProject);
+                return false;
             }
+            Help_Update.GetDownloadEngine().StartDownloadTask(m_dwTaskID);
 
             // The timer runs every 3000 ms until Release removes it; progress and the move to the
             // next flow happen only in OnTimer.
