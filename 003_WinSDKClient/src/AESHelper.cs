@@ -13,7 +13,7 @@ public class AESHelper
     {
        if (keyString.Length != 32)
        {
-            keyString = keyString.PadRight(32, '0');
+            keyString = keyString.PadRight(32, '\0');
             keyString = keyString.Substring(0, 32);
         }
 
