@@ -68,8 +68,11 @@ namespace WinSDK.Client
         {
             List<AccountInfo.Account> list = new List<AccountInfo.Account>();
             // Unlike getAccountList, includes accounts without a password, and getAccountInfo
-            // returning null makes this throw.
-            Dictionary<string, AccountInfo.Account> accountMap_ = getAccountInfo().getAccountSet();
+            // returning null yields an empty list.
+            AccountInfo accountInfo = getAccountInfo();
+            if ( accountInfo == null )
+                return list;
+            Dictionary<string, AccountInfo.Account> accountMap_ = accountInfo.getAccountSet();
             if ( accountMap_ != null && accountMap_.Count > 0 )
             {
                 list.AddRange( accountMap_.Values );
