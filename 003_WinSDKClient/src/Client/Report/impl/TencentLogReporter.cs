@@ -89,7 +89,12 @@ namespace Client.Report.impl
         /// </summary>
         private void reportAppDataInternal()
         {
-            string sz_parameters = JsonUtils.ObjectToJson(m_Parameters);
+            reportAppDataInternal(m_Parameters);
+        }
+
+        private void reportAppDataInternal(Rootobject parameters)
+        {
+            string sz_parameters = JsonUtils.ObjectToJson(parameters);
             string sz_Sign = sign(sz_parameters);
             try
             {
@@ -111,10 +116,10 @@ namespace Client.Report.impl
 
         private void reportAppData(Rootobject parameters)
         {
-            // Kept in a field the thread reads later, so a second call before the thread
-            // serializes can replace the payload of the first.
+            // Also kept in a field; the thread is handed its own payload, so a later call
+            // cannot replace it.
             m_Parameters = parameters;
-            Thread t = new Thread(new ThreadStart(reportAppDataInternal));
+            Thread t = new Thread(() => reportAppDataInternal(parameters));
             // Background thread, so a pending upload does not keep the process alive on exit.
             t.IsBackground = true;
             t.Start();
