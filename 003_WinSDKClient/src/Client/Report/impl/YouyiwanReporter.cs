@@ -19,6 +19,7 @@ namespace Client.Report.impl
         private String m_szName;
         private String m_szReporterUrl;
         private string m_szParameters;
+        private readonly object m_ReportLock = new object();
 
         public YouyiwanReporter() : base(EMThirdPartyChannel.CTPC_YouyiwanReporter)
         {
@@ -90,8 +91,14 @@ namespace Client.Report.impl
 
         private void reportAppData(String parameters)
         {
-            m_szParameters = parameters;
-            System.Threading.Thread thread = new System.Threading.Thread(reportAppDataInternal);
+            System.Threading.Thread thread = new System.Threading.Thread(() =>
+            {
+                lock (m_ReportLock)
+                {
+                    m_szParameters = parameters;
+                    reportAppDataInternal();
+                }
+            });
             thread.IsBackground = true;
             thread.Start();
         }
