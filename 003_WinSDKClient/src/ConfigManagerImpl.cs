@@ -442,10 +442,10 @@ namespace WinSDK.Client
         public bool needAllRegister()
         {
 
-            TRACE.DebugLog( "needAllRegister" + getConfigValue( getCurrentConfig().getCustomerRegisterEntrance(), 3 ) );
-            // Because 3 truncates to bit 1, this result equals needAccountPassPageRegister, not
-            // both bits together.
-            return getConfigValue( getCurrentConfig().getCustomerRegisterEntrance(), 3 );
+            bool r = getConfigValue( getCurrentConfig().getCustomerRegisterEntrance(), 1 ) && getConfigValue( getCurrentConfig().getCustomerRegisterEntrance(), 2 );
+            TRACE.DebugLog( "needAllRegister" + r );
+            // Both the phone login page bit and the account page bit must be set.
+            return r;
         }
 
         /**
