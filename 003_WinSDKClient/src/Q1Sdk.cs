@@ -448,7 +448,10 @@ namespace WinSDK.Client
             if (!mInit) return;
             TRACE.DebugLog(TAG + ":setEnvironment: " + environment);
             mConfig.setEnvironment(environment);
-            mConfigManager.getConfigAsync();
+            if (mConfig.getLoginUI())
+            {
+                mConfigManager.getConfigAsync();
+            }
         }
 
         /**
