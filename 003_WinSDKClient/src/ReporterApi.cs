@@ -381,9 +381,9 @@ namespace WinSDK.Client
             // long 类型 在todc 会被当成string 上报
             // todc 会做bigInt 转string 处理
             string gameUserId = ReportSpUtils.gameUserId();        
-            // Convert.ToInt32 throws on a value outside the Int32 range, and that event is lost
+            // Convert.ToInt64 throws on a value outside the Int64 range, and that event is lost
             // too.
-            properties["game_user_id"] = System.Convert.ToInt32(gameUserId);
+            properties["game_user_id"] = System.Convert.ToInt64(gameUserId);
             return properties;
         }
 
