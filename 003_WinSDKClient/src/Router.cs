@@ -62,8 +62,7 @@ namespace WinSDK.Client
         private const string HOST_LOGIN_URL = "https://sdkapi.{0}/api/sdk/v2/";// https://sdkapi.{0}/api/sdk/v2/域名需要换成渠道id
 
         /// <summary>
-        /// The result is host followed by cmd; a null host from getHost gives just cmd, a relative
-        /// path.
+        /// The result is host followed by cmd.
         /// </summary>
         public static string makeUrl( string cmd )
         {
@@ -72,8 +71,9 @@ namespace WinSDK.Client
         }
 
         /// <summary>
-        /// Environment values used: 0 production (or the configured domain), 1 and 2 appdata only,
-        /// 3 review, 4 debug, 5 and 7 partner hosts. A missing config counts as 0.
+        /// Environment values used: 0 production (or the configured domain), 1 and 2 their own
+        /// appdata hosts and the production ones otherwise, 3 review, 4 debug, 5 and 7 partner
+        /// hosts. A missing config counts as 0.
         /// </summary>
         public static string getHost( string cmd )
         {
@@ -206,7 +206,7 @@ namespace WinSDK.Client
                     }
 
                 // Every other command goes to the SDK API host. Environments 1, 2 and any unlisted
-                // value set no host here, so r stays null.
+                // value fall into the final else and use the production SDK API host.
                 default:
                     {
                         if ( environment == 4 )
@@ -235,6 +235,10 @@ namespace WinSDK.Client
                         else if ( environment == 7 )
                         {
                             r = HOST_ALVITIA;
+                        }
+                        else
+                        {
+                            r = HOST_PRO;
                         }
                         break;
                     }
