@@ -121,14 +121,20 @@ namespace WinSDK.Client.SDKUI.BindUI
                 var result = pContext as Response<string>;
                 if (dwSrcID == (uint)REQUESTCODE.CAPTCHAREGISTER)
                 {
-                    ShowBindTypeAction.Invoke(tbx_AccountRegister.InputText, 1);
+                    this.Invoke(new Action(() =>
+                    {
+                        ShowBindTypeAction.Invoke(tbx_AccountRegister.InputText, 1);
+                    }));
                 }
                 else if (dwSrcID == (uint)REQUESTCODE.ACCOUNTCHECK)
                 {
                     // Here the account-exists error is the path forward, not a failure.
                     if (result.errorCode == (int)WEB_RESULT.RESULT_ACCOUNT_ISEXIST)
                     {
-                        ShowBindTypeAction.Invoke(tbx_AccountRegister.InputText, 2);
+                        this.Invoke(new Action(() =>
+                        {
+                            ShowBindTypeAction.Invoke(tbx_AccountRegister.InputText, 2);
+                        }));
                     }
                     else
                     {
