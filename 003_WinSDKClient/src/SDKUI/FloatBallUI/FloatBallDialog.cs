@@ -12,6 +12,7 @@ namespace WinSDK.Client.SDKUI.FloatBallUI
         /// screen.
         /// </summary>
         private bool IsHide = false;
+        private bool IsPlaced = false;
         public FloatBallDialog()
         {
             InitializeComponent();
@@ -31,7 +32,7 @@ namespace WinSDK.Client.SDKUI.FloatBallUI
         }
 
         /// <summary>
-        /// Every paint clips the form to a 30x30 circle and also sets Location to (10, 100).
+        /// Every paint clips the form to a 30x30 circle; the first paint also sets Location to (10, 100).
         /// </summary>
         private void FloatBallDialog_Paint(object sender, PaintEventArgs e)
         {
@@ -45,7 +46,11 @@ namespace WinSDK.Client.SDKUI.FloatBallUI
             g.DrawImage(WinSDK_Client.Resource.Show, rect);
             Region = new Region(path);
 
-            Location = new Point(10, 100);
+            if (!IsPlaced)
+            {
+                Location = new Point(10, 100);
+                IsPlaced = true;
+            }
         }
 
         private void 隐藏ToolStripMenuItem_Click(object sender, System.EventArgs e)
