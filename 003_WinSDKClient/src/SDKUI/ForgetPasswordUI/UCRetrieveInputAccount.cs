@@ -112,8 +112,11 @@ namespace WinSDK.Client.SDKUI.ForgetPasswordUI
                 {
                     ReportHelper.track(ReportConstants.REQUEST_FINDPW_SUC, ReportHelper.getPropertiesMap(rsp.message, 0));
 
-                    string account = tbx_AccountRegister.InputText;
-                    InputCaptchaAction.Invoke(account);
+                    this.Invoke(new Action(() =>
+                    {
+                        string account = tbx_AccountRegister.InputText;
+                        InputCaptchaAction.Invoke(account);
+                    }));
                 }
                 else if (dwSrcID == 2)
                 {
