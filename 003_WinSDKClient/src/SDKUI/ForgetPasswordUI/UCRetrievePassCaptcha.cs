@@ -72,8 +72,10 @@ namespace WinSDK.Client.SDKUI.ForgetPasswordUI {
                     // NextAction receives the account and this code. UCInputNewAccountPassword
                     // takes the same pair in its constructor and later submits them with
                     // findPassword.
-                    String captcha = tbx_Captcha.InputText;
-                    NextAction(userAccount, captcha);
+                    this.Invoke(new Action(() => {
+                        String captcha = tbx_Captcha.InputText;
+                        NextAction(userAccount, captcha);
+                    } ));
                     // Returning here keeps the resend branch below from being checked.
                     return;
                 }else if(dwSrcID == 2u) {
