@@ -65,7 +65,7 @@ namespace WinSDK.Client.SDKUI.LoginUI
             if (!NetWorkHelper.getNetworkStatus())
                 return;
 
-            ReportHelper.track(ReportConstants.PHONE_CLICK_LOGIN, ParamsHelper.createParams(ReportConstants.MOBILE, phoneNumber));
+            ReportHelper.track(ReportConstants.PHONE_CLICK_LOGIN, ParamsHelper.createParams(ReportConstants.MOBILE, StringUtil.getStarMobile(phoneNumber)));
             
             var instance = Q1Sdk.sharedInstance();
             var executeHelper = IOC.GetService<IThreadExecuteHelper>();
@@ -214,9 +214,12 @@ namespace WinSDK.Client.SDKUI.LoginUI
                     if (dwSrcID == 1)
                     {
                         //记住登陆信息
-                        var phone = tbx_Phone.InputText;
-                       Q1SpUtils.savePhone(phone);
-                        CloseAction();
+                        this.Invoke(new Action(() =>
+                        {
+                            var phone = tbx_Phone.InputText;
+                            Q1SpUtils.savePhone(phone);
+                            CloseAction();
+                        }));
                         return;
                     }
                     if (dwSrcID == 2)
