@@ -178,8 +178,8 @@ namespace WinSDK.Common.Def
 		//账号登录结束
 		//隐私协议开始
 		public static String LOGIN_CLICK_USER_AGREEMENT = "login_click_user_agreement";  // 跳转到 登录的用户协议
-		public static String LOGIN_CLICK_PRIVACY_POLICY = "login_click_children_privacy";   // 跳转到 登录的隱私協議
-		public static String LOGIN_CLICK_CHILDREN_POLICY="login_click_privacy_policy";    // 跳转到 登录的儿童隐私政策
+		public static String LOGIN_CLICK_PRIVACY_POLICY = "login_click_privacy_policy";   // 跳转到 登录的隱私協議
+		public static String LOGIN_CLICK_CHILDREN_POLICY="login_click_children_privacy";    // 跳转到 登录的儿童隐私政策
 		//隐私协议结束
 		//账户注册开始
 		public static String SHOW_REGISTER_UI = "show_register_ui";  // 游戏内跳转 注册界面
