@@ -163,7 +163,12 @@ namespace WinSDK.Common.Def.Utils
 					}
 				}
 				httpWebResponse = (httpWebRequest.GetResponse() as HttpWebResponse);
-				string text3 = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+				string text3;
+				using (httpWebResponse)
+				using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream()))
+				{
+					text3 = streamReader.ReadToEnd();
+				}
 				Response<T> response = JsonUtils.JsonToObject<Response<T>>(text3);
 				if (text3 != null)
 				{
