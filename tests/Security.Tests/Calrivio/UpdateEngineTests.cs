@@ -270,8 +270,9 @@ namespace Security.Tests.Calrivio
                 new REMOTE_VERSION { nVersion = 3, strDistrictAllow = "一区,三区" },
                 new REMOTE_VERSION { nVersion = 4 }).nVersion);
 
-            // The client's partner (0) limited: the version is taken as a partner jump.
+            // The client's partner (0) limited, or left out of an allow list: the version is taken as a partner jump.
             Assert.True(Choose(new REMOTE_VERSION { nVersion = 1, nLimitPartners = { 0 } }).bPartnerJump);
+            Assert.True(Choose(new REMOTE_VERSION { nVersion = 1, nAllowPartners = { 5 } }).bPartnerJump);
             Assert.False(Choose(new REMOTE_VERSION { nVersion = 1, nLimitPartners = { 0 }, nAllowPartners = { 0 } }).bPartnerJump);
 
             // A full client takes Type_MinPatch versions, a minipack client Type_Patch ones.

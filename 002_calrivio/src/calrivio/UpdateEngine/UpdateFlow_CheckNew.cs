@@ -212,6 +212,10 @@ namespace calrivio.UpdateEngine
                     return true;
                 }
             }
+            if (remoteVer.nAllowPartners.Count > 0)
+            {
+                return false;
+            }
 
             // 黑名单
             for (int i = 0; i < remoteVer.nLimitPartners.Count; ++i)
