@@ -219,6 +219,24 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void CallbackCommandsRunOneAfterAnotherWhenNothingIsNew()
+        {
+            ServeStubSite();
+            WriteSite("UpdateScheme.xml", "<scheme><project name=\"game\"><remote_version url=\"URL/game/versions.xml\"/>" +
+                "<local_version ver=\"2\"/><temp_dir dir=\"download/\"/>" +
+                "<callback command=\"run touch " + m_dir.File("ran.txt") + "\"/>" +
+                "<callback command=\"setconfig Game Channel after\"/></project></scheme>");
+            Boot();
+            Pump();
+
+            Assert.True(m_engine.IsUpdateOK());
+            Assert.Equal("after", Singleton<GameIni>.Instance.GetString("Channel", ""));
+            for (int i = 0; i < 100 && !File.Exists(m_dir.File("ran.txt")); i++)
+                Thread.Sleep(50);
+            Assert.True(File.Exists(m_dir.File("ran.txt")));
+        }
+
+        [Fact]
         public void ServiceEntryListGivesServiceUrlsAndChangesTheScheme()
         {
             m_server = new StubServer(Site());
