@@ -220,8 +220,11 @@ namespace WinSDK.Client.SDKUI.BindUI
                                         HttpRequestHelper.refreshSession(new DefaultLoginCallback(), true);
                                     });
 
-                                    string phoneNumber = this.tbx_Phone.InputText;
-                                    Q1SpUtils.savePhone(phoneNumber);
+                                    this.Invoke(new System.Action(() =>
+                                    {
+                                        string phoneNumber = this.tbx_Phone.InputText;
+                                        Q1SpUtils.savePhone(phoneNumber);
+                                    }));
                                     setResult(0, bindMobileResult.message);
                                     if (this.CloseAction != null)
                                     {

@@ -85,20 +85,22 @@ namespace WinSDK.Client.SDKUI.ForgetPasswordUI {
                     ReportHelper.setReport(ReportConstants.REQUEST_FINDPW_SUC, response.getMessage(), response.getErrorCode());
                     // The new password is read again from the box at response time and is then
                     // used for the sign-in.
-                    String password = tbx_Password.InputText;
+                    this.Invoke(new Action(() => {
+                        String password = tbx_Password.InputText;
 
-                    IOC.GetService<IThreadExecuteHelper>().AddMethod(() => {
-                        DefaultLoginCallback callback = new DefaultLoginCallback.Builder()
-                        .SetUserName(_userAccount).SetPassWord(password).SetLoginType(2)
-                        .build();
-                        HttpRequestHelper.loginByPassword(_userAccount,password,callback);
-                    } );
-                    
+                        IOC.GetService<IThreadExecuteHelper>().AddMethod(() => {
+                            DefaultLoginCallback callback = new DefaultLoginCallback.Builder()
+                            .SetUserName(_userAccount).SetPassWord(password).SetLoginType(2)
+                            .build();
+                            HttpRequestHelper.loginByPassword(_userAccount,password,callback);
+                        } );
+                        
 
-                    // Called right after the sign-in is queued, without waiting for its result.
-                    if(BackAction!=null) {
-                        BackAction();
-                    }
+                        // Called right after the sign-in is queued, without waiting for its result.
+                        if(BackAction!=null) {
+                            BackAction();
+                        }
+                    } ));
                 }else if(dwSrcID == 2u) {
                     ReportHelper.setReport(ReportConstants.REQUEST_FINDPW_FAILED, response.getMessage(), response.getErrorCode());
                     // Invoke moves the label update onto the UI thread.

@@ -117,22 +117,28 @@ namespace WinSDK.Client.SDKUI.LoginUI
 
                     // Read now, before the form closes below, and captured for the queued
                     // re-login.
-                    var pwd = tbx_Password.InputText;
-                    //自动登录
-                    IOC.GetService<IThreadExecuteHelper>().AddMethod(() => {
-                        var callback = new DefaultLoginCallback.Builder().SetUserName(IOC.GetService<UserManager>().getUserInfo().getUserName()).SetPassWord(pwd).SetLoginType(2).build();
-                        HttpRequestHelper.refreshSession(callback, true);
-                    });
+                    this.Invoke(new Action(() =>
+                    {
+                        var pwd = tbx_Password.InputText;
+                        //自动登录
+                        IOC.GetService<IThreadExecuteHelper>().AddMethod(() => {
+                            var callback = new DefaultLoginCallback.Builder().SetUserName(IOC.GetService<UserManager>().getUserInfo().getUserName()).SetPassWord(pwd).SetLoginType(2).build();
+                            HttpRequestHelper.refreshSession(callback, true);
+                        });
 
-                    IsClosed = true;
-                    this.Hide();
-                    this.Close();
+                        IsClosed = true;
+                        this.Hide();
+                        this.Close();
+                    }));
                 }
                 else if (dwSrcID == 2)
                 {
                     // On failure the dialog stays open with the server message, so the player can
                     // retry.
-                    ControlHelper.SetErrorPrompt(label_tipPassword, r.getMessage());
+                    this.Invoke(new Action(() =>
+                    {
+                        ControlHelper.SetErrorPrompt(label_tipPassword, r.getMessage());
+                    }));
                     ReportHelper.setReport(ReportConstants.REQUEST_SETTING_PW_FAILED, r.getMessage(), r.getErrorCode());
                 }
             }
