@@ -228,17 +228,22 @@ namespace Security.Tests.WinSDK
                 {
                     Q1PlatformSDK.setUserId("u42");
                     Q1PlatformSDK.trackUpdateBegin("patch=3");
-                    Q1PlatformSDK.trackRoleLogin(new EventParams.Builder().serverId(5).roleId("77").roleName("hero").roleLevel(3).build());
+                    Q1PlatformSDK.trackRoleLogin(new EventParams.Builder().serverId(5).roleId("77").roleName("hero").roleLevel(3).gameUserId("3000000000").build());
                     Q1PlatformSDK.trackEvent("gift_open", "{\"gift\":7}");
+                    ReportDataHelper.levelUp(4);
                 });
 
                 Assert.True(SdkHost.Until(() => logs(host, "AddAppLoginLog", "login").Count > 0 && logs(host, "AddAppStartLog", "updateBegin").Count > 0
-                    && events(host).Contains("gift_open") && events(host).Contains("q1_role_login")));
+                    && events(host).Contains("gift_open") && events(host).Contains("q1_role_login") && events(host).Contains("levelup")));
                 Assert.Contains("\"patch\":\"3\"", (string)logs(host, "AddAppStartLog", "updateBegin")[0]["ExtInfo"]);
                 JObject role = logs(host, "AddAppLoginLog", "login")[0];
                 Assert.Equal("u42", (string)role["User"]);
                 Assert.Equal(5, (int)role["ServerID"]);
                 Assert.Equal("hero", (string)role["ActorName"]);
+                // The saved game user id, beyond the int range, goes out with the role's later events.
+                JToken levelup = recorded(host).Where(r => (string)r["kind"] == "thinking")
+                    .SelectMany(r => JObject.Parse((string)r["body"])["data"]).First(d => (string)d["#event_name"] == "levelup");
+                Assert.Equal(3000000000L, (long)levelup["properties"]["game_user_id"]);
             }
         }
 

@@ -183,6 +183,10 @@ namespace Security.Tests.WinSDK
                 Assert.Equal("/api/sdk/v2/accounts/action/login/account", uri.AbsolutePath);
                 Assert.Contains("\"account\":\"player01\"", body);
                 Assert.Equal(expected, query["sign"]);
+
+                // Environments 1 and 2 have no account API host of their own: the production one serves them.
+                Q1Sdk.sharedInstance().getConfig().setEnvironment(1);
+                Assert.Equal("https://sdkapi.gamevendor.example/api/sdk/v2/accounts/action/login/account", Router.makeUrl(Router.Cmd.ACCOUNT_LOGIN));
             }
         }
 
