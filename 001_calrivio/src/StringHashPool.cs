@@ -99,6 +99,6 @@ public class StringHashPool {
         var hash = 5381 + offset;
         for (var i = 0; i < str.Length; i++)
             hash = (hash << 5) + hash + char.ToLower(str[i]);
-        return (int) hash;
+        return hash;
     }
 }

@@ -59,8 +59,7 @@ public class AESHelper
             rj.KeySize = Key.Length * 8;
             using (ICryptoTransform encryptor = rj.CreateEncryptor(Key, Iv))
             {
-                byte[] resultArray = encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
-                return resultArray;
+                return encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
             }
         }
     }
@@ -73,8 +72,7 @@ public class AESHelper
             rj.KeySize = Key.Length*8;
             using (ICryptoTransform decryptor = rj.CreateDecryptor(Key, Iv))
             {
-                byte[] resultArray = decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
-                return resultArray;
+                return decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
             }
         }
     }

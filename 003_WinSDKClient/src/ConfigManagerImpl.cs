@@ -214,8 +214,7 @@ namespace WinSDK.Client
 
         public String getCompany()
         {
-            String company = Q1Sdk.sharedInstance().getConfig().getCompanyName();
-            return company;
+            return Q1Sdk.sharedInstance().getConfig().getCompanyName();
         }
         public bool needShowChildPolicy()
         {
@@ -408,8 +407,7 @@ namespace WinSDK.Client
         public String setAppId()
         {
             // Returns a query fragment to append to a URL, despite the name.
-            String appID = "&gameId=" + Q1MetaUtils.appId();
-            return appID;
+            return "&gameId=" + Q1MetaUtils.appId();
         }
 
         public String getCustomerServiceContact()

@@ -504,8 +504,7 @@ namespace WinSDK.Client
         */
         public bool IsAgreePrivacyPolicy()
         {
-            bool hasAgreePrivacyPolicy = Q1SpUtils.hasAgreePrivacyPolicy();
-            return hasAgreePrivacyPolicy;
+            return Q1SpUtils.hasAgreePrivacyPolicy();
         }
 
 

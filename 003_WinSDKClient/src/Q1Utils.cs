@@ -161,14 +161,12 @@ namespace WinSDK.Client
 
         public static string location()
         {
-            string ip = "";
-            return ip;
+            return "";
         }
 
         public static string getOs()
         {
-            string os = "PC";
-            return os;
+            return "PC";
         }
 
         public static string getUserId()
@@ -201,8 +199,7 @@ namespace WinSDK.Client
         /// </summary>
         public static string getApplicationName()
         {
-            string appName = System.AppDomain.CurrentDomain.SetupInformation.ApplicationName;
-            return appName;
+            return System.AppDomain.CurrentDomain.SetupInformation.ApplicationName;
         }
 
         public static bool isSimulator()

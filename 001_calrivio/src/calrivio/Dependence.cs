@@ -47,8 +47,7 @@ namespace calrivio
 
         public float GetiOSVersion()
         {
-            float fiOSVersion = 0f;
-            return fiOSVersion;
+            return 0f;
         }
     }
 }

@@ -9,8 +9,7 @@ namespace calrivio
 
         public string GetTypeName(Type type)
         {
-            string str = null;
-            return str;
+            return null;
         }
 
     }

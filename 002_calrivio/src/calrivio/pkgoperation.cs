@@ -713,7 +713,7 @@ namespace FileSystem
 
             // recreate file list
             CPkgStream fileList = new CPkgStream();
-            string fileName = (string)"";
+            string fileName = "";
 
             PkgBlock block = m_aBlock[0];
             block.fOffset = old_header.lstOff;
@@ -728,8 +728,8 @@ namespace FileSystem
             bool ret = true;
             for (int i = 0; i < blockCount && ret; ++i)
             {
-                fileName = (string)"";
-                int size = (int)512;
+                fileName = "";
+                int size = 512;
                 ret = fileList.ReadString(out fileName, ref size);
                 int str_size = fileName.Length;
                 if (str_size <= 0)
@@ -1296,10 +1296,10 @@ namespace FileSystem
                 old_index &= 0x00FF0000;
 		
 		        // reflag
-		        block.flags = (uint)(0x00000013u |
+		        block.flags = 0x00000013u |
 			        old_version | old_index |
 			        ( ( 0xF000 & (p_cryptMask << 12) ) ) |
-			        ( ( 0x0F00 & (p_compMask << 8) ) ));
+			        ( ( 0x0F00 & (p_compMask << 8) ) );
         		
                 if ((old_flags & 0x04u) != 0)
                 {
@@ -1308,7 +1308,7 @@ namespace FileSystem
 
 		        // rebuild block
                 block.fSize = (uint)originalLength;
-		        block.cSize = (uint)needLength;
+		        block.cSize = needLength;
 
 		        // info
 		        BlockInfo info = new BlockInfo();
@@ -1336,9 +1336,9 @@ namespace FileSystem
 		        block.cSize = needLength;
 
 		        // flag block
-                block.flags = (uint)(0x01000011u |
+                block.flags = 0x01000011u |
 			        ( ( 0xF000 & (p_cryptMask << 12) ) ) |
-			        ( ( 0x0F00 & (p_compMask << 8) ) ));
+			        ( ( 0x0F00 & (p_compMask << 8) ) );
 
 		        if (hashPos >= 0)
 		        {
@@ -1729,7 +1729,7 @@ namespace FileSystem
             if (fi < 0)
                 return false;
 
-            string fileName = (string)"";
+            string fileName = "";
 
             if (m_aHash[fi].blkIndex >= m_aBlock.Count)
             {
@@ -1747,8 +1747,8 @@ namespace FileSystem
             bool ret = true;
             for (uint j = 0; j < blockCount && ret; ++j)
             {
-                fileName = (string)"";
-                int size = (int)512;
+                fileName = "";
+                int size = 512;
                 ret = fileList.ReadString(out fileName, ref size);
                 int str_size = fileName.Length;
                 if (str_size <= 0)
@@ -2153,8 +2153,7 @@ namespace FileSystem
                 PkgBlock block = m_aBlock[i];
                 total += (int)block.cSize;
             }
-            float reserve = (((uint)m_header.pkgSize) - total) / (float)m_header.pkgSize;
-            return reserve;
+            return (m_header.pkgSize - total) / (float)m_header.pkgSize;
         }
 
         public static byte[] ReserveBuffer(byte[] buffer, ref int buffer_size, int new_size)
@@ -2271,8 +2270,8 @@ namespace FileSystem
                     break;
                 }
 
-                uint dstCryptmask = (uint)((cryptMask == -1) ? srcCryptmask : (uint)cryptMask);
-                uint dstCompmask = (uint)((compressMask == -1) ? srcCompmask : (uint)compressMask);
+                uint dstCryptmask = (cryptMask == -1) ? srcCryptmask : (uint)cryptMask;
+                uint dstCompmask = (compressMask == -1) ? srcCompmask : (uint)compressMask;
 
                 // build up ignoreExt-string
                 if (dstCompmask != 0)

@@ -11,26 +11,22 @@ namespace calrivio.Common
         public static calrivio.UpdateEngine.CUpdateEngine GetUpdateEngine()
         {
             // This cast fails if the engine stored in Api is not a CUpdateEngine.
-            calrivio.UpdateEngine.CUpdateEngine ptrUpdateEngine = (UpdateEngine.CUpdateEngine)calrivio.Api.GetUpdateEngine();
-            return ptrUpdateEngine;
+            return (UpdateEngine.CUpdateEngine)calrivio.Api.GetUpdateEngine();
         }
 
         public static IDownloadEngine GetDownloadEngine()
         {
-            IDownloadEngine dl = GetUpdateEngine().GetDownloadEngine();
-            return dl;
+            return GetUpdateEngine().GetDownloadEngine();
         }
 
         public static calrivio.IEventEngine GetEventEngine()
         {
-            calrivio.IEventEngine pEventEngine = GetUpdateEngine().GetEventEngine();
-            return pEventEngine;
+            return GetUpdateEngine().GetEventEngine();
         }
 
         public static calrivio.CoroutinePoolExecutor GetCoroutinePool()
         {
-            calrivio.CoroutinePoolExecutor pCoroutinePool = GetUpdateEngine().GetCoroutinePool();
-            return pCoroutinePool;
+            return GetUpdateEngine().GetCoroutinePool();
         }
 
         /// <summary>
@@ -40,8 +36,7 @@ namespace calrivio.Common
         public static calrivio.CTimerManager GetTimerAxis()
         {
             calrivio.UpdateEngine.CUpdateEngine engine = GetUpdateEngine();
-            calrivio.CTimerManager pTimerAxis = engine != null ? engine.GetTimerAxis() : Singleton<calrivio.CTimerManager>.Instance;
-            return pTimerAxis;
+            return engine != null ? engine.GetTimerAxis() : Singleton<calrivio.CTimerManager>.Instance;
         }
 
         public static void TraceLn(string szFormat)

@@ -211,7 +211,7 @@ namespace calrivio.DownloadEngine
 				}
 				// Chunks are written back to back at the running byte count, e.g. chunks of 100
 				// and 50 land at offsets 0 and 100.
-				dataMgr.WriteData(m_nCompleteBytes, pData, (uint)dwLen);
+				dataMgr.WriteData(m_nCompleteBytes, pData, dwLen);
 
 				m_nCompleteBytes += dwLen;
 			}

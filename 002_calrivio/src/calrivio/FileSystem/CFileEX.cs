@@ -554,8 +554,7 @@ namespace calrivio.FileSystem
 
         public static MemoryStream ReadTextFileToMemoryStream(string filename, bool add_terminating_char = false)
 		{
-			MemoryStream rtb = new MemoryStream();
-            return rtb;
+			return new MemoryStream();
 		}
 	}
 }

@@ -155,14 +155,14 @@ namespace calrivio.FileSystem
             // length.
             object[] properties = 
 				{
-                    (Int32)(23),
-					(Int32)(2),
-					(Int32)(3),
-					(Int32)(2),
-					(Int32)(1),
-					(Int32)(32),
-					(String)("bt4"),
-					(Boolean)(true)
+                    23,
+					2,
+					3,
+					2,
+					1,
+					32,
+					"bt4",
+					true
 				};
             if (outBuffer == null || inBuffer == null)
                 return false;

@@ -83,7 +83,6 @@ public class CVersionVerify : IVersionVerify, HTTP_Response_Handler
     }
     public string GetFileVersion(string szFileName)
     {
-        uint dwDataSize = 0;//版本数据大小
         System.IO.FileInfo info = new System.IO.FileInfo(szFileName);
         long len = info.Length;
         //验证文件大小
@@ -95,8 +94,7 @@ public class CVersionVerify : IVersionVerify, HTTP_Response_Handler
         if (len <= 0)
             return "";
 
-        string szText = linkInfo.FileVersion;
-        return szText;
+        return linkInfo.FileVersion;
     }
     public string GetErrorMessage()
     {

@@ -73,8 +73,7 @@ namespace calrivio.UpdateEngine
 		        }
 	        }
 
-	        String val = "";
-	        return val;
+	        return "";
         }
         private bool LoadServiceEntry(String doc)
         {
@@ -305,8 +304,7 @@ namespace calrivio.UpdateEngine
 
         public EMHTTP_METHOD GetCurrentHttpMethod()
         {
-            EMHTTP_METHOD method = EMHTTP_METHOD.EMHTTP_GET;
-	        return method;
+            return EMHTTP_METHOD.EMHTTP_GET;
         }
         #endregion HTTP_Response_Handler
     }

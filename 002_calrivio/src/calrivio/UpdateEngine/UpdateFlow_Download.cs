@@ -262,7 +262,7 @@ namespace calrivio.UpdateEngine
                                             nProgress = 100;
                                         }
                                     }
-                                    m_nCompleteBytes = ((ulong)(pInfo.nTotalBytes) * (ulong)nProgress) / 100;
+                                    m_nCompleteBytes = (pInfo.nTotalBytes * (ulong)nProgress) / 100;
                                 }
                                 buf = string.Format(Api._GT("正在下载资源，请勿关闭({1}/{0})"), calrivio.Common.Help_Update.GetUpdateEngine().FormatByteValue(pInfo.nTotalBytes), calrivio.Common.Help_Update.GetUpdateEngine().FormatByteValue(m_nCompleteBytes));
 

@@ -204,7 +204,7 @@ namespace WinSDK.Client.SDKUI.RegisterUI
                 ParamsHelper.createParams(ReportConstants.ACCOUNT, userName));
             // Registration here always uses the password login type. The report type then depends
             // on whether this is a bind or a new account.
-            loginType = (int) LoginType.PASSWORD;
+            loginType = LoginType.PASSWORD;
             TRACE.DebugLog(" loginType:" + loginType + ",isBind:" + isBind);
             if (isBind)
             {
