@@ -28,7 +28,7 @@ namespace WinSDK.Client
             string devCode = data.message;
             TRACE.DebugLog("get code success:" + devCode);
             // The get-code button counts down for 60000 ms in 1000 ms steps, which is 60 ticks.
-            mCountDownTimerUtils = new CountDownTimerHelper(mBtnGetcode, "重新获取", 60000, 1000, true);
+            mCountDownTimerUtils = new CountDownTimerHelper(mBtnGetcode, "重新获取", CommConstants.TOTAL_COUNTDOWN_TIME, CommConstants.TOTAL_COUNTDOWN_SECOND, true);
             mCountDownTimerUtils.Start();
             if (captchaType == 3)
             {

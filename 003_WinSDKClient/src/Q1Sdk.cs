@@ -479,7 +479,7 @@ namespace WinSDK.Client
             }
 
             // Environment 4, the SdkConfig default, counts as debug.
-            return mConfig.getEnvironment() == 4;
+            return mConfig.getEnvironment() == SdkEnvironment.ENV_DEBUG;
         }
 
         /**

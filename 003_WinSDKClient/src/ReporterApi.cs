@@ -369,7 +369,7 @@ namespace WinSDK.Client
         {
             Dictionary<string, object> properties = new Dictionary<string, object>();
             properties["PID"] = Q1MetaUtils.pid();
-            properties["area_id"] = 100; //暂定逻辑只有一个分区
+            properties["area_id"] = CommConstants.AREA_ID; //暂定逻辑只有一个分区
             string sz_roldId = ReportSpUtils.id();
             // int.Parse throws if the saved role id is empty or not numeric, for example before
             // any role is saved or after logout clears it. Every caller catches this, so the event
@@ -455,7 +455,7 @@ namespace WinSDK.Client
                 // first-creation profile and create_role event.
                 profile["first_role_id"] = System.Convert.ToInt32(parameters.getRoleId());
                 profile["first_create_time"] = TimeUtils.currentTime();
-                profile["first_area_id"] = 100; //暂定逻辑只有一个分区
+                profile["first_area_id"] = CommConstants.AREA_ID; //暂定逻辑只有一个分区
                 profile["first_user_id"] = parameters.getGameUserId();
                 profile["first_user"] = parameters.getUserId();
                 profile["first_game_id"] = Q1MetaUtils.appId();

@@ -1,3 +1,4 @@
+using WinSDK.Common.Def;
 using WinSDK.Common.Def.Utils;
 using System;
 
@@ -88,27 +89,27 @@ namespace WinSDK.Client
                 case Cmd.LOG_START:
                 case Cmd.LOG_LOGIN:
                     {
-                        if ( environment == 4 )
+                        if ( environment == SdkEnvironment.ENV_DEBUG )
                         {
                             r = HOST_APPDATA_DEBUG;
                         }
-                        else if ( environment == 5 )
+                        else if ( environment == SdkEnvironment.ENV_DORRIREX )
                         {
                             r = HOST_APPDATA_DORRIREX;
                         }
-                        else if ( environment == 3 )
+                        else if ( environment == SdkEnvironment.ENV_REVIEW )
                         {
                             r = HOST_APPDATA_REVIEW;
                         }
-                        else if ( environment == 2 )
+                        else if ( environment == SdkEnvironment.ENV_SA )
                         {
                             r = HOST_APPDATA_SA;
                         }
-                        else if ( environment == 1 )
+                        else if ( environment == SdkEnvironment.ENV_EA )
                         {
                             r = HOST_APPDATA_EA;
                         }
-                        else if ( environment == 0 )
+                        else if ( environment == SdkEnvironment.ENV_PRO )
                         {
                             // A non-empty server domain replaces the built-in production host only
                             // in environment 0.
@@ -132,25 +133,25 @@ namespace WinSDK.Client
                 // FREE is the empty path, so the pay URL is just the host.
                 case Cmd.FREE:
                     {
-                        if ( environment == 4 )
+                        if ( environment == SdkEnvironment.ENV_DEBUG )
                         {
                             r = HOST_PAY_DEBUG;
                         }
-                        else if ( environment == 5 )
+                        else if ( environment == SdkEnvironment.ENV_DORRIREX )
                         {
                             r = HOST_PAY_DORRIREX;
                         }
-                        else if ( environment == 3 )
+                        else if ( environment == SdkEnvironment.ENV_REVIEW )
                         {
                             r = HOST_PAY_REVIEW;
                         }
-                        else if ( environment == 7 )
+                        else if ( environment == SdkEnvironment.ENV_ALVITIA )
                         {
                             // Environments 1 and 2 fall into the final else and use the production
                             // pay host.
                             r = HOST_PAY_ALVITIA;
                         }
-                        else if ( environment == 0 )
+                        else if ( environment == SdkEnvironment.ENV_PRO )
                         {
                             if ( TextUtils.isEmpty( domain ) )
                             {
@@ -170,24 +171,24 @@ namespace WinSDK.Client
 
                 case Cmd.ORDER:
                     {
-                        if ( environment == 4 )
+                        if ( environment == SdkEnvironment.ENV_DEBUG )
                         {
                             r = HOST_ORDER_DEBUG;
                         }
-                        else if ( environment == 5 )
+                        else if ( environment == SdkEnvironment.ENV_DORRIREX )
                         {
                             r = HOST_ORDER_DORRIREX;
 
                         }
-                        else if ( environment == 3 )
+                        else if ( environment == SdkEnvironment.ENV_REVIEW )
                         {
                             r = HOST_ORDER_REVIEW;
                         }
-                        else if ( environment == 7 )
+                        else if ( environment == SdkEnvironment.ENV_ALVITIA )
                         {
                             r = HOST_ORDER_ALVITIA;
                         }
-                        else if ( environment == 0 )
+                        else if ( environment == SdkEnvironment.ENV_PRO )
                         {
                             if ( TextUtils.isEmpty( domain ) )
                             {
@@ -209,11 +210,11 @@ namespace WinSDK.Client
                 // value fall into the final else and use the production SDK API host.
                 default:
                     {
-                        if ( environment == 4 )
+                        if ( environment == SdkEnvironment.ENV_DEBUG )
                         {
                             r = HOST_DEBUG;
                         }
-                        else if ( environment == 0 )
+                        else if ( environment == SdkEnvironment.ENV_PRO )
                         {
                             if ( TextUtils.isEmpty( domain ) )
                             {
@@ -224,15 +225,15 @@ namespace WinSDK.Client
                                 r = String.Format( HOST_LOGIN_URL, domain );
                             }
                         }
-                        else if ( environment == 5 )
+                        else if ( environment == SdkEnvironment.ENV_DORRIREX )
                         {
                             r = HOST_DORRIREX;
                         }
-                        else if ( environment == 3 )
+                        else if ( environment == SdkEnvironment.ENV_REVIEW )
                         {
                             r = HOST_REVIEW;
                         }
-                        else if ( environment == 7 )
+                        else if ( environment == SdkEnvironment.ENV_ALVITIA )
                         {
                             r = HOST_ALVITIA;
                         }

@@ -141,7 +141,7 @@ namespace WinSDK.Client.SDKUI.BindUI
             if (!checkUserNameFormat(userName)) return;
             if (!checkPasswordFormat(pass)) return;
             if (!NetWorkHelper.getNetworkStatus()) return;
-            type = 8;
+            type = LoginType.TYPE_UPGRADE_REGISTER_ACCOUNT;
             // The request runs through IThreadExecuteHelper. Its outcome arrives in OnExecute,
             // where label updates are wrapped in Invoke.
             IOC.GetService<IThreadExecuteHelper>().AddMethod(() =>

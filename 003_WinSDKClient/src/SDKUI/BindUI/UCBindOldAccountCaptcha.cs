@@ -53,7 +53,7 @@ namespace WinSDK.Client.SDKUI.BindUI
             }
             // The countdown starts as soon as the panel is built, before any click. 60000 at 1000
             // per step gives 60 steps.
-            CountDownTimerHelper countDownTimer = new CountDownTimerHelper(btn_CodeIdentifying, "重新获取", 60000, 1000, true);
+            CountDownTimerHelper countDownTimer = new CountDownTimerHelper(btn_CodeIdentifying, "重新获取", CommConstants.TOTAL_COUNTDOWN_TIME, CommConstants.TOTAL_COUNTDOWN_SECOND, true);
             countDownTimer.Start();
         }
         private void Tbx_TextChanged(object sender, EventArgs e)

@@ -36,7 +36,7 @@ namespace WinSDK.Client.SDKUI.ForgetPasswordUI {
             // The countdown starts as soon as the screen is built, since the title says a code was
             // already sent. It runs 60000 ms in 1000 ms steps, which is 60 ticks on
             // btn_CodeIdentifying.
-            CountDownTimerHelper timeHelper = new CountDownTimerHelper(btn_CodeIdentifying,"重新获取",60000,1000,true);
+            CountDownTimerHelper timeHelper = new CountDownTimerHelper(btn_CodeIdentifying,"重新获取",CommConstants.TOTAL_COUNTDOWN_TIME,CommConstants.TOTAL_COUNTDOWN_SECOND,true);
             timeHelper.Start();
         }
 

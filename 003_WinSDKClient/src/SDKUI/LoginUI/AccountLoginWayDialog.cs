@@ -203,7 +203,7 @@ namespace WinSDK.Client.SDKUI.LoginUI
         {
             // Only the close button reports the cancel result, code 1000. The CloseAction paths
             // close without it.
-            CallbackManager.getInstance().onLoginResult(1000, null, "取消登录");
+            CallbackManager.getInstance().onLoginResult(CommResultCode.RESULT_LOGIN_CANCEL, null, "取消登录");
 
             Release();
         }
