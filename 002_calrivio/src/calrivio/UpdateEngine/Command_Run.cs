@@ -260,7 +260,7 @@ namespace calrivio.UpdateEngine
             TRACE.TraceLn("Command_Exit: Execute   EMMessageType_ReStart");
             // The notice is of the restart type, so the receiver of EVENT_ID_MSG_BOX treats it as
             // a request to log in again.
-            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, 26, 0, message);
+            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, message);
 
             return true;
         }
@@ -370,7 +370,7 @@ namespace calrivio.UpdateEngine
             // Only the value 1 turns a flag on; 0, 2 or -1 all mean off.
             Message.bQuit = nQuit == 1 ? true : false;
             Message.bLoc = nLoc == 1 ? true : false;
-            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, 26, 0, Message);
+            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, Message);
             // The confirm step is added after the message event and NextFlow is called afterwards,
             // so the update moves on to that step.
             UpdateFlow_CheckConfirm Confirm = new UpdateFlow_CheckConfirm(0, true);
@@ -445,7 +445,7 @@ namespace calrivio.UpdateEngine
             Message.szUrl = url;
             Message.bQuit = nQuit == 1 ? true : false;
             Message.bLoc = nLoc == 1 ? true : false;
-            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, 26, 0, Message);
+            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, Message);
             UpdateFlow_CheckConfirm Confirm = new UpdateFlow_CheckConfirm(0, true);
             Help_Update.GetUpdateEngine().AddFlow(Confirm);
             Help_Update.GetUpdateEngine().NextFlow();
@@ -538,7 +538,7 @@ namespace calrivio.UpdateEngine
             Message.szUrl = url;
             Message.bQuit = nQuit == 1 ? true : false;
             Message.bLoc = nLoc == 1 ? true : false;
-            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, 26, 0, Message);
+            Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, Message);
             UpdateFlow_CheckConfirm Confirm = new UpdateFlow_CheckConfirm(0, true);
             Help_Update.GetUpdateEngine().AddFlow(Confirm);
             Help_Update.GetUpdateEngine().NextFlow();

@@ -277,7 +277,7 @@ namespace calrivio.UpdateEngine
                     msg.szMessage = strMessage;
                     msg.szUrl = "";
 
-                    calrivio.Common.Help_Update.GetEventEngine().FireExecute(2, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, msg);
+                    calrivio.Common.Help_Update.GetEventEngine().FireExecute((ushort)EM_UpdateClient.UPDATE_CLIENT_MSG_BOX, (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX, 0, msg);
                     calrivio.Common.Help_Update.GetUpdateEngine().SetProgress(100);
                 }
             }

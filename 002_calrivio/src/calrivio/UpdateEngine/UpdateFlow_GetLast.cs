@@ -443,8 +443,8 @@ namespace calrivio.UpdateEngine
                     more.bQuit = true;
                     more.Type = EMMessageType.ErrorDestroyInstall;
                     more.szMessage = Api._GT("客户端已损坏，请卸载客户端后重新安装");
-                    Help_Update.GetEventEngine().FireExecute((ushort)1,
-                              (byte)26,
+                    Help_Update.GetEventEngine().FireExecute(GameEvent.EVENT_ID_MSG_BOX,
+                              (byte)EM_UpdateClient.UPDATE_CLIENT_SHOW_MSG_BOX,
                               0u,
                               more);
                     return;
