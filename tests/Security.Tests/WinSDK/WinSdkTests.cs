@@ -63,6 +63,17 @@ namespace Security.Tests.WinSDK
         }
 
         [Fact]
+        public void SetEnvironment_WithTheLoginUiOff_ChangesTheEnvironment()
+        {
+            using (var host = new SdkHost())
+            {
+                host.Init(config => config.setLoginUI(false));
+                host.Ui(() => Q1PlatformSDK.setEnvironment(3));
+                Assert.Equal(3, Q1Sdk.sharedInstance().getConfig().getEnvironment());
+            }
+        }
+
+        [Fact]
         public void PrivacyPolicy_AgreeAndRefuse_ReachTheGameAndAreRemembered()
         {
             using (var host = new SdkHost())
