@@ -45,7 +45,6 @@ namespace Client.Report.impl
         private string m_szSecretKey;
         private string m_szTencentReportUrl;
         private string m_szTencentAppId;
-        private Rootobject m_Parameters;
 
         public TencentLogReporter() : base(WinSDK.Common.Def.EMThirdPartyChannel.enumTencent)
         {
@@ -87,11 +86,6 @@ namespace Client.Report.impl
         /// <summary>
         /// Runs on a background thread; failures are only logged and never reach the caller.
         /// </summary>
-        private void reportAppDataInternal()
-        {
-            reportAppDataInternal(m_Parameters);
-        }
-
         private void reportAppDataInternal(Rootobject parameters)
         {
             string sz_parameters = JsonUtils.ObjectToJson(parameters);
@@ -116,9 +110,7 @@ namespace Client.Report.impl
 
         private void reportAppData(Rootobject parameters)
         {
-            // Also kept in a field; the thread is handed its own payload, so a later call
-            // cannot replace it.
-            m_Parameters = parameters;
+            // The thread is handed its own payload, so a later call cannot replace it.
             Thread t = new Thread(() => reportAppDataInternal(parameters));
             // Background thread, so a pending upload does not keep the process alive on exit.
             t.IsBackground = true;

@@ -18,8 +18,6 @@ namespace Client.Report.impl
         private String m_szChannel;
         private String m_szName;
         private String m_szReporterUrl;
-        private string m_szParameters;
-        private readonly object m_ReportLock = new object();
 
         public YouyiwanReporter() : base(EMThirdPartyChannel.CTPC_YouyiwanReporter)
         {
@@ -69,12 +67,12 @@ namespace Client.Report.impl
             return DigestUtils.getMD5(sz_msg + m_szSecretKey);
         }
 
-        private void reportAppDataInternal()
+        private void reportAppDataInternal(String parameters)
         {
-            String  szSignature = sign(m_szParameters);
+            String  szSignature = sign(parameters);
             try
             {
-                String url = m_szReporterUrl+"?data="+ m_szParameters;
+                String url = m_szReporterUrl+"?data="+ parameters;
                 TRACE.DebugLog("YouyiwanReporter reportAppDataInternal url: " + url);
                 HttpStatusCode statusCode = SendPost<string>(url, null, szSignature);
                 
@@ -91,14 +89,7 @@ namespace Client.Report.impl
 
         private void reportAppData(String parameters)
         {
-            System.Threading.Thread thread = new System.Threading.Thread(() =>
-            {
-                lock (m_ReportLock)
-                {
-                    m_szParameters = parameters;
-                    reportAppDataInternal();
-                }
-            });
+            System.Threading.Thread thread = new System.Threading.Thread(() => reportAppDataInternal(parameters));
             thread.IsBackground = true;
             thread.Start();
         }
