@@ -156,45 +156,45 @@ namespace calrivio
             if (null != m_traceThread && m_traceThread.IsAlive)
             {
                 m_traceThread.Join();
-                STraceMsg[] rest;
-                lock (m_msgInList)
-                {
-                    rest = m_msgInList.ToArray();
-                    m_msgInList.Clear();
-                }
-                foreach (STraceMsg rmsg in rest)
-                {
-                    PopMsg(rmsg.m_time, rmsg.m_string, rmsg.m_level);
-                }
+                // Lines queued after the thread's last pass are written here.
+                PopMsgList();
             }
             CloseLogFile();
+        }
+
+        /// <summary>
+        /// Takes every queued message off the input list and hands each to PopMsg.
+        /// </summary>
+        private void PopMsgList()
+        {
+            STraceMsg msg = null;
+            //有消息
+            STraceMsg[] myFlipList = null;
+            lock (m_msgInList)
+            {
+                myFlipList = m_msgInList.ToArray();
+                m_msgInList.Clear();
+            }
+
+            if (myFlipList != null)
+            {
+                for (int i = 0; i < myFlipList.Length; i++)
+                {
+                    msg = myFlipList[i];
+                    PopMsg(msg.m_time, msg.m_string, msg.m_level);
+                }
+            }
         }
 
         // 线程基本函数体
         public void run()
         {
-            STraceMsg msg = null;
             do
             {
                 // 20 ms skip
                 System.Threading.Thread.Sleep(20);
 
-                //有消息
-                STraceMsg[] myFlipList = null;
-                lock (m_msgInList)
-                {
-                    myFlipList = m_msgInList.ToArray();
-                    m_msgInList.Clear();
-                }
-
-                if (myFlipList != null)
-                {
-                    for (int i = 0; i < myFlipList.Length; i++)
-                    {
-                        msg = myFlipList[i];
-                        PopMsg(msg.m_time, msg.m_string, msg.m_level);
-                    }
-                }
+                PopMsgList();
 
 				// Flushes whatever is buffered once 10 s have passed since the last write, even
 				// when fewer lines than the batch size have come in.
