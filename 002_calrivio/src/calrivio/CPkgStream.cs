@@ -116,8 +116,7 @@ namespace FileSystem {
                 cacheStream.SetLength(m_block.cSize);
                 buffer = cacheStream.GetBuffer();
             }
-            // The copy length per block is fixed by the first block's payload size. Later blocks
-            // still advance pos by their own length.
+            // Each block copies its own payload length; the buffer grows for a longer block.
             byte[] tempbuf = new byte[blkInfo.size - Marshal.SizeOf(blkInfo)];
             // The chain ends at nextPos 0. Each block's header is read again at its own offset, so
             // blocks may lie anywhere in the package.
@@ -126,13 +125,14 @@ namespace FileSystem {
                 m_stream.Read(ref blkInfo);
                 long blkDataLen = blkInfo.size - Marshal.SizeOf(blkInfo);
                 // Stop if a block's length is negative, if an empty block still points onward, or
-                // if either the fixed copy or this block's own length would overrun the buffer.
+                // if this block's length would overrun the buffer.
                 if (blkDataLen < 0 || (blkDataLen == 0 && blkInfo.nextPos != 0) ||
-                    pos + tempbuf.Length > buffer.Length || blkDataLen > buffer.Length - pos) {
+                    blkDataLen > buffer.Length - pos) {
                     return false;
                 }
-                m_stream.Read(tempbuf, 0, tempbuf.Length);
-                System.Buffer.BlockCopy(tempbuf, 0, buffer, pos, tempbuf.Length);
+                if (tempbuf.Length < blkDataLen) tempbuf = new byte[blkDataLen];
+                m_stream.Read(tempbuf, 0, (int)blkDataLen);
+                System.Buffer.BlockCopy(tempbuf, 0, buffer, pos, (int)blkDataLen);
                 pos += (int)blkDataLen;
                 offset = (int)blkInfo.nextPos;
             }
@@ -223,19 +223,20 @@ namespace FileSystem {
                 cacheStream.SetLength(m_block.cSize);
                 buffer = cacheStream.GetBuffer();
             }
-            // As in Open, every block copies the first block's payload size.
+            // As in Open, every block copies its own payload length.
             byte[] tempbuf = new byte[blkInfo.size - Marshal.SizeOf(blkInfo)];
             while (offset > 0) {
                 m_stream.Seek(offset, SeekOrigin.Begin);
                 m_stream.Read(ref blkInfo);
                 long blkDataLen = blkInfo.size - Marshal.SizeOf(blkInfo);
                 if (blkDataLen < 0 || (blkDataLen == 0 && blkInfo.nextPos != 0) ||
-                    pos + tempbuf.Length > buffer.Length || blkDataLen > buffer.Length - pos) {
+                    blkDataLen > buffer.Length - pos) {
                     m_bRet = false;
                     yield break;
                 }
-                m_stream.Read(tempbuf, 0, tempbuf.Length);
-                System.Buffer.BlockCopy(tempbuf, 0, buffer, pos, tempbuf.Length);
+                if (tempbuf.Length < blkDataLen) tempbuf = new byte[blkDataLen];
+                m_stream.Read(tempbuf, 0, (int)blkDataLen);
+                System.Buffer.BlockCopy(tempbuf, 0, buffer, pos, (int)blkDataLen);
                 pos += (int)blkDataLen;
                 offset = (int)blkInfo.nextPos;
             }

@@ -526,6 +526,14 @@ namespace FileSystem
             }
 
             name = name.Replace("yz1_pc\\", "");
+            // The entry is saved as path + name: it must stay inside the folder that path names
+            // up to its last slash.
+            if (!IsInsideDir(path.str.Substring(0, path.str.LastIndexOf('/') + 1), (path.str + name).Replace("\\", "/")))
+            {
+                Help_Update.WarningLn("ExtractStreamToDir, entry outside target dir:" + name);
+                m_bRet = false;
+                yield break;
+            }
             yield return new WaitForIEnumerator(ExtractStream(stream, m_aHash[pos].blkIndex,  path.str, name, cryptMask, compressMask));
         }
 

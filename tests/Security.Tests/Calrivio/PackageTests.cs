@@ -133,6 +133,57 @@ namespace Security.Tests.Calrivio
         }
 
         [Fact]
+        public void EntryChainedOverBlocksOfDifferentSizesReadsBack()
+        {
+            using (var wd = new WorkDir())
+            {
+                string file = MakePackage(wd, "chain", EMCryptType.CRYPT_TYPE_EMPTY, EMCompressType.COMP_TYPE_EMPTY, 5, out var files);
+                IPkgOperation pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(file));
+                int first = (int)pkg.GetStreamInfo("sub/deep/mid.dat").fOffset;
+                pkg.ClosePackage();
+
+                // The entry's 5000 bytes become a first block of 4990 and a last one of 10,
+                // appended to the file.
+                byte[] data = files["sub/deep/mid.dat"];
+                byte[] bytes = File.ReadAllBytes(file);
+                BitConverter.GetBytes(12u + 4990).CopyTo(bytes, first);
+                BitConverter.GetBytes((uint)bytes.Length).CopyTo(bytes, first + 8);
+                File.WriteAllBytes(file, bytes.Concat(BitConverter.GetBytes(12u + 10)).Concat(BitConverter.GetBytes((uint)first))
+                    .Concat(BitConverter.GetBytes(0u)).Concat(data.Skip(4990)).ToArray());
+
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(file));
+                Assert.Equal(data, ReadEntry(pkg, "sub/deep/mid.dat"));
+                Run(pkg.ExtractStream(new CPkgStream(), "sub/deep/mid.dat", wd.File("mid.dat")));
+                Assert.True(pkg.GetRet());
+                pkg.ClosePackage();
+                Assert.Equal(data, File.ReadAllBytes(wd.File("mid.dat")));
+            }
+        }
+
+        [Fact]
+        public void ExtractionByDirectoryWritesNoEntryOutsideTheTarget()
+        {
+            using (var wd = new WorkDir())
+            {
+                string file = wd.File("up.mpk");
+                File.WriteAllText(wd.File("a.txt"), "a");
+                IPkgOperation pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.CreatePackage(file));
+                Assert.True(pkg.AddStream("sub/../../up.txt", wd.File("a.txt")));
+                pkg.ClosePackage();
+
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(file));
+                Run(pkg.ExtractDir(new CPkgStream(), "sub", wd.File("out/dir") + "/"));
+                Assert.False(pkg.GetRet());
+                Assert.False(File.Exists(wd.File("out/up.txt")));
+                pkg.ClosePackage();
+            }
+        }
+
+        [Fact]
         public void EditedPackageKeepsItsEntries()
         {
             using (var wd = new WorkDir())
