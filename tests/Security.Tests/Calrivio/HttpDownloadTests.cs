@@ -215,5 +215,15 @@ namespace Security.Tests.Calrivio
             q.Subtract(new range(0, 40));
             Assert.Equal("[70,30]", q.to_string());
         }
+
+        [Fact]
+        public void RangePlusLeavesThePartOfTheFirstThatTheSecondDoesNotCover()
+        {
+            Assert.Equal("[40,60,100) ", (new range(0, 100) + new range(0, 40)).to_string());
+            Assert.Equal("[10,10,20) ", (new range(10, 20) + new range(20, 30)).to_string());
+            Assert.Equal("[10,20,30) ", (new range(10, 20) + new range(40, 5)).to_string());
+            Assert.Equal("[15,15,30) ", (new range(10, 20) + new range(5, 10)).to_string());
+            Assert.Equal("[10,0,10) ", (new range(10, 20) + new range(5, 30)).to_string());
+        }
     }
 }

@@ -173,7 +173,8 @@ namespace calrivio.Common
             {
                 if (r1.end() <= r2.end())
                 {
-                    r1.set_length(0);
+                    // What is left is the part of r1 before r2, if any.
+                    r1.set_length(Math.Min(r1.end(), r2.pos()) - r1.pos());
                 }
                 else
                 {
@@ -187,12 +188,14 @@ namespace calrivio.Common
                 {
                     if (r1.end() > r2.end())
                     {
-                        r1.set_length(r2.pos() - r1._pos);
-
+                        // What is left is the part of r1 after r2.
+                        ulong tail = Math.Max(r2.end(), r1.pos());
+                        r1.set_length(r1.end() - tail);
+                        r1.set_pos(tail);
                     }
                     else
                     {
-                        r1.set_length(r2.pos() - r1._pos);
+                        r1.set_length(0);
                     }
                 }
             }
