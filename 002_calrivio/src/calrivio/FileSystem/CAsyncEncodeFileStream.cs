@@ -139,10 +139,11 @@ namespace calrivio.FileSystem
         public void HandleWriteSuccess(IAsyncFile file, ulong pos, int len, object userdata) { }
         public void HandleReadFailed(IAsyncFile file, uint err, ulong pos, int expect_bytes, object userdata)
         {
+            IAsyncStreamSink sink = m_sink;
             Close();
-            if (m_sink != null)
+            if (sink != null)
             {
-                m_sink.OnRequest(null, userdata);
+                sink.OnRequest(null, userdata);
             }
             Release();
         }
