@@ -239,6 +239,13 @@ namespace calrivio.UpdateEngine
                 }
             }
 
+            // a named parameter that still waits for its value
+            if (need_value_param != null)
+            {
+                m_Output = "Parameter not enough!";
+                return false;
+            }
+
             // check required parameters
             foreach (KeyValuePair<string, Parameter> pair in m_Params)
             {
