@@ -116,10 +116,10 @@ namespace WinSDK.Client
         /// <param name="vipLevel"></param>
         public static void vipLevelUp(int vipLevel)
         {
-            // Nothing here saves the VIP level, so the saved value stays at whatever the last
-            // createRole or login stored. The next vip_levelup reports that value as
-            // old_vip_level.
+            // As in levelUp, the report runs before the save: vipLevelUp reads
+            // ReportSpUtils.vipLevel() as old_vip_level.
             Singleton<Reporter>.Instance.vipLevelUp(vipLevel);
+            ReportSpUtils.saveVipLevel(vipLevel);
         }
         #endregion
 

@@ -231,10 +231,13 @@ namespace Security.Tests.WinSDK
                     Q1PlatformSDK.trackRoleLogin(new EventParams.Builder().serverId(5).roleId("77").roleName("hero").roleLevel(3).gameUserId("3000000000").build());
                     Q1PlatformSDK.trackEvent("gift_open", "{\"gift\":7}");
                     ReportDataHelper.levelUp(4);
+                    ReportDataHelper.vipLevelUp(2);
+                    ReportDataHelper.vipLevelUp(3);
                 });
 
                 Assert.True(SdkHost.Until(() => logs(host, "AddAppLoginLog", "login").Count > 0 && logs(host, "AddAppStartLog", "updateBegin").Count > 0
-                    && events(host).Contains("gift_open") && events(host).Contains("q1_role_login") && events(host).Contains("levelup")));
+                    && events(host).Contains("gift_open") && events(host).Contains("q1_role_login") && events(host).Contains("levelup")
+                    && events(host).Count(e => e == "vip_levelup") == 2));
                 Assert.Contains("\"patch\":\"3\"", (string)logs(host, "AddAppStartLog", "updateBegin")[0]["ExtInfo"]);
                 JObject role = logs(host, "AddAppLoginLog", "login")[0];
                 Assert.Equal("u42", (string)role["User"]);
@@ -244,6 +247,10 @@ namespace Security.Tests.WinSDK
                 JToken levelup = recorded(host).Where(r => (string)r["kind"] == "thinking")
                     .SelectMany(r => JObject.Parse((string)r["body"])["data"]).First(d => (string)d["#event_name"] == "levelup");
                 Assert.Equal(3000000000L, (long)levelup["properties"]["game_user_id"]);
+                // The second VIP level-up starts from the level the first one reached.
+                JToken vip = recorded(host).Where(r => (string)r["kind"] == "thinking")
+                    .SelectMany(r => JObject.Parse((string)r["body"])["data"]).Last(d => (string)d["#event_name"] == "vip_levelup");
+                Assert.Equal(2, (int)vip["properties"]["old_vip_level"]);
             }
         }
 
