@@ -61,7 +61,7 @@ namespace Security.Tests.WinSDK
             }
         }
 
-        private class Answer<T> : InnerCallback<T>
+        internal class Answer<T> : InnerCallback<T>
         {
             public Response<T> response;
             public void onSuccess(Response<T> data) { response = data; }
@@ -253,13 +253,14 @@ namespace Security.Tests.WinSDK
         {
             using (var host = new SdkHost())
             {
+                // With account login alone in the appsetting the binding dialog opens on its account tab.
+                host.Server.Set("{\"config\":{\"loginLogic\":[2]}}");
                 host.Init();
                 PayReportTests.login(host, null);
                 string visitor = IOC.GetService<UserManager>().getUserInfo().getUserId();
                 // A visitor's login shows the binding dialog; its account tab upgrades the visitor.
                 var dialog = host.Form<VisitorLoginHintDialog>();
-                host.Ui(() => dialog.GetType().GetMethod("LoginWithType", ANY).Invoke(dialog, new object[] { CommConstants.LOGIN_FOR_ACCOUNT }));
-                var panel = SdkHost.Field<UCBindAccount>(dialog, "accountLogin");
+                var panel = shownIn<UCBindAccount>(host, dialog);
                 host.Type(panel, "tbx_AccountRegister", "upgrade01");
                 host.Type(panel, "tbx_Password", "secret1");
                 lock (host.Calls) host.Calls.Clear();
@@ -283,12 +284,19 @@ namespace Security.Tests.WinSDK
                 string withPhone = PayReportTests.login(host, "oldacct01");
                 bindPhone("13700000003");
                 string withoutPhone = PayReportTests.login(host, "oldacct02");
+                PayReportTests.login(host, "oldacct03");
+                bindPhone("13700000004");
+                PayReportTests.login(host, "oldacct04");
 
                 PayReportTests.login(host, null);
                 host.Ui(() => IOC.GetService<ViewManager>().showBindAccount());
                 var dialog = host.Form<VisitorLoginBindOldAccountDialog>();
+                // The user goes back from the code page of one account and asks for another's.
+                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct03");
+                host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
+                host.Click(shownIn<UCBindOldAccountCaptcha>(host, dialog), "btn_NextTime");
                 var code = new Code(5, 1);
-                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct01");
+                host.Type(shownIn<UCBindOldAccount>(host, dialog), "tbx_AccountRegister", "oldacct01");
                 host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
                 var captcha = shownIn<UCBindOldAccountCaptcha>(host, dialog);
                 host.Type(captcha, "tbx_Captcha", code.Value);
@@ -302,7 +310,10 @@ namespace Security.Tests.WinSDK
                 PayReportTests.login(host, null);
                 host.Ui(() => IOC.GetService<ViewManager>().showBindAccount());
                 dialog = host.Form<VisitorLoginBindOldAccountDialog>();
-                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct02");
+                host.Type(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "tbx_AccountRegister", "oldacct04");
+                host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
+                host.Click(shownIn<UCBindOldAccountPassword>(host, dialog), "btn_NextTime");
+                host.Type(shownIn<UCBindOldAccount>(host, dialog), "tbx_AccountRegister", "oldacct02");
                 host.Click(SdkHost.Field<UCBindOldAccount>(dialog, "uCBindOld"), "btn_Nextstep");
                 var password = shownIn<UCBindOldAccountPassword>(host, dialog);
                 host.Type(password, "tbx_Password", "secret1");

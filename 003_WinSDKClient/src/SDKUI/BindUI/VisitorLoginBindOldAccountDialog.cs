@@ -51,8 +51,8 @@ namespace WinSDK.Client.SDKUI.BindUI
                 // Clear detaches controls without disposing them, so uCBindOld and the cached
                 // pages can be added back later.
                 this.panel_loginType.Controls.Clear();
-                // Each step page is built once and cached. A later call reuses it with the
-                // username it was first built with.
+                // Each step page is built once and cached until the user goes back, which drops
+                // it, so that the next request builds it for the username then entered.
                 if (this.bindOldAccountCaptcha == null)
                 {
                     bindOldAccountCaptcha = new UCBindOldAccountCaptcha(username);
@@ -68,9 +68,8 @@ namespace WinSDK.Client.SDKUI.BindUI
                     bindOldAccountCaptcha.BackAction = () =>
                     {
                         this.panel_loginType.Controls.Clear();
-                        // The released page stays cached in its field and is added again on the
-                        // next type 1 request.
                         bindOldAccountCaptcha.Release();
+                        bindOldAccountCaptcha = null;
                         panel_loginType.Controls.Add(this.uCBindOld);
                     };
                     bindOldAccountCaptcha.Dock = DockStyle.Fill;
@@ -96,6 +95,7 @@ namespace WinSDK.Client.SDKUI.BindUI
                     {
                         this.panel_loginType.Controls.Clear();
                         this.bindOldAccountPassword.Release();
+                        this.bindOldAccountPassword = null;
                         this.panel_loginType.Controls.Add(this.uCBindOld);
                     };
                     this.bindOldAccountPassword.Dock = DockStyle.Fill;

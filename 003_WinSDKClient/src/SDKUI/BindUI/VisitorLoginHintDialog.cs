@@ -23,9 +23,7 @@ namespace WinSDK.Client.SDKUI.BindUI
         {
             InitializeComponent();
             Init();
-            LoginWithType(CommConstants.LOGIN_FOR_PHONE);
-            // mType is only logged here. The phone panel is opened regardless of the value Init
-            // chose.
+            LoginWithType(mType);
             TRACE.DebugLog("VisitorLoginHintDialog:" + mType);
         }
 
