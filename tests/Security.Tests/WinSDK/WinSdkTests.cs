@@ -195,6 +195,12 @@ namespace Security.Tests.WinSDK
                 Assert.Contains("\"account\":\"player01\"", body);
                 Assert.Equal(expected, query["sign"]);
 
+                // An error reply that is no JSON (the stand-in's page for an unknown path) still
+                // reaches the caller, with its HTTP status.
+                var answer = new AccountTests.Answer<string>();
+                HttpRequestHelper.getJson("http://sdkapi.test.gamevendor.example:800/api/none", false, null, answer);
+                Assert.Equal(404, answer.response.errorCode);
+
                 // Environments 1 and 2 have no account API host of their own: the production one serves them.
                 Q1Sdk.sharedInstance().getConfig().setEnvironment(1);
                 Assert.Equal("https://sdkapi.gamevendor.example/api/sdk/v2/accounts/action/login/account", Router.makeUrl(Router.Cmd.ACCOUNT_LOGIN));

@@ -182,16 +182,24 @@ namespace WinSDK.Common.Def.Utils
 			}
 			catch (WebException ex)
 			{
-				// When the server answers with an error status, its body is read here. onFailure
-				// runs only if that body is non-empty and parses to a non-null Response. Otherwise
-				// no callback runs at all.
+				// When the server answers with an error status, its body is read here. A body that
+				// parses to a Response gives its code and message to onFailure; without one, onFailure
+				// gets the HTTP status, or -1 when nothing answered (a timeout, an unreachable host).
+				bool answered = false;
 				WebResponse response2 = ex.Response;
 				if (response2 != null)
 				{
 					string text4 = new StreamReader(response2.GetResponseStream()).ReadToEnd();
 					if (!string.IsNullOrEmpty(text4))
 					{
-						Response<T> response3 = JsonUtils.JsonToObject<Response<T>>(text4);
+						Response<T> response3 = null;
+						try
+						{
+							response3 = JsonUtils.JsonToObject<Response<T>>(text4);
+						}
+						catch (JsonException)
+						{
+						}
 						if (text4 != null)
 						{
 							TRACE.DebugLog(method + " Response:=" + text4);
@@ -203,8 +211,13 @@ namespace WinSDK.Common.Def.Utils
 						if (response3 != null)
 						{
 							callback.onFailure(response3.getErrorCode(), response3.getMessage());
+							answered = true;
 						}
 					}
+				}
+				if (!answered)
+				{
+					callback.onFailure(response2 is HttpWebResponse http ? (int)http.StatusCode : -1, ex.Message);
 				}
 				TRACE.DebugLog("Send" + method + " Response" + ex.Message);
 				TRACE.DebugLog("Send" + method + " Response" + ex.StackTrace);
