@@ -66,10 +66,18 @@ namespace Security.Tests.WinSDK
                 .Where(b => (string)(b["action"] ?? b["Action"]) == action).ToList();
         }
 
-        private static List<string> events(SdkHost host)
+        /// <summary>
+        /// The analytics events the stand-in received, in order.
+        /// </summary>
+        private static IEnumerable<JToken> thinking(SdkHost host)
         {
             return recorded(host).Where(r => (string)r["kind"] == "thinking")
-                .SelectMany(r => JObject.Parse((string)r["body"])["data"]).Select(d => (string)d["#event_name"]).ToList();
+                .SelectMany(r => JObject.Parse((string)r["body"])["data"]);
+        }
+
+        private static List<string> events(SdkHost host)
+        {
+            return thinking(host).Select(d => (string)d["#event_name"]).ToList();
         }
 
         private static string md5(string text)
@@ -244,12 +252,11 @@ namespace Security.Tests.WinSDK
                 Assert.Equal(5, (int)role["ServerID"]);
                 Assert.Equal("hero", (string)role["ActorName"]);
                 // The saved game user id, beyond the int range, goes out with the role's later events.
-                JToken levelup = recorded(host).Where(r => (string)r["kind"] == "thinking")
-                    .SelectMany(r => JObject.Parse((string)r["body"])["data"]).First(d => (string)d["#event_name"] == "levelup");
+                JToken levelup = thinking(host).First(d => (string)d["#event_name"] == "levelup");
                 Assert.Equal(3000000000L, (long)levelup["properties"]["game_user_id"]);
                 // The second VIP level-up starts from the level the first one reached.
-                JToken vip = recorded(host).Where(r => (string)r["kind"] == "thinking")
-                    .SelectMany(r => JObject.Parse((string)r["body"])["data"]).Last(d => (string)d["#event_name"] == "vip_levelup");
+                // The events may arrive in any order: the second is the one that reaches level 3.
+                JToken vip = thinking(host).Single(d => (string)d["#event_name"] == "vip_levelup" && (int)d["properties"]["current_vip_level"] == 3);
                 Assert.Equal(2, (int)vip["properties"]["old_vip_level"]);
             }
         }
