@@ -98,9 +98,9 @@ namespace FileSystem {
             if (!(m_blkInfo.nextPos > 0 ? (m_blkInfo.size - Api.Size(typeof(BlockInfo)) < m_block.cSize) : (m_blkInfo.size - Api.Size(typeof(BlockInfo)) == m_block.cSize))) {
                 return false;
             }
-            // A size mismatch is only logged when the difference stays within 256 bytes. For
-            // example, size 1030 with cSize 1000 passes, while 1300 fails.
-            if (!(m_blkInfo.size == Marshal.SizeOf(m_blkInfo) + m_block.cSize)) {
+            // A single block's size mismatch is only logged when the difference stays within 256
+            // bytes. A chained entry's first block carries only part of cSize, so it is not checked.
+            if (m_blkInfo.nextPos == 0 && !(m_blkInfo.size == Marshal.SizeOf(m_blkInfo) + m_block.cSize)) {
                 Help_Update.WarningLn("Data error, size:" + m_blkInfo.size + ",actual size:" + (Marshal.SizeOf(m_blkInfo) + m_block.cSize) + "," + m_path.str);
                 if (Math.Abs(m_blkInfo.size - m_block.cSize) > 256) {
                     return false;
@@ -207,7 +207,7 @@ namespace FileSystem {
                 m_bRet = false;
                 yield break;
             }
-            if (!(m_blkInfo.size == Marshal.SizeOf(m_blkInfo) + m_block.cSize)) {
+            if (m_blkInfo.nextPos == 0 && !(m_blkInfo.size == Marshal.SizeOf(m_blkInfo) + m_block.cSize)) {
                 Help_Update.WarningLn("Data error, size:" + m_blkInfo.size + ",actual size:" + (Marshal.SizeOf(m_blkInfo) + m_block.cSize) + "," + m_path.str);
 
                 if (Math.Abs(m_blkInfo.size - m_block.cSize) > 256) {

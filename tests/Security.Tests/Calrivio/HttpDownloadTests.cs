@@ -192,6 +192,7 @@ namespace Security.Tests.Calrivio
 
             Assert.NotNull(q.Add(other));
             Assert.Equal("[0,30],[40,5],[50,5]", q.to_string());
+            Assert.Equal("[5,20],[40,5]", other.to_string());
         }
 
         [Fact]
@@ -208,12 +209,28 @@ namespace Security.Tests.Calrivio
         public void SubtractSplitsTrimsAndDropsRanges()
         {
             var q = new range_queue(new range(0, 100));
+            var copy = new range_queue();
+            copy.Assignment(q);
             q.Subtract(new range(50, 10));
             Assert.Equal("[0,50],[60,40]", q.to_string());
             q.Subtract(new range(40, 30));
             Assert.Equal("[0,40],[70,30]", q.to_string());
             q.Subtract(new range(0, 40));
             Assert.Equal("[70,30]", q.to_string());
+            Assert.Equal("[0,100]", copy.to_string());
+        }
+
+        [Fact]
+        public void ContainmentReportsTheLargestContainedRangeAndNullRangesCompareEqual()
+        {
+            var q = new range_queue(new range(0, 100));
+            var largest = new range();
+            Assert.True(q.is_contain(new range_queue(new System.Collections.Generic.List<range> { new range(10, 5), new range(30, 20), new range(60, 10) }), largest));
+            Assert.Equal("[30,20,50) ", largest.to_string());
+
+            range none = null;
+            Assert.True(none == null);
+            Assert.True(new range(0, 1) != none);
         }
 
         [Fact]

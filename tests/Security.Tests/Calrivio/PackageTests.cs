@@ -143,14 +143,14 @@ namespace Security.Tests.Calrivio
                 int first = (int)pkg.GetStreamInfo("sub/deep/mid.dat").fOffset;
                 pkg.ClosePackage();
 
-                // The entry's 5000 bytes become a first block of 4990 and a last one of 10,
+                // The entry's 5000 bytes become a first block of 1000 and a last one of 4000,
                 // appended to the file.
                 byte[] data = files["sub/deep/mid.dat"];
                 byte[] bytes = File.ReadAllBytes(file);
-                BitConverter.GetBytes(12u + 4990).CopyTo(bytes, first);
+                BitConverter.GetBytes(12u + 1000).CopyTo(bytes, first);
                 BitConverter.GetBytes((uint)bytes.Length).CopyTo(bytes, first + 8);
-                File.WriteAllBytes(file, bytes.Concat(BitConverter.GetBytes(12u + 10)).Concat(BitConverter.GetBytes((uint)first))
-                    .Concat(BitConverter.GetBytes(0u)).Concat(data.Skip(4990)).ToArray());
+                File.WriteAllBytes(file, bytes.Concat(BitConverter.GetBytes(12u + 4000)).Concat(BitConverter.GetBytes((uint)first))
+                    .Concat(BitConverter.GetBytes(0u)).Concat(data.Skip(1000)).ToArray());
 
                 pkg = PkgOperation.CreatePkgOperation();
                 Assert.True(pkg.OpenPackage(file));
@@ -428,6 +428,24 @@ namespace Security.Tests.Calrivio
                 Assert.True(new CAsyncFileStream(wd.File("a.txt")).Request(sink));
                 Pump(sink);
                 Assert.Equal("no userdata", System.Text.Encoding.UTF8.GetString(sink.Data));
+                Assert.Equal(0, sink.UserData);
+
+                // a package entry read through its block, with the package system handling the read
+                string file = MakePackage(wd, "nu", EMCryptType.CRYPT_TYPE_EMPTY, EMCompressType.COMP_TYPE_EMPTY, 6, out var files);
+                IPkgOperation pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(file));
+                PkgBlock block = pkg.GetStreamInfo("sub/deep/mid.dat");
+                pkg.ClosePackage();
+                IAsyncFile asyncFile = AsynIoFrame.CreateAsyncFile();
+                Assert.True(asyncFile.Open(file, EMOpenMode.READ, new CPkgFileSystem()));
+                var entry = new CAsyncPkgStream();
+                entry.setBlock(ref block);
+                entry.setAsynFile(asyncFile);
+                sink = new Sink();
+                Assert.True(entry.Request(sink));
+                Pump(sink);
+                asyncFile.Release();
+                Assert.Equal(files["sub/deep/mid.dat"], sink.Data);
                 Assert.Equal(0, sink.UserData);
             }
         }

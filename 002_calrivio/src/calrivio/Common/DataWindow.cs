@@ -239,17 +239,19 @@ namespace calrivio.Common
         }
 
         /// <summary>
-        /// This calls Equals on r1, so a null left operand throws.
+        /// Two nulls are equal; otherwise this calls Equals on r1.
         /// </summary>
         public static bool operator== (range r1, range r2)
         {
+            if (object.ReferenceEquals(r1, null))
+                return object.ReferenceEquals(r2, null);
             return r1.Equals(r2);
 
         }
 
         public static bool operator!= (range r1, range r2)
         {
-            return !r1.Equals(r2);
+            return !(r1 == r2);
 
         }
 

@@ -71,15 +71,15 @@ namespace calrivio.Common
         }
 
         /// <summary>
-        /// This takes the list object returned by r_q.ranges() rather than a copy, so both queues
-        /// then share one list and a later change through either one shows in the other.
+        /// Takes a copy of r_q's ranges, so a later change through either queue leaves the other
+        /// as it was.
         /// </summary>
         public List<range> Assignment(range_queue r_q)
         {
             if (this != r_q)
             {
                 var temp_queue = r_q.ranges();
-                _range_q = temp_queue;
+                _range_q = temp_queue.ConvertAll(x => new range(x.pos(), x.length()));
             }
             return _range_q;
         }
@@ -381,10 +381,9 @@ namespace calrivio.Common
 
             // clear, write to this
             List<range> new_q = new List<range>();
-            // A copy is taken because start and length are changed on other_vec[it2] below. The
-            // list is new, but its elements are the same range objects as in r_q, so r_q's ranges
-            // are changed too.
-            List<range> other_vec = new List<range>(r_q.ranges());
+            // A copy is taken because start and length are changed on other_vec[it2] below; its
+            // elements are new range objects, so r_q's ranges stay as they were.
+            List<range> other_vec = r_q.ranges().ConvertAll(x => new range(x.pos(), x.length()));
 
             int it1 = 0;
             int endIT1 = _range_q.Count;
@@ -1256,9 +1255,7 @@ namespace calrivio.Common
             int endIT = _range_q.Count;
             int other_it = 0;
             int other_endIT = obj.ranges().Count;
-            // r is a reference passed by value: the reset goes to the caller's object, but the
-            // later `r = ...` only changes the local variable, so the caller does not see which
-            // range was largest.
+            // r is the caller's object: it is reset, then set to the largest contained range.
             r.set(0, 0);
 
             while (it != endIT && other_it != other_endIT)
@@ -1278,7 +1275,7 @@ namespace calrivio.Common
                 else
                 {
                     if (obj.ranges()[other_it].length() > r.length())
-                        r = obj.ranges()[other_it];
+                        r.set(obj.ranges()[other_it].pos(), obj.ranges()[other_it].length());
                 }
                 ++other_it;
             }

@@ -48,10 +48,10 @@ namespace calrivio.FileSystem
             else
             {
                 // Copies everything after the header and queues it with the block's sizes, flags
-                // and seek. m_userdata must be a boxed int.
+                // and seek. m_userdata is a boxed int; the default null is passed as 0.
                 byte[] buffer = new byte[data.Length - Marshal.SizeOf(block)];
                 System.Buffer.BlockCopy(data, Marshal.SizeOf(block), buffer, 0, data.Length - Marshal.SizeOf(block));
-                Singleton<CDecodeThread>.Instance.AddDecompress(m_sink, buffer, (int)m_block.cSize, (int)m_block.fSize, m_block.flags, m_block.seek, (int)m_userdata);
+                Singleton<CDecodeThread>.Instance.AddDecompress(m_sink, buffer, (int)m_block.cSize, (int)m_block.fSize, m_block.flags, m_block.seek, (int)(m_userdata ?? 0));
             }
         }
 

@@ -96,7 +96,7 @@ namespace calrivio.FileSystem
             }
 
             // check all data blocks
-            if (m_blkInfo.size != Marshal.SizeOf(m_blkInfo) + m_block.cSize)
+            if (m_blkInfo.nextPos == 0 && m_blkInfo.size != Marshal.SizeOf(m_blkInfo) + m_block.cSize)
             {
                 Help_Update.WarningLn("Data error, size:" + m_blkInfo.size + ",actual size:"
                     + (Marshal.SizeOf(m_blkInfo) + m_block.cSize) + "," + m_path.str);
@@ -233,7 +233,7 @@ namespace calrivio.FileSystem
             }
 
             // check all data blocks
-            if (m_blkInfo.size != Marshal.SizeOf(m_blkInfo) + m_block.cSize)
+            if (m_blkInfo.nextPos == 0 && m_blkInfo.size != Marshal.SizeOf(m_blkInfo) + m_block.cSize)
             {
                 Help_Update.WarningLn("Data error, size:" + m_blkInfo.size + ",actual size:"
                     + (Marshal.SizeOf(m_blkInfo) + m_block.cSize) + "," + m_path.str);
