@@ -148,8 +148,10 @@ namespace Security.Tests.Calrivio
             Pump(() => heard);
         }
 
-        [Fact]
-        public void BlockDownloadInstallsTheBlockSchemesPackage()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void BlockDownloadInstallsTheBlockSchemesPackage(bool folderInTheWay)
         {
             ServeStubSite();
             WriteSite("game/versions.xml", File.ReadAllText(Site("game/versions.xml")).Replace("</project>", "<block value=\"URL/blocks/\"/></project>"));
@@ -165,11 +167,34 @@ namespace Security.Tests.Calrivio
             Pump();
             Assert.True(m_engine.IsUpdateOK());
 
+            if (folderInTheWay)
+                Directory.CreateDirectory(m_dir.File("extra/voice/hello.txt"));
             Assert.True(m_engine.RequestBlockDownload("extra"));
-            Pump(() => m_engine.IsUpdateOK());
+            Pump(() => m_engine.IsUpdateOK() || m_engine.GetLastError() != 0);
+            DateTime settled = DateTime.Now.AddSeconds(2);
+            Pump(() => DateTime.Now > settled);
 
-            Assert.Equal("hello", File.ReadAllText(m_dir.File("extra/voice/hello.txt")));
-            Assert.Equal(3, LocalVersion("extra"));
+            // An entry that can't be written fails the install, and its version is not recorded.
+            Assert.Equal(folderInTheWay, !m_engine.IsUpdateOK());
+            Assert.Equal(folderInTheWay ? 0 : 3, LocalVersion("extra"));
+            if (!folderInTheWay)
+                Assert.Equal("hello", File.ReadAllText(m_dir.File("extra/voice/hello.txt")));
+            Assert.Equal(2, LocalVersion());
+        }
+
+        [Fact]
+        public void MessageCommandWaitsForTheConfirmThenTheUpdateEnds()
+        {
+            ServeStubSite();
+            WriteSite("game/versions.xml", File.ReadAllText(Site("game/versions.xml"))
+                .Replace("<execute command=\"setup %DOWNLOAD_DIR%2.mpk", "<execute command=\"message hi 1 0\"/><execute command=\"setup %DOWNLOAD_DIR%2.mpk"));
+            Boot();
+            Pump(() => m_engine.GetCurrentFlow() is UpdateFlow_CheckConfirm);
+            Assert.Equal(1, LocalVersion());
+
+            m_engine.GetCurrentFlow().SetFlag(EMUpateFlowFlag.conUpdateFile, true);
+            Pump();
+            Assert.True(m_engine.IsUpdateOK());
             Assert.Equal(2, LocalVersion());
         }
 
@@ -247,18 +272,29 @@ namespace Security.Tests.Calrivio
 
             // The first address fails, so the backup one is asked.
             Assert.True(m_engine.RequestEntry(m_server.Url + "missing.xml", m_server.Url + "entry.xml"));
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (ServiceEntry.Instance.GetServiceURL("login", "") == "")
+            Func<string, int, bool> wait = (service, seconds) =>
             {
-                Assert.True(DateTime.Now < end, "no entry list");
-                Singleton<CallbackDispatcher>.Instance.DispatchCallback(0);
-                Thread.Sleep(5);
-            }
+                DateTime end = DateTime.Now.AddSeconds(seconds);
+                while (ServiceEntry.Instance.GetServiceURL(service, "") == "" && DateTime.Now < end)
+                {
+                    Singleton<CallbackDispatcher>.Instance.DispatchCallback(0);
+                    Thread.Sleep(5);
+                }
+                return ServiceEntry.Instance.GetServiceURL(service, "") != "";
+            };
+            Assert.True(wait("login", 30), "no entry list");
 
             Assert.Equal(m_server.Url + "login", ServiceEntry.Instance.GetServiceURL("login", ""));
             Assert.Equal("二区", Singleton<UpdateIni>.Instance.GetString("Login", "District", ""));
             Assert.Equal(m_server.Url + "dlc/versions.xml", UpdateScheme.Instance.GetProjectInfo("dlc").strRemoteUrl);
             Assert.Contains("<remote_version url=\"" + m_server.Url + "dlc/versions.xml\"/>", File.ReadAllText(m_dir.File("UpdateScheme.xml")));
+
+            // A list that is no XML at either address is asked for once at each, and no more.
+            WriteSite("bad.xml", "not xml");
+            Assert.True(m_engine.RequestEntry(m_server.Url + "bad.xml", m_server.Url + "bad.xml"));
+            Assert.False(wait("shop", 2));
+            WriteSite("bad.xml", "<Root><ServiceEntry><Service name=\"shop\" value=\"URL/shop\"/></ServiceEntry></Root>");
+            Assert.False(wait("shop", 2));
         }
 
         /// <summary>
@@ -328,6 +364,11 @@ namespace Security.Tests.Calrivio
             Assert.StartsWith("Invalid parameter in ^-x", bad.GetError());
             Assert.False(bad.Parse("setconfig Game Channel"));
             Assert.Equal("Parameter not enough!", bad.GetError());
+
+            ICommand message = new Command_Message();
+            Assert.True(message.Parse("message hi 1\t0"));
+            Assert.False(message.Parse("message hi yes 0"));
+            Assert.StartsWith("Invalid parameter in ^yes", message.GetError());
         }
 
         [Fact]

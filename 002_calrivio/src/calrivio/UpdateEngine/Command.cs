@@ -207,10 +207,13 @@ namespace calrivio.UpdateEngine
                     string strTm = string.Empty;
                     if (need_value_param.m_Type == Parameter.TYPE.T_INT)
                     {
-                        strTm = crtcmd.Substring(begin_segment);
-                        string[] splitstr = strTm.Split(new char[] {' '});
-                        // Convert.ToInt32 throws on a value that is not a number.
-                        need_value_param.m_nValue = Convert.ToInt32(splitstr[0]);
+                        strTm = new string(crtcmd.ToCharArray(), begin_segment, segment_len);
+                        if (!int.TryParse(strTm, out need_value_param.m_nValue))
+                        {
+                            m_Output = "Invalid parameter in ^";
+                            m_Output += crtcmd.Substring(begin_segment);
+                            return false;
+                        }
                         need_value_param = null;
                     }
                     else if (need_value_param.m_Type == Parameter.TYPE.T_STRING)

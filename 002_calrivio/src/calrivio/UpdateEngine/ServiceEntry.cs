@@ -41,6 +41,7 @@ namespace calrivio.UpdateEngine
         {
             m_strEntryURL = entry_list_url;
             m_strBackupURL = backup_url;
+            m_nRetryCount = 0;
             
             return Singleton<CHttp>.Instance.Request(GetCurrentHttpMethod(), entry_list_url, (HTTP_Response_Handler)this);
         }
@@ -280,7 +281,8 @@ namespace calrivio.UpdateEngine
 	        if (pContent != null) 
         	{
 		        string doc = Encoding.UTF8.GetString(pContent);
-		        if (!LoadServiceEntry(doc))
+		        // As in OnError, only the first failure switches to the backup server.
+		        if (!LoadServiceEntry(doc) && ++m_nRetryCount == 1)
 		        {
 			        // 无法获取文件列表，向备用服务器请求
 			        Singleton<CHttp>.Instance.Request(GetCurrentHttpMethod(), m_strBackupURL, (HTTP_Response_Handler)this);

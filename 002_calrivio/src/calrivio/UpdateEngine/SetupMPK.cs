@@ -476,9 +476,11 @@ namespace calrivio.UpdateEngine
                     }
                     else
                     {
-                        // Any merge failure ends the loop. The version is still recorded and the
-                        // configuration reloaded below.
-                        break;
+                        // Any merge failure ends the install; the version is not recorded.
+                        Help_Update.GetUpdateEngine().OutputErrorMsg(Api._GT("安装资源文件失败!"));
+                        pkg.ClosePackage();
+                        pkg.Release();
+                        yield break;
                     }
                 }
                 else
@@ -529,7 +531,9 @@ namespace calrivio.UpdateEngine
                     {
                         Help_Update.GetUpdateEngine().OutputErrorMsg(Api._GT("安装资源文件失败!"));
                         System.Console.WriteLine(string.Format("安装资源文件失败!请确定文件是否被占用或重起后再更新![{0}/{1}]", setup_dir_path.str, file_name));
-                        break;
+                        pkg.ClosePackage();
+                        pkg.Release();
+                        yield break;
                     }
 
                     tmp_index++;

@@ -18,8 +18,9 @@ namespace calrivio.UpdateEngine
 
         public bool Run()
         {
+            // While a confirm is awaited this flow stays current; SetFlag(conUpdateFile) moves on.
             if (calrivio.Common.Help_Update.GetUpdateEngine().GetProjectChanger() || m_bIsForce)
-                calrivio.Common.Help_Update.GetUpdateEngine().AddFlow(new UpdateFlow_CheckConfirm(m_nProject, m_bIsForce));
+                return true;
 
             calrivio.Common.Help_Update.GetUpdateEngine().NextFlow();
             return true;
