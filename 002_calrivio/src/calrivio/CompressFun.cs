@@ -76,7 +76,7 @@ namespace calrivio
 
         public interface IAsyncIoOperation_Writer
         {
-            bool Write(byte[] data, int nLen, IAsyncIoHandler handler);
+            bool Write(byte[] data, int nLen, IAsyncIoHandler handler, object userdata = null);
         }
 
         public interface IAsyncIoDevice

@@ -383,6 +383,9 @@ namespace FileSystem
 
         public bool AddStream(string name, MemoryStream buffer, uint size, bool existReplace = true, bool refresh = true)
         {
+            // Only the first size bytes of buffer are the stream's.
+            if (buffer != null && size < buffer.Length)
+                buffer = new MemoryStream(buffer.GetBuffer(), 0, (int)size, true, true);
             return InnerAddStream(name, buffer, existReplace , refresh);
         }
 

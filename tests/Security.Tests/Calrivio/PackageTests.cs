@@ -238,6 +238,15 @@ namespace Security.Tests.Calrivio
                 Assert.True(pkg.OpenPackage(file));
                 Assert.Equal("second a, longer than the first", System.Text.Encoding.UTF8.GetString(ReadEntry(pkg, "a.txt")));
                 Assert.Equal("bee", System.Text.Encoding.UTF8.GetString(ReadEntry(pkg, "bee/b.txt")));
+
+                // a reused buffer, of which only the given size is the stream
+                byte[] reused = new byte[64 * 1024];
+                System.Text.Encoding.UTF8.GetBytes("deed").CopyTo(reused, 0);
+                Assert.True(pkg.AddStream("d.txt", new MemoryStream(reused, 0, reused.Length, true, true), 4));
+                pkg.ClosePackage();
+                pkg = PkgOperation.CreatePkgOperation();
+                Assert.True(pkg.OpenPackage(file));
+                Assert.Equal("deed", System.Text.Encoding.UTF8.GetString(ReadEntry(pkg, "d.txt")));
                 pkg.ClosePackage();
             }
         }
@@ -392,6 +401,7 @@ namespace Security.Tests.Calrivio
         {
             public byte[] Data;
             public object UserData;
+            public string SaveAs;
 
             public void OnRequest(CStream stream, object userdata)
             {
@@ -399,6 +409,8 @@ namespace Security.Tests.Calrivio
                 Data = new byte[stream.Length];
                 stream.SeekToBegin();
                 stream.Read(Data, 0, Data.Length);
+                if (SaveAs != null)
+                    Assert.True(stream.Save(Path.GetDirectoryName(SaveAs) + "/", Path.GetFileName(SaveAs)));
             }
 
             public void OnDecode(CStream stream, object userdata)
@@ -467,15 +479,48 @@ namespace Security.Tests.Calrivio
                 // an entry saved encoded (BZip2, XOR cipher) and read back through its header
                 IPkgOperation pkg = PkgOperation.CreatePkgOperation();
                 Assert.True(pkg.OpenPackage(file));
-                Run(pkg.ExtractStreamToDir(new CPkgStream(), "sub/deep/mid.dat", wd.File("enc") + "/", 4, 2));
+                Run(pkg.ExtractStreamToDir(new CPkgStream(), "small.txt", wd.File("enc") + "/", 4, 2));
                 Assert.True(pkg.GetRet());
                 pkg.ClosePackage();
-                Assert.NotEqual(files["sub/deep/mid.dat"], File.ReadAllBytes(wd.File("enc/sub/deep/mid.dat")));
+                Assert.NotEqual(files["small.txt"], File.ReadAllBytes(wd.File("enc/small.txt")));
 
-                sink = new Sink();
-                Assert.True(new CAsyncEncodeFileStream(wd.File("enc/sub/deep/mid.dat")).Request(sink, 8));
+                sink = new Sink { SaveAs = wd.File("saved/small.txt") };
+                Assert.True(new CAsyncEncodeFileStream(wd.File("enc/small.txt")).Request(sink, 8));
                 Pump(sink);
-                Assert.Equal(files["sub/deep/mid.dat"], sink.Data);
+                Assert.Equal(files["small.txt"], sink.Data);
+                Assert.Equal(files["small.txt"], File.ReadAllBytes(wd.File("saved/small.txt")));
+            }
+        }
+
+        private class WriteHandler : IAsyncFileHandler
+        {
+            public object UserData;
+
+            public void HandleReadSuccess(IAsyncFile file, ulong pos, byte[] data, int len, object userdata) { }
+            public void HandleReadFailed(IAsyncFile file, uint err, ulong pos, int expect_bytes, object userdata) { }
+            public void HandleWriteSuccess(IAsyncFile file, ulong pos, int len, object userdata) { UserData = userdata; }
+            public void HandleWriteFailed(IAsyncFile file, uint err, ulong pos, int len, object userdata) { }
+        }
+
+        [Fact]
+        public void AsyncFileWriteHandsBackItsUserdata()
+        {
+            using (var wd = new WorkDir())
+            {
+                AsynIoFrame.Initialize();
+                var handler = new WriteHandler();
+                IAsyncFile file = AsynIoFrame.CreateAsyncFile();
+                Assert.True(file.Open(wd.File("w.bin"), EMOpenMode.WRITE, handler));
+                Assert.True(file.Write(2, new byte[] { 1, 2, 3 }, 3, 5));
+                for (int frame = 0; handler.UserData == null; frame++)
+                {
+                    Assert.True(frame < 5000, "no answer from the async file");
+                    Singleton<CallbackDispatcher>.Instance.DispatchCallback(0);
+                    System.Threading.Thread.Sleep(1);
+                }
+                file.Release();
+                Assert.Equal(5, handler.UserData);
+                Assert.Equal(new byte[] { 0, 0, 1, 2, 3 }, File.ReadAllBytes(wd.File("w.bin")));
             }
         }
     }

@@ -195,7 +195,7 @@ namespace calrivio.FileSystem
         {
             if (m_stream == null)
                 return false;
-            CMemoryStream other = new CMemoryStream(m_stream.GetBuffer());
+            CMemoryStream other = new CMemoryStream(m_stream.ToArray());
             return other.Save(Path, newName);
         }
 

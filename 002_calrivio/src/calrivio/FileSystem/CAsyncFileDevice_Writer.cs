@@ -26,10 +26,11 @@ namespace calrivio.FileSystem
         /// Copies the first nLen bytes of data into a fresh result buffer, so the caller may reuse
         /// data as soon as this returns. Returns true once the write is issued.
         /// </summary>
-        public bool Write( byte[] data, int nLen, IAsyncIoHandler handler )
+        public bool Write( byte[] data, int nLen, IAsyncIoHandler handler, object userdata = null )
         {
             CAsyncFileResult result = (CAsyncFileResult)m_pDevice.CreateAsyncIoResult(EMAsyncIoType.ASYN_IO_WRITE, handler);
             result.PrepareBuffer(nLen);
+            result.SetUserData(userdata);
             CAsyncIoBuffer buff = result.GetBufferList()[0];
             System.Buffer.BlockCopy( data, 0, buff.buf, 0, nLen );
             // Records where the write starts, taken from the device's current position, so the
@@ -66,9 +67,18 @@ namespace calrivio.FileSystem
                 return;
             }
 
-            ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+            try
+            {
+                ((FileStream)m_pDevice.GetHandle()).EndWrite( ar );
+                ctx.SetTransferredBytes(ctx.GetBufferList()[0].len);
+            }
+            catch (IOException ex)
+            {
+                // An I/O error such as a full disk is reported to the handler as the write's error.
+                Help_Update.WarningLn("write data failed! " + ex.Message);
+                ctx.SetErrorCode((uint)ex.HResult);
+            }
             ((CAsyncFileDevice)m_pDevice).m_ioLock.Release();
-            ctx.SetTransferredBytes(ctx.GetBufferList()[0].len);
             ctx.GetHandler().HandleIoComplete( ctx );
         }
         #endregion

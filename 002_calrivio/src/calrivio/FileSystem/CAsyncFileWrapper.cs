@@ -81,8 +81,7 @@ namespace calrivio.FileSystem
         }
 
         /// <summary>
-        /// The writer takes this wrapper as handler. userdata is not attached to the result, so the
-        /// write callback gets whatever the result holds.
+        /// The writer takes this wrapper as handler. userdata comes back in the write callback.
         /// </summary>
         public bool Write(ulong pos, byte[] data, int len, object userdata = null)
         {
@@ -90,7 +89,7 @@ namespace calrivio.FileSystem
                 return false;
 
             m_pDevice.SeekTo(pos);
-            return (m_pDevice.GetWriter().Write(data, len, this));
+            return (m_pDevice.GetWriter().Write(data, len, this, userdata));
         }
 
         /// <summary>
