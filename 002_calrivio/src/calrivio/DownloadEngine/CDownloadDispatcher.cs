@@ -214,8 +214,10 @@ namespace calrivio.DownloadEngine
                         }
 						
                         uint index = pairs.Value;
-                        // The offset is index × piece size. With only priority entry 0 → 0, this
-                        // always targets the first 16 KiB.
+                        // The offset is index × piece size. The pieces before the first range
+                        // still to dispatch are done, so the priority's piece moves up to it.
+                        if (pipeRemoteDataRanges.ranges().Count > 0)
+                            index = Math.Max(index, (uint)(pipeRemoteDataRanges.ranges()[0].pos() / dispatchSize));
                         range tmpRange = new range(index * dispatchSize, dispatchSize);
 
                         range_queue rangesFind = new range_queue();
