@@ -149,9 +149,10 @@ namespace Security.Tests.Calrivio
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void BlockDownloadInstallsTheBlockSchemesPackage(bool folderInTheWay)
+        [InlineData(null)]
+        [InlineData("voice/hello.txt")]
+        [InlineData("res.mpk")]
+        public void BlockDownloadInstallsTheBlockSchemesPackage(string inTheWay)
         {
             ServeStubSite();
             WriteSite("game/versions.xml", File.ReadAllText(Site("game/versions.xml")).Replace("</project>", "<block value=\"URL/blocks/\"/></project>"));
@@ -160,24 +161,33 @@ namespace Security.Tests.Calrivio
             WriteSite("blocks/extra/versions.xml", "<project><version ver=\"3\"><httpres url=\"URL/blocks/extra/3.mpk\"/>" +
                 "<execute command=\"setup %DOWNLOAD_DIR%3.mpk extra 1\"/></version></project>");
             WriteSite("blocks/extra/3.mpk.content/voice/hello.txt", "hello");
+            WriteSite("blocks/extra/res/tex.txt", "tex");
             IPkgOperation pkg = PkgOperation.CreatePkgOperation();
+            Assert.True(pkg.CreatePackage(Site("blocks/extra/res"), Site("blocks/extra/3.mpk.content/res.mpk")));
+            pkg.ClosePackage();
+            pkg = PkgOperation.CreatePkgOperation();
             Assert.True(pkg.CreatePackage(Site("blocks/extra/3.mpk.content"), Site("blocks/extra/3.mpk")));
             pkg.ClosePackage();
             Boot();
             Pump();
             Assert.True(m_engine.IsUpdateOK());
 
-            if (folderInTheWay)
+            // a folder where a file goes, or an installed package that is no package
+            if (inTheWay == "voice/hello.txt")
                 Directory.CreateDirectory(m_dir.File("extra/voice/hello.txt"));
+            Directory.CreateDirectory(m_dir.File("extra"));
+            if (inTheWay == "res.mpk")
+                File.WriteAllText(m_dir.File("extra/res.mpk"), "no package");
             Assert.True(m_engine.RequestBlockDownload("extra"));
             Pump(() => m_engine.IsUpdateOK() || m_engine.GetLastError() != 0);
             DateTime settled = DateTime.Now.AddSeconds(2);
             Pump(() => DateTime.Now > settled);
 
-            // An entry that can't be written fails the install, and its version is not recorded.
-            Assert.Equal(folderInTheWay, !m_engine.IsUpdateOK());
-            Assert.Equal(folderInTheWay ? 0 : 3, LocalVersion("extra"));
-            if (!folderInTheWay)
+            // An entry that can't be written or merged fails the install, and its version is not
+            // recorded.
+            Assert.Equal(inTheWay != null, !m_engine.IsUpdateOK());
+            Assert.Equal(inTheWay != null ? 0 : 3, LocalVersion("extra"));
+            if (inTheWay == null)
                 Assert.Equal("hello", File.ReadAllText(m_dir.File("extra/voice/hello.txt")));
             Assert.Equal(2, LocalVersion());
         }

@@ -476,8 +476,8 @@ namespace calrivio.UpdateEngine
                     }
                     else
                     {
-                        // Any merge failure ends the install; the version is not recorded.
-                        Help_Update.GetUpdateEngine().OutputErrorMsg(Api._GT("安装资源文件失败!"));
+                        // Any merge failure, which MergeMPK has reported, ends the install; the
+                        // version is not recorded.
                         pkg.ClosePackage();
                         pkg.Release();
                         yield break;
