@@ -420,7 +420,12 @@ namespace Security.Tests.Calrivio
 
         private static void Pump(Sink sink)
         {
-            for (int frame = 0; sink.Data == null; frame++)
+            Pump(() => sink.Data != null);
+        }
+
+        private static void Pump(Func<bool> answered)
+        {
+            for (int frame = 0; !answered(); frame++)
             {
                 Assert.True(frame < 5000, "no answer from the async file");
                 Singleton<CallbackDispatcher>.Instance.DispatchCallback(0);
@@ -512,12 +517,7 @@ namespace Security.Tests.Calrivio
                 IAsyncFile file = AsynIoFrame.CreateAsyncFile();
                 Assert.True(file.Open(wd.File("w.bin"), EMOpenMode.WRITE, handler));
                 Assert.True(file.Write(2, new byte[] { 1, 2, 3 }, 3, 5));
-                for (int frame = 0; handler.UserData == null; frame++)
-                {
-                    Assert.True(frame < 5000, "no answer from the async file");
-                    Singleton<CallbackDispatcher>.Instance.DispatchCallback(0);
-                    System.Threading.Thread.Sleep(1);
-                }
+                Pump(() => handler.UserData != null);
                 file.Release();
                 Assert.Equal(5, handler.UserData);
                 Assert.Equal(new byte[] { 0, 0, 1, 2, 3 }, File.ReadAllBytes(wd.File("w.bin")));

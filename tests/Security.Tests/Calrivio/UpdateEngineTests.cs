@@ -175,9 +175,11 @@ namespace Security.Tests.Calrivio
             // a folder where a file goes, or an installed package that is no package
             if (inTheWay == "voice/hello.txt")
                 Directory.CreateDirectory(m_dir.File("extra/voice/hello.txt"));
-            Directory.CreateDirectory(m_dir.File("extra"));
             if (inTheWay == "res.mpk")
+            {
+                Directory.CreateDirectory(m_dir.File("extra"));
                 File.WriteAllText(m_dir.File("extra/res.mpk"), "no package");
+            }
             Assert.True(m_engine.RequestBlockDownload("extra"));
             Pump(() => m_engine.IsUpdateOK() || m_engine.GetLastError() != 0);
             DateTime settled = DateTime.Now.AddSeconds(2);
